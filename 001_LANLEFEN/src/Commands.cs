@@ -18,8 +18,6 @@ using System.IO.IsolatedStorage;
 using System.Drawing.Imaging;
 
 
-[assembly: CommandClass(typeof(LANLEFEN.Commands))]
-// This line is not mandatory, but improves loading performances
 namespace LANLEFEN
 {
     
@@ -436,11 +434,10 @@ namespace LANLEFEN
                         if (tr != null)
                         {
 
-                            // Records are written under the current layer name (CLAYER), read once
-                            // per layer batch, not under the entity's own layer. If the current
-                            // layer is not a key of the field table, AddXRecord is skipped but
-                            // SetOldXrecord still runs.
-                            string currentlayer = System.Convert.ToString(Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CLAYER"));
+                            // Records are written under the entities' own layer, the one they are
+                            // read from. If that layer is not a key of the field table, AddXRecord
+                            // is skipped but SetOldXrecord still runs.
+                            string currentlayer = layer1;
 
                             foreach (ObjectId id in AllEntity)
                             {
@@ -750,7 +747,7 @@ namespace LANLEFEN
                         NonlayerOff(LayerInfo);
                     }
                 }
-                val = val + 1;
+                Fval = Fval + 1;
             }
             catch (System.Exception ex)
             {

@@ -53,6 +53,10 @@ namespace LANLEFEN
         {
             try
             {
+                // Same daily file as LogError.
+                string logFilePath = @"C:\VALVANIX_ADDIN_Logs\Log-" + System.DateTime.Today.ToString("MM-dd-yyyy_hh_mm") + ".txt";
+                Directory.CreateDirectory(Path.GetDirectoryName(logFilePath));
+                File.AppendAllText(logFilePath, System.DateTime.Now.ToString("MM-dd-yyyy - hh:mm:ss tt") + " " + method + " " + Message + Environment.NewLine);
             }
             catch (Exception)
             { }

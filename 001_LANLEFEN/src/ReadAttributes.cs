@@ -81,7 +81,7 @@ namespace LANLEFEN
                                                     bool once = true;
 
                                                     ed.WriteMessage("\n");
-                                                    ed.WriteMessage(entry.m_key);
+                                                    ed.WriteMessage(entry.Key);
                                                     ed.WriteMessage("(");
                                                     ed.WriteMessage(tVal.TypeCode.ToString());
                                                     ed.WriteMessage(")");

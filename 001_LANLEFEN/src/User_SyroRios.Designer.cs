@@ -126,6 +126,7 @@ namespace LANLEFEN
             this.combLfCycle.Name = "combLfCycle";
             this.combLfCycle.Size = new System.Drawing.Size(206, 25);
             this.combLfCycle.TabIndex = 2;
+            this.combLfCycle.SelectedIndexChanged += new System.EventHandler(this.combLfCycle_SelectedIndexChanged);
             // 
             // tableLayoutPanel1
             // 

@@ -157,8 +157,8 @@ namespace LANLEFEN
                             // Example: "3|X" gives colour index 3. Convert.ToInt16 throws on a
                             // non-numeric first part.
                             string ColorIndx = vals[4].Split('|')[0];
-                            ObjectId LineTypeObjID = commandFunctions.LineTypeObjId(vals[5], Docmt.Database);
-                            commandFunctions.ChangeLayerColor(lay, Convert.ToInt16(ColorIndx), GetAcadLineWeight(vals[6]), LineTypeObjID);
+                            ObjectId LineTypeObjID = commandFunctions.LineTypeObjId(vals[6], Docmt.Database);
+                            commandFunctions.ChangeLayerColor(lay, Convert.ToInt16(ColorIndx), GetAcadLineWeight(vals[7]), LineTypeObjID);
                         }
                     }
                 }
@@ -1207,7 +1207,7 @@ namespace LANLEFEN
                                 iSplashx.Close();
                                
                                 // When _CheckForReplaceBlk is false the new block is deleted. When
-                                // it is true the block stays and the pre-selected entity is
+                                // it is true the block stays and the pre-selected entity, if any, is
                                 // deleted instead.
                                 if (!iSplashx._CheckForReplaceBlk)
                                 {
@@ -1215,7 +1215,7 @@ namespace LANLEFEN
                                     commandFunctions.DelEnt(EntId, docu);
                                     trsc.Commit();
                                 }
-                                else
+                                else if (selectObj.IsValid)
                                     commandFunctions.DelEnt(selectObj, docu);
                                 /// Angel Calculation For Breaklinear features
                                 AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);

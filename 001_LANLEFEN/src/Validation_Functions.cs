@@ -1368,6 +1368,34 @@ namespace LANLEFEN
             return handils;
         }
 
+        public static Point3d GetStartPoint(DBObject dbObj)
+        {
+            Point3d pnt = Point3d.Origin;
+            try
+            {
+                // Points and block references start at their position, circles at their centre.
+                if (dbObj is DBPoint)
+                    pnt = (dbObj as DBPoint).Position;
+                else if (dbObj is BlockReference)
+                    pnt = (dbObj as BlockReference).Position;
+                else if (dbObj is Circle)
+                    pnt = (dbObj as Circle).Center;
+                else if (dbObj is Line)
+                    pnt = (dbObj as Line).StartPoint;
+                else if (dbObj is Polyline)
+                    pnt = (dbObj as Polyline).StartPoint;
+                else if (dbObj is Polyline2d)
+                    pnt = (dbObj as Polyline2d).StartPoint;
+                else
+                    throw new System.Exception("Invalid entity for [CurveUtils.GetStartPoint]");
+            }
+            catch (System.Exception ex)
+            {
+               MessageBox.Show(ex.Message, "VALVANIX Toolbar");
+            }
+            return pnt;
+        }
+
         public static Point3d GetEndPoint(DBObject dbObj)
         {
             Point3d pnt = Point3d.Origin;

@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.Geometry;
 using System.IO;
 using TextPDF;
-using static LANLEFEN.MainFunctions;
+using Exception = System.Exception;
 using static LANLEFEN.Validation_Functions;
 
 namespace LANLEFEN

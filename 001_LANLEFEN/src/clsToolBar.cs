@@ -135,6 +135,7 @@ namespace LANLEFEN
                 // When there is no active document, nothing is read and no toolbar is built.
                 if (doc != null)
                 {
+                    doc.CommandEnded += MdiActiveDocumentCommandEndedRotate;
                     string prefix = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     // The spreadsheet must sit in a Configuration folder beside the loaded DLL,
                     // because the path is built from the assembly's own location.

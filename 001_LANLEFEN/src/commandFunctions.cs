@@ -429,9 +429,6 @@ namespace LANLEFEN
             {
                 FileInfo fl = new FileInfo(ExcelPath);
                 ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                // This sets the EPPlus license context for the whole process, so later packages in
-                // this class are covered.
-                ExcelPackage.LicenseContext = LicenseContext.Commercial;
                 ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["DWG_Layers"];
 
                 int rowCount = xlWorksheet.Dimension.End.Row;

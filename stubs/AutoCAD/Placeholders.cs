@@ -1,0 +1,10 @@
+// Stand-in for the CAD host's managed API: namespaces the plug-in imports without using any of their members.
+namespace Autodesk.AutoCAD.PlottingServices
+{
+    public static class PlotFactory { }
+}
+
+namespace Autodesk.AutoCAD.GraphicsInterface
+{
+    public enum TransientDrawingMode { DirectShortTerm = 0 }
+}

@@ -1,0 +1,31 @@
+// Stand-in for the CAD host's managed API (Runtime): command registration attributes and the load entry point.
+using System;
+
+namespace Autodesk.AutoCAD.Runtime
+{
+    [Flags]
+    public enum CommandFlags { Modal = 0, Session = 0x200000 }
+
+    // On an assembly it limits the host's search for commands to the named class.
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class CommandClassAttribute : Attribute
+    {
+        public CommandClassAttribute(Type type) { Type = type; }
+        public Type Type { get; }
+    }
+
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    public sealed class CommandMethodAttribute : Attribute
+    {
+        public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public string GlobalName { get; }
+        public CommandFlags Flags { get; }
+    }
+
+    public interface IExtensionApplication
+    {
+        void Initialize();
+        void Terminate();
+    }
+}
