@@ -269,7 +269,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 var edges = poly.Select((p, i) => new[] { p, poly[(i + 1) % poly.Length] }).ToList();
                 if (window)
                     return chains.All(c => c.All(p => InPolygon(p, poly))) && !segs.Any(s => edges.Any(g => Proper(s[0], s[1], g[0], g[1])));
-                return chains.Any(c => c.Any(p => InPolygon(p, poly))) || segs.Any(s => edges.Any(g => Touch(s[0], s[1], g[0], g[1])));
+                return chains.Any(c => c.Any(p => InPolygon(p, poly))) || segs.Any(s => edges.Any(g => Touch(s[0], s[1], g[0], g[1])))
+                    || e.DxfName.EndsWith("TEXT") && chains.Any(c => c.Length > 2 && poly.Any(q => InPolygon(q, c)));   // a text is picked anywhere in its box
             }).Select(e => e.ObjectId));
         }
 

@@ -28,11 +28,21 @@ namespace AutoCADHost
         static bool echo = true;
         static readonly Dictionary<string, MethodInfo> commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
         static readonly HashSet<Assembly> scanned = new HashSet<Assembly>();
+        static readonly List<string> folders = new List<string>();   // the plug-ins' folders
         static readonly List<IExtensionApplication> extensions = new List<IExtensionApplication>();
         static readonly Dictionary<Document, Dictionary<Type, object>> instances = new Dictionary<Document, Dictionary<Type, object>>();
 
         // Any assembly loaded later (also by a plug-in itself) gets its commands registered, as in the host.
-        static Host() { AppDomain.CurrentDomain.AssemblyLoad += (s, e) => Register(e.LoadedAssembly); }
+        static Host()
+        {
+            AppDomain.CurrentDomain.AssemblyLoad += (s, e) => Register(e.LoadedAssembly);
+            // A plug-in's dependency is taken from a plug-in's folder whatever its version (no binding redirects here).
+            AppDomain.CurrentDomain.AssemblyResolve += (s, e) =>
+            {
+                string file = new AssemblyName(e.Name).Name + ".dll";
+                return folders.Select(d => Path.Combine(d, file)).Where(File.Exists).Select(Assembly.LoadFrom).FirstOrDefault();
+            };
+        }
 
         // Everything written to the command line so far.
         public static string Output => output.ToString();
@@ -100,7 +110,9 @@ namespace AutoCADHost
         static void Register(Assembly asm)
         {
             string self = typeof(Host).Assembly.GetName().Name;
-            if (asm.IsDynamic || !scanned.Add(asm) || !asm.GetReferencedAssemblies().Any(n => n.Name == self)) return;
+            lock (scanned)   // assemblies may load on the input thread too
+                if (asm.IsDynamic || !scanned.Add(asm) || !asm.GetReferencedAssemblies().Any(n => n.Name == self)) return;
+            if (asm.Location != "" && !folders.Contains(Path.GetDirectoryName(asm.Location))) folders.Add(Path.GetDirectoryName(asm.Location));
             Type[] types;
             try { types = asm.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
             // [assembly: CommandClass] limits the search to the classes it names.

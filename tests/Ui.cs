@@ -1,0 +1,60 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    /// <summary>
+    /// Answers the modal windows that a command opens: each message box is noted and closed with OK, each modal
+    /// form is handed to the next handler in turn. A WinForms timer on the test's thread does it while the
+    /// command's own modal loop runs.
+    /// </summary>
+    public static class Ui
+    {
+        public static readonly List<string> Boxes = new List<string>();
+        static readonly Queue<Action<Form>> handlers = new Queue<Action<Form>>();
+        static readonly HashSet<Form> seen = new HashSet<Form>();
+        static Timer timer;
+
+        /// <summary>The next modal forms, in the order they open, go to these handlers.</summary>
+        public static void Answer(params Action<Form>[] next)
+        {
+            foreach (var h in next) handlers.Enqueue(h);
+            if (timer != null) return;
+            timer = new Timer { Interval = 30 };
+            timer.Tick += (s, e) => Tick();
+            timer.Start();
+        }
+
+        public static void Reset() { Boxes.Clear(); handlers.Clear(); Answer(); }
+
+        static void Tick()
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+            {
+                if (!f.Modal || !f.Visible || !seen.Add(f)) continue;
+                var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                if (text != null)
+                {
+                    Boxes.Add(text.GetValue(f) as string);
+                    f.DialogResult = DialogResult.OK;
+                }
+                else if (handlers.Count > 0)
+                    handlers.Dequeue()(f);
+                else
+                    f.Close();
+            }
+        }
+
+        /// <summary>The control of that name anywhere on the form.</summary>
+        public static T Find<T>(Control parent, string name) where T : Control =>
+            (T)parent.Controls.Find(name, true).First();
+
+        /// <summary>Calls a private event handler of a form or control, as its click would.</summary>
+        public static void Invoke(object owner, string handler) =>
+            owner.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+                 .Invoke(owner, new object[] { owner, EventArgs.Empty });
+    }
+}
