@@ -978,8 +978,8 @@ namespace LANLEFEN
                     }
 
                 }
-                this.Close();
                 _recordsubmitted = true;
+                this.Close();
             }
 
         }
@@ -1775,10 +1775,10 @@ namespace LANLEFEN
                         }
 
 
-                        if (val[2] != "" && val[7] != "")
+                        if (val[3] != "" && val[7] != "")
                         {
                             string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                            string[] domwlval = val[6].Split(new string[] { "|" }, StringSplitOptions.None);
+                            string[] domwlval = val[7].Split(new string[] { "|" }, StringSplitOptions.None);
 
                             if (domvals.Length == domwlval.Length)
                             {
