@@ -631,6 +631,10 @@ namespace LANLEFEN
                                     PlaceBlkName = finalblk;
                                     PlaceBlkPath = BlkPat;
                                     PlacePointFeatureForReplace(docu, finalblk, BlkPat, (ent11 as BlockReference).Position, LayName);
+                                    // The submitted form has erased the replaced block, so the steps
+                                    // below, made for the selected entity itself, do not apply.
+                                    trs.Commit();
+                                    return;
                                 }
                                 else
                                 {
@@ -1271,12 +1275,14 @@ namespace LANLEFEN
                         {
                             DicFieldInfo donothing = new DicFieldInfo();
                             donothing.entobjectid = EntId;
-                            // Set before the form is shown and not reset in this method.
+                            // Set only while the form is shown, so its Submit writes to the new
+                            // block and a later conversion writes to its own selectObj again.
                             _IsreplaceBlkcheck = true;                            
                             FrmXrecord iSplashx = new FrmXrecord(false);
                             iSplashx.Text = dDlay;
                             iSplashx.Dock = DockStyle.Right;
                             iSplashx.ShowDialog();
+                            _IsreplaceBlkcheck = false;
                             if (!iSplashx._CheckForReplaceBlk)
                             {
                                 commandFunctions.DelEnt(EntId, docu);
