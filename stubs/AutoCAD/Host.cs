@@ -58,12 +58,14 @@ namespace AutoCADHost
         }
 
         // Runs the lines of text as typed input (prompts with no input left get Esc); returns what was written meanwhile.
-        public static string Run(string text)
+        // A user's action on a window (a click) runs first; the prompts it opens read the lines.
+        public static string Run(string text, Action action = null)
         {
             int start = output.Length;
             var l = (text ?? "").Replace("\r\n", "\n").Split('\n').ToList();
             if (l[l.Count - 1] == "") l.RemoveAt(l.Count - 1);
             l.ForEach(lines.Enqueue);
+            action?.Invoke();
             Pump();
             return output.ToString(start, output.Length - start);
         }
