@@ -14,6 +14,7 @@ namespace Tests
     public static class Ui
     {
         public static readonly List<string> Boxes = new List<string>();
+        public static readonly List<string> Captions = new List<string>();
         static readonly Queue<Action<Form>> handlers = new Queue<Action<Form>>();
         static readonly HashSet<Form> seen = new HashSet<Form>();
         static Timer timer;
@@ -28,7 +29,7 @@ namespace Tests
             timer.Start();
         }
 
-        public static void Reset() { Boxes.Clear(); handlers.Clear(); Answer(); }
+        public static void Reset() { Boxes.Clear(); Captions.Clear(); handlers.Clear(); Answer(); }
 
         static void Tick()
         {
@@ -39,6 +40,7 @@ namespace Tests
                 if (text != null)
                 {
                     Boxes.Add(text.GetValue(f) as string);
+                    Captions.Add(f.Text);
                     f.DialogResult = DialogResult.OK;
                 }
                 else if (handlers.Count > 0)
@@ -47,6 +49,11 @@ namespace Tests
                     f.Close();
             }
         }
+
+        /// <summary>Clicks a button of a toolbar window, as the user does (its macro runs at the next Host.Run).</summary>
+        public static void Click(string toolbar, string button) =>
+            Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Text == toolbar).SelectMany(f => f.Controls.OfType<ToolStrip>())
+                .SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Text == button).PerformClick();
 
         /// <summary>The control of that name anywhere on the form.</summary>
         public static T Find<T>(Control parent, string name) where T : Control =>

@@ -132,8 +132,8 @@ namespace LANLEFEN
             }
         }
         /// <summary>
-        /// Layer table fields: value[4] is the colour index (text before the first '|'), value[5]
-        /// the linetype name and value[6] the lineweight text. A value that fails conversion ends
+        /// Layer table fields: value[4] is the colour index (text before the first '|'), value[6]
+        /// the linetype name and value[7] the lineweight text. A value that fails conversion ends
         /// the loop in the catch, so layers after it are not processed.
         /// </summary>
         public static void CreateLayers(Dictionary<string, List<string>> LayNames, Document Docmt)

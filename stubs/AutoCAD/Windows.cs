@@ -23,6 +23,7 @@ namespace Autodesk.AutoCAD.Windows
         {
             control.Dock = DockStyle.Fill;
             form.Controls.Add(control);
+            if (form.Text == "") form.Text = name;   // a set without a name shows its palette's name
         }
 
         public bool Visible { get => form.Visible; set { if (value) form.Show(); else form.Hide(); } }
