@@ -123,7 +123,6 @@ namespace LANLEFEN
                     if (lstValidations.Count == 1)
                     {
                         sreportname = lstValidations[0].ToString();
-                        sreportname = ValidateChkbox.SelectedItem.ToString();
                     }
 
                     else
@@ -158,7 +157,6 @@ namespace LANLEFEN
                                 case "Zero Length Entities":
 
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     // Each check returns its report text as Key and its feature
                                     // count as Value.Key. Value.Value.Key holds the errors and
                                     // Value.Value.Value the warnings.
@@ -176,7 +174,6 @@ namespace LANLEFEN
                                 case "Invalid Features":
 
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     var invalid_Features = Validation_Functions.CheckInvalidFeatures(progressBar1, sw);
                                     allvalidations = invalid_Features.Key;
                                     total_tcount = invalid_Features.Value.Key;
@@ -187,7 +184,6 @@ namespace LANLEFEN
 
                                 case "Duplicate Features":
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     var dupfeatures = duplicateFeatures(progressBar1, sw);
                                     allvalidations = dupfeatures.Key;
                                     total_tcount = dupfeatures.Value.Key;
@@ -197,7 +193,6 @@ namespace LANLEFEN
                                     break;
                                 case "Self-Intersections":
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     var SelfInt = CheckSelfInterSections(progressBar1, sw);
                                     allvalidations = SelfInt.Key;
                                     total_tcount = SelfInt.Value.Key;
@@ -207,7 +202,6 @@ namespace LANLEFEN
                                     break;
                                 case "Attribute Validations":
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     var atr = CheckAttributes(progressBar1, sw);
                                     allvalidations = atr.Key;
                                     total_tcount = atr.Value.Key;
@@ -217,7 +211,6 @@ namespace LANLEFEN
                                     break;
                                 case "Overlap Junctions":
                                     GC.Collect();
-                                    GC.WaitForFullGCComplete();
                                     var overlapedJunctions = Validation_Functions.CheckOverlapJunctions(progressBar1, sw);
                                     allvalidations = overlapedJunctions.Key;
                                     total_tcount = overlapedJunctions.Value.Key;
