@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
@@ -21,6 +22,18 @@ namespace Tests
             var doc = Host.Open(null);
             foreach (var name in layers) Layer(name);
             return doc;
+        }
+
+        /// <summary>Saves the drawing with the host's QSAVE under that path (a new drawing's name is Drawing1) and opens it from there.</summary>
+        public static Document SaveAs(string path)
+        {
+            string cwd = Directory.GetCurrentDirectory(), dir = Path.GetDirectoryName(path);
+            Directory.CreateDirectory(dir);
+            Directory.SetCurrentDirectory(dir);
+            try { Host.Run("QSAVE\n"); }
+            finally { Directory.SetCurrentDirectory(cwd); }
+            File.Move(Path.Combine(dir, "Drawing1.dwg"), path);
+            return Host.Open(path);
         }
 
         public static ObjectId Layer(string name)
