@@ -457,19 +457,9 @@ namespace LANLEFEN
                                         {
                                             foreach (string strrec in Annotations)
                                             {
+                                                // Every entry, ANGLE included, is kept whole as "FIELD|value",
+                                                // the form SetOldXrecord reads.
                                                 string strcommit = strrec;
-                                                // Only the text before the first '|' is tested, and
-                                                // ToUpper makes the test case-insensitive. An ANGLE
-                                                // record keeps just that part. Example: "Angle|45"
-                                                // is committed as "Angle", while "Name|X" is kept
-                                                // whole.
-                                                string annotatevalue = strrec.Split('|')[0];
-
-
-                                                if (annotatevalue.ToUpper() == "ANGLE")
-                                                {
-                                                    strcommit = annotatevalue;
-                                                }
                                                 equal_Annotation_Values.Add(strcommit);
                                             }
                                         }
