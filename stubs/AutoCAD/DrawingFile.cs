@@ -123,7 +123,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Clayer = h.Id("Clayer"); Textstyle = h.Id("Textstyle"); TileMode = h.Int("TileMode", 1) != 0;
             short ci = (short)h.Int("Cecolor", 256);
             Cecolor = Color.FromColorIndex(ci == 256 ? ColorMethod.ByLayer : ci == 0 ? ColorMethod.ByBlock : ColorMethod.ByColor, ci);
-            LastEntityId = ObjectId.Null;
+            LastEntityId = AllEntities().OrderBy(e => e.handle).Select(e => e.ObjectId).LastOrDefault();   // "Last" holds in a drawing read from a file too
             Filename = Path.GetFullPath(fileName);
         }
 

@@ -198,7 +198,7 @@ namespace Autodesk.AutoCAD.EditorInput
             var ids = found.Where(id => Matches((Entity)id.Object, filter)).ToList();
             if (found.Count > 0)
                 Host.Write("\n" + found.Count + " found" + (found.Count > ids.Count ? ", " + (found.Count - ids.Count) + " filtered out" : ""));
-            return Result(options.SingleOnly ? ids.Take(1) : ids);
+            return Result(ids);   // one answer is one pick or window: SingleOnly ends the prompt there, with all it found
         }
 
         internal List<ObjectId> ReadHandles(string s)
