@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -114,6 +115,39 @@ namespace Tests
         {
             using (var tr = Db.TransactionManager.StartTransaction())
                 return (LayerTableRecord)tr.GetObject(((LayerTable)tr.GetObject(Db.LayerTableId, OpenMode.ForRead))[name], OpenMode.ForRead);
+        }
+
+        /// <summary>An insert of the named block (an empty definition is made if the drawing lacks it) at x,y.</summary>
+        public static ObjectId Block(string layer, string name, double x, double y)
+        {
+            ObjectId def;
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var bt = (BlockTable)tr.GetObject(Db.BlockTableId, OpenMode.ForWrite);
+                if (!bt.Has(name))
+                {
+                    var btr = new BlockTableRecord { Name = name };
+                    bt.Add(btr);
+                    tr.AddNewlyCreatedDBObject(btr, true);
+                }
+                def = bt[name];
+                tr.Commit();
+            }
+            return Add(new BlockReference(new Point3d(x, y, 0), def), layer);
+        }
+
+        /// <summary>The typed fields of the entity's ESRI_Attributes dictionary (field: first value), or null.</summary>
+        public static Dictionary<string, object> Attributes(ObjectId id)
+        {
+            using (var tr = Db.TransactionManager.StartTransaction())
+            {
+                var ent = tr.GetObject(id, OpenMode.ForRead);
+                if (ent.ExtensionDictionary.IsNull) return null;
+                var dict = (DBDictionary)tr.GetObject(ent.ExtensionDictionary, OpenMode.ForRead);
+                if (!dict.Contains("ESRI_Attributes")) return null;
+                var attrs = (DBDictionary)tr.GetObject(dict.GetAt("ESRI_Attributes"), OpenMode.ForRead);
+                return attrs.Cast<DBDictionaryEntry>().ToDictionary(e => e.Key, e => ((Xrecord)tr.GetObject(e.Value, OpenMode.ForRead)).Data.AsArray()[0].Value);
+            }
         }
     }
 }

@@ -44,7 +44,10 @@ namespace Tests
                     f.DialogResult = DialogResult.OK;
                 }
                 else if (handlers.Count > 0)
-                    handlers.Dequeue()(f);
+                {
+                    var h = handlers.Dequeue();
+                    f.BeginInvoke((Action)(() => h(f)));   // run outside the tick, so boxes it opens are answered too
+                }
                 else
                     f.Close();
             }
