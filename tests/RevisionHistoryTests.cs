@@ -61,10 +61,6 @@ namespace Tests
         static DataGridView Grid(Form f) => Field<DataGridView>(f, "dataGridView1");
         static void Call(object o, string handler, EventArgs e) => o.GetType().GetMethod(handler, Own).Invoke(o, new[] { o, e });
 
-        // Runs the handler from the form's message queue rather than inside the helper's timer tick, so that the helper
-        // can still note and close the message boxes the handler's button presses open.
-        static Action<Form> Later(Action<Form> a) => f => f.BeginInvoke(a, f);
-
         // Drawing, project, car and sheet numbers, then the grid's rows.
         static string[] Shown(Form f) =>
             new[] { "txtDwgName", "ProjectNoTxt", "CartextBox", "SheetNotextBox" }.Select(n => Field<TextBox>(f, n).Text)
@@ -97,7 +93,7 @@ namespace Tests
             KeyPlan();
             string today = DateTime.Today.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture), clicked = null;
             bool open = true;
-            Ui.Answer(Later(f =>
+            Ui.Answer(f =>
             {
                 var g = Grid(f);
                 g.Rows.Add("C", null, "Hydrants");
@@ -111,7 +107,7 @@ namespace Tests
                 Field<TextBox>(f, "ProjectNoTxt").Text = "Water Main 2";
                 Ui.Invoke(f, "btnUpdate_Click");
                 open = f.Visible;
-            }));
+            });
             Host.Run("UpdateData\n");
             Assert.Equal(today, clicked);
             Assert.False(open);
@@ -136,7 +132,7 @@ namespace Tests
             var before = Sheet();
             string[] after = null, errors = null;
             bool open = false;
-            Ui.Answer(Later(f =>
+            Ui.Answer(f =>
             {
                 var g = Grid(f);
                 Field<TextBox>(f, "txtDwgName").Text = "";
@@ -152,7 +148,7 @@ namespace Tests
                 errors = errors.Concat(new[] { g[1, 0].ErrorText }).ToArray();
                 open = f.Visible;
                 f.Close();
-            }));
+            });
             Host.Run("RetriveData\n");
             Assert.Equal(new[] { "Drawing name should not empty", "Please Enter mandatory fields." }, Ui.Boxes);
             Assert.Equal(before, after);
@@ -166,12 +162,12 @@ namespace Tests
             KeyPlan();
             var before = Sheet();
             bool open = true;
-            Ui.Answer(Later(f =>
+            Ui.Answer(f =>
             {
                 Grid(f).Rows.Add("C", "03/05/2024", "Hydrants");
                 Ui.Invoke(f, "buttonCancel_Click");
                 open = f.Visible;
-            }));
+            });
             Host.Run("RetriveData\n");
             Assert.False(open);
             Assert.Equal(before, Sheet());

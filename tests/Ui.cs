@@ -44,7 +44,7 @@ namespace Tests
                     f.DialogResult = DialogResult.OK;
                 }
                 else if (handlers.Count > 0)
-                    handlers.Dequeue()(f);
+                    f.BeginInvoke(handlers.Dequeue(), f);   // from the form's own queue, so a box it opens gets answered
                 else
                     f.Close();
             }
