@@ -44,10 +44,7 @@ namespace Tests
                     f.DialogResult = DialogResult.OK;
                 }
                 else if (handlers.Count > 0)
-                {
-                    var h = handlers.Dequeue();
-                    f.BeginInvoke((Action)(() => h(f)));   // run outside the tick, so boxes it opens are answered too
-                }
+                    f.BeginInvoke(handlers.Dequeue(), f);   // from the form's own queue, so a box it opens gets answered
                 else
                     f.Close();
             }
