@@ -105,6 +105,14 @@ namespace Tests
             }
         }
 
+        /// <summary>The entities of that class in the current space.</summary>
+        public static List<T> All<T>() where T : Entity
+        {
+            using (var tr = Db.TransactionManager.StartTransaction())
+                return ((BlockTableRecord)tr.GetObject(Db.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
+                    .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
+        }
+
         public static T Get<T>(ObjectId id) where T : DBObject
         {
             using (var tr = Db.TransactionManager.StartTransaction())
@@ -118,7 +126,7 @@ namespace Tests
         }
 
         /// <summary>An insert of the named block (an empty definition is made if the drawing lacks it) at x,y.</summary>
-        public static ObjectId Block(string layer, string name, double x, double y)
+        public static ObjectId Block(string layer, string name, double x, double y, double rotation = 0)
         {
             ObjectId def;
             using (var tr = Db.TransactionManager.StartTransaction())
@@ -133,7 +141,7 @@ namespace Tests
                 def = bt[name];
                 tr.Commit();
             }
-            return Add(new BlockReference(new Point3d(x, y, 0), def), layer);
+            return Add(new BlockReference(new Point3d(x, y, 0), def) { Rotation = rotation }, layer);
         }
 
         /// <summary>The typed fields of the entity's ESRI_Attributes dictionary (field: first value), or null.</summary>

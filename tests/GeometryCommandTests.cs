@@ -12,12 +12,7 @@ namespace Tests
 {
     public class GeometryCommandTests
     {
-        static Polyline[] ModelPolylines()
-        {
-            using (var tr = Draw.Db.TransactionManager.StartTransaction())
-                return ((BlockTableRecord)tr.GetObject(Draw.Db.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
-                    .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Polyline>().ToArray();
-        }
+        static Polyline[] ModelPolylines() => Draw.All<Polyline>().ToArray();
 
         static Point2d[] Vertices(ObjectId id)
         {

@@ -46,58 +46,21 @@ namespace Tests
                 .Invoke(null, new object[] { tree, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0) });
         };
 
-        // The attribute form: one grid row per field.
-        static DataGridViewCell Cell(Form f, string field) => Ui.Find<DataGridView>(f, "DGVEditAttributes").Rows.Cast<DataGridViewRow>()
-            .First(r => (string)r.Cells[0].Value == field).Cells[1];
-
         /// <summary>Notes the form's title and these fields as "FIELD=value" (with " locked" when read-only), fills the pairs and submits.</summary>
         static Action<Form> Submit(List<string> seen, string[] show, params string[] pairs) => f =>
         {
             seen.Add(f.Text);
-            seen.AddRange(show.Select(s => s + "=" + Cell(f, s).Value + (Cell(f, s).ReadOnly ? " locked" : "")));
-            for (int i = 0; i + 1 < pairs.Length; i += 2) Cell(f, pairs[i]).Value = pairs[i + 1];
-            Ui.Invoke(f, "btnSubmit_Click");
+            seen.AddRange(show.Select(s => s + "=" + AttributeForm.Value(f, s) + (AttributeForm.Row(f, s).Cells[1].ReadOnly ? " locked" : "")));
+            AttributeForm.Submitting(pairs)(f);
         };
 
-        static List<T> All<T>() where T : Entity
-        {
-            using (var tr = Draw.Db.TransactionManager.StartTransaction())
-                return ((BlockTableRecord)tr.GetObject(Draw.Db.CurrentSpaceId, OpenMode.ForRead)).Cast<ObjectId>()
-                    .Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<T>().ToList();
-        }
-
-        /// <summary>The typed fields of the entity's ESRI_Attributes dictionary.</summary>
-        static Dictionary<string, object> Esri(ObjectId id)
-        {
-            using (var tr = Draw.Db.TransactionManager.StartTransaction())
-            {
-                var dict = (DBDictionary)tr.GetObject(tr.GetObject(id, OpenMode.ForRead).ExtensionDictionary, OpenMode.ForRead);
-                var attrs = (DBDictionary)tr.GetObject(dict.GetAt("ESRI_Attributes"), OpenMode.ForRead);
-                return attrs.Cast<DBDictionaryEntry>().ToDictionary(e => e.Key, e => ((Xrecord)tr.GetObject(e.Value, OpenMode.ForRead)).Data.AsArray()[0].Value);
-            }
-        }
-
         static string Linetype(Entity e) => Draw.Get<LinetypeTableRecord>(e.LinetypeId).Name.ToUpperInvariant();
-
-        /// <summary>A block reference of a block of its own on the layer.</summary>
-        static ObjectId Block(string layer, double x, double y, double rotation)
-        {
-            ObjectId def;
-            using (var tr = Draw.Db.TransactionManager.StartTransaction())
-            {
-                var btr = new BlockTableRecord { Name = "OLD_" + layer };
-                def = ((BlockTable)tr.GetObject(Draw.Db.BlockTableId, OpenMode.ForWrite)).Add(btr);
-                tr.AddNewlyCreatedDBObject(btr, true);
-                tr.Commit();
-            }
-            return Draw.Add(new BlockReference(new Point3d(x, y, 0), def) { Rotation = rotation }, layer);
-        }
 
         [Fact]
         public void UpdateShowsTheTabsOfTheChosenTypeAndRewritesBlockAngles()
         {
             Draw.New("VALVE");
-            var valve = Block("VALVE", 5, 5, Math.PI / 2);
+            var valve = Draw.Block("VALVE", "OLD_VALVE", 5, 5, Math.PI / 2);
             Draw.Record(valve, "VALVE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "ANGLE|0");
             var p = Palette();
             var tabs = Ui.Find<TabControl>(p, "DewatabControl");
@@ -118,7 +81,7 @@ namespace Tests
                 tabs.TabPages.Cast<TabPage>().Select(t => t.Text + ": " + string.Join(" ", t.Controls.OfType<TreeView>().SelectMany(v => v.Nodes.Cast<TreeNode>())
                     .Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"))));
             Assert.Contains("ANGLE|90", Draw.Values(valve, "VALVE"));
-            Assert.Equal(90.0, Esri(valve)["ANGLE"]);
+            Assert.Equal(90.0, Draw.Attributes(valve)["ANGLE"]);
         }
 
         [Fact]
@@ -133,15 +96,15 @@ namespace Tests
             Assert.Contains("Command: PLINE", output);
             Assert.Equal("WATER_PIPE", Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("CLAYER"));
             Assert.Equal(new[] { "WATER_PIPE", "SUBTYPECD=Main locked", "SUBMISSIONTYPE=Proposed locked" }, seen);
-            var pipe = All<Polyline>().Single();
+            var pipe = Draw.All<Polyline>().Single();
             Assert.Equal(3, pipe.NumberOfVertices);
             Assert.Equal(new[] { "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150" }, Draw.Values(pipe.ObjectId, "WATER_PIPE").Take(3));
-            Assert.Equal(150, Esri(pipe.ObjectId)["DIAMETER_MM"]);
+            Assert.Equal(150, Draw.Attributes(pipe.ObjectId)["DIAMETER_MM"]);
             Assert.Equal(new object[] { "WATER_PIPE", 5, "CONTINUOUS", LineWeight.LineWeight050 }, new object[] { pipe.Layer, pipe.ColorIndex, Linetype(pipe), pipe.LineWeight });
 
             Ui.Answer(f => Ui.Invoke(f, "btnCancel_Click"));
             Host.Run("0,10\n10,10\n\n", Click(p, "WATER_PIPE", "Service"));
-            Assert.Equal(pipe.ObjectId, All<Polyline>().Single().ObjectId);
+            Assert.Equal(pipe.ObjectId, Draw.All<Polyline>().Single().ObjectId);
             Assert.Empty(Ui.Boxes);
         }
 
@@ -155,7 +118,7 @@ namespace Tests
             Host.Run("0,0\n10,0\n10,10\n0,10\n\n", Click(p, "SERVICE_AREA", null));
 
             Assert.Equal(new[] { "SERVICE_AREA", "SUBMISSIONTYPE=Proposed locked" }, seen);
-            var area = All<Polyline>().Single();
+            var area = Draw.All<Polyline>().Single();
             Assert.True(area.Closed);
             Assert.Equal(4, area.NumberOfVertices);
             Assert.Contains("NAME|North", Draw.Values(area.ObjectId, "SERVICE_AREA"));
@@ -163,7 +126,7 @@ namespace Tests
 
             Host.Run("20,0\n30,0\n\n", Click(p, "SERVICE_AREA", null));
             Assert.Equal(new[] { "Pick at least 3 points to draw a polygon" }, Ui.Boxes);
-            Assert.Equal(area.ObjectId, All<Polyline>().Single().ObjectId);
+            Assert.Equal(area.ObjectId, Draw.All<Polyline>().Single().ObjectId);
         }
 
         [Fact]
@@ -180,20 +143,20 @@ namespace Tests
             Assert.Contains("Specify insertion point: 30,40", output);
             Assert.Equal(new[] { "VALVE", "SUBTYPECD=Gate locked", "ANGLE=53.1301 locked" }, seen);
             Assert.Empty(Ui.Boxes);
-            var valve = All<BlockReference>().Single();
+            var valve = Draw.All<BlockReference>().Single();
             Assert.Equal(new object[] { "VALVE_GATE", "VALVE", new Point3d(30, 40, 0), 1 }, new object[] { valve.Name, valve.Layer, valve.Position, valve.ColorIndex });
             Assert.Equal(Math.Atan2(80, 60), valve.Rotation, 9);
             Assert.NotEmpty(Draw.Get<BlockTableRecord>(valve.BlockTableRecord).Cast<ObjectId>());
             Assert.Equal(new[] { "SUBTYPECD|1", "SUBMISSIONTYPE|1", "ANGLE|53.1301" }, Draw.Values(valve.ObjectId, "VALVE").Take(3));
 
             // SplitRule VALVE_GATE | WATER_PIPE | Main | YES: the pipe is split at the valve.
-            var pieces = All<Polyline>();
+            var pieces = Draw.All<Polyline>();
             Assert.Equal(2, pieces.Count);
             Assert.Equal(pipe, pieces[0].ObjectId);
             Assert.Equal(new[] { new Point3d(0, 0, 0), new Point3d(30, 40, 0), new Point3d(30, 40, 0), new Point3d(60, 80, 0) },
                 pieces.SelectMany(l => new[] { l.StartPoint, l.EndPoint }));
             Assert.Equal(Draw.Values(pipe, "WATER_PIPE"), Draw.Values(pieces[1].ObjectId, "WATER_PIPE"));
-            Assert.Equal(150, Esri(pieces[1].ObjectId)["DIAMETER_MM"]);
+            Assert.Equal(150, Draw.Attributes(pieces[1].ObjectId)["DIAMETER_MM"]);
         }
 
         [Fact]
@@ -209,9 +172,9 @@ namespace Tests
             Host.Run("30,40\n", Click(p, "VALVE", "Butterfly"));   // VALVE_BUTTERFLY | WATER_PIPE | Main | NO
             Host.Run("100,25\n", Click(p, "VALVE", "Gate"));       // no rule for a Service pipe
 
-            Assert.Equal(2, All<Polyline>().Count);
+            Assert.Equal(2, Draw.All<Polyline>().Count);
             Assert.Equal(new Point3d(60, 80, 0), Draw.Get<Polyline>(main).EndPoint);
-            var valves = All<BlockReference>();
+            var valves = Draw.All<BlockReference>();
             Assert.Equal(new[] { "VALVE_BUTTERFLY", "VALVE_GATE" }, valves.Select(v => v.Name));
             Assert.Equal(Math.Atan2(80, 60), valves[0].Rotation, 9);
             Assert.Equal(0, valves[1].Rotation);
@@ -221,7 +184,7 @@ namespace Tests
         public void ConvertReplacesTheOneSelectedEntity()
         {
             Draw.New("VALVE");
-            var oldValve = Block("VALVE", 50, 50, 0);
+            var oldValve = Draw.Block("VALVE", "OLD_VALVE", 50, 50, 0);
             var line = Draw.Add(new Line(new Point3d(0, 0, 0), new Point3d(20, 0, 0)), "0");
             var p = Palette("Proposed");
             var seen = new List<string>();
@@ -236,17 +199,17 @@ namespace Tests
             Assert.Equal(new[] { "VALVE", "SUBTYPECD=Butterfly locked", "WATER_PIPE", "SUBTYPECD=Service locked" }, seen);
             Assert.Empty(Ui.Boxes);
             Assert.True(oldValve.IsErased && line.IsErased);
-            var valve = All<BlockReference>().Single();
+            var valve = Draw.All<BlockReference>().Single();
             Assert.Equal(new object[] { "VALVE_BUTTERFLY", "VALVE", new Point3d(50, 50, 0) }, new object[] { valve.Name, valve.Layer, valve.Position });
             Assert.Contains("SUBTYPECD|2", Draw.Values(valve.ObjectId, "VALVE"));
-            var pipe = All<Polyline>().Single();
+            var pipe = Draw.All<Polyline>().Single();
             Assert.Equal(new object[] { "WATER_PIPE", 3, new Point3d(0, 0, 0), new Point3d(20, 0, 0) }, new object[] { pipe.Layer, pipe.ColorIndex, pipe.StartPoint, pipe.EndPoint });
             Assert.Equal(new[] { "SUBTYPECD|2", "SUBMISSIONTYPE|1", "DIAMETER_MM|100" }, Draw.Values(pipe.ObjectId, "WATER_PIPE").Take(3));
 
             Host.Run("SELECT\n" + valve.Handle + " " + pipe.Handle + "\n");
             Host.Run("", Click(p, "WATER_PIPE", "Main"));
             Assert.Equal(new[] { "Select only one feature" }, Ui.Boxes);
-            Assert.Equal(2, All<Entity>().Count);
+            Assert.Equal(2, Draw.All<Entity>().Count);
         }
     }
 }
