@@ -57,7 +57,7 @@ namespace Tests
             Assert.Equal(PipeRecord.Select(r => r == "DIAMETER_MM|150" ? "DIAMETER_MM|200" : r), Draw.Values(p, "WATER_PIPE"));
             AssertTyped(PipeTyped(200), p);
             var pl = Draw.Get<Polyline>(p);
-            Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, pl.Linetype.ToUpperInvariant(), pl.LineWeight));
+            Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));
             Assert.Empty(Ui.Boxes);
 
             Host.Run("EditXrec\n" + t.Handle + "\n");
@@ -122,11 +122,11 @@ namespace Tests
         public void DataTransCopiesTheBaseRecordToTargetsOnItsLayer()
         {
             var pl = Draw.Get<Polyline>(p);
-            pl.ColorIndex = 2; pl.Linetype = "DASHED"; pl.LineWeight = LineWeight.LineWeight035;
+            pl.ColorIndex = 2; pl.LinetypeId = Draw.Get<LinetypeTable>(Draw.Db.LinetypeTableId)["DASHED"]; pl.LineWeight = LineWeight.LineWeight035;
             string text = Host.Run("DataTrans\n" + p.Handle + "\n" + q.Handle + " " + t.Handle + "\n");
 
             var ql = Draw.Get<Polyline>(q);
-            Assert.Equal(("WATER_PIPE", 2, "DASHED", LineWeight.LineWeight035), (ql.Layer, ql.ColorIndex, ql.Linetype, ql.LineWeight));
+            Assert.Equal(("WATER_PIPE", 2, "DASHED", LineWeight.LineWeight035), (ql.Layer, ql.ColorIndex, Draw.Linetype(ql), ql.LineWeight));
             Assert.Equal(PipeRecord, Draw.Values(q, "WATER_PIPE"));
             AssertTyped(PipeTyped(150), q);
             Assert.Equal(new[] { "\n Selected entity layer should match with target entity layer." }, Ui.Boxes);

@@ -119,6 +119,9 @@ namespace Tests
                 return (T)tr.GetObject(id, OpenMode.ForRead);
         }
 
+        /// <summary>The name of the entity's linetype, in capitals.</summary>
+        public static string Linetype(Entity e) => Get<LinetypeTableRecord>(e.LinetypeId).Name.ToUpperInvariant();
+
         public static LayerTableRecord LayerRecord(string name)
         {
             using (var tr = Db.TransactionManager.StartTransaction())

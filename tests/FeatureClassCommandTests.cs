@@ -143,7 +143,7 @@ namespace Tests
             Put(Draw.Db.NamedObjectsDictionaryId, "ESRI_FEATURES/MyFeatureClass/FeatureQuery", new TypedValue(8, "WATER_PIPE"));
             var pipe = Draw.Pline("WATER_PIPE", 0, 0, 10, 0);
             var line = Draw.Add(new Line(new Point3d(0, 5, 0), new Point3d(10, 5, 0)), "WATER_PIPE");
-            Draw.Add(new DBPoint(new Point3d(5, 0, 0)), "WATER_PIPE");
+            Draw.Add(new DBPoint { Position = new Point3d(5, 0, 0) }, "WATER_PIPE");
             Draw.Pline("SERVICE_AREA", 0, 9, 10, 9);
 
             Host.Run("SelectFeatures\n");

@@ -54,8 +54,6 @@ namespace Tests
             AttributeForm.Submitting(pairs)(f);
         };
 
-        static string Linetype(Entity e) => Draw.Get<LinetypeTableRecord>(e.LinetypeId).Name.ToUpperInvariant();
-
         [Fact]
         public void UpdateShowsTheTabsOfTheChosenTypeAndRewritesBlockAngles()
         {
@@ -100,7 +98,7 @@ namespace Tests
             Assert.Equal(3, pipe.NumberOfVertices);
             Assert.Equal(new[] { "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150" }, Draw.Values(pipe.ObjectId, "WATER_PIPE").Take(3));
             Assert.Equal(150, Draw.Attributes(pipe.ObjectId)["DIAMETER_MM"]);
-            Assert.Equal(new object[] { "WATER_PIPE", 5, "CONTINUOUS", LineWeight.LineWeight050 }, new object[] { pipe.Layer, pipe.ColorIndex, Linetype(pipe), pipe.LineWeight });
+            Assert.Equal(new object[] { "WATER_PIPE", 5, "CONTINUOUS", LineWeight.LineWeight050 }, new object[] { pipe.Layer, pipe.ColorIndex, Draw.Linetype(pipe), pipe.LineWeight });
 
             Ui.Answer(f => Ui.Invoke(f, "btnCancel_Click"));
             Host.Run("0,10\n10,10\n\n", Click(p, "WATER_PIPE", "Service"));
@@ -122,7 +120,7 @@ namespace Tests
             Assert.True(area.Closed);
             Assert.Equal(4, area.NumberOfVertices);
             Assert.Contains("NAME|North", Draw.Values(area.ObjectId, "SERVICE_AREA"));
-            Assert.Equal(new object[] { "SERVICE_AREA", 4, "DASHED", LineWeight.LineWeight030 }, new object[] { area.Layer, area.ColorIndex, Linetype(area), area.LineWeight });
+            Assert.Equal(new object[] { "SERVICE_AREA", 4, "DASHED", LineWeight.LineWeight030 }, new object[] { area.Layer, area.ColorIndex, Draw.Linetype(area), area.LineWeight });
 
             Host.Run("20,0\n30,0\n\n", Click(p, "SERVICE_AREA", null));
             Assert.Equal(new[] { "Pick at least 3 points to draw a polygon" }, Ui.Boxes);

@@ -16,7 +16,7 @@ namespace Tests
         const string Lay = "DrgRevisionHistory";
         const BindingFlags Own = BindingFlags.NonPublic | BindingFlags.Instance;
 
-        // Layout1 renamed KeyPlanA0; its paper space holds the title texts and two revision rows at the Layout sheet's
+        // Layout1 also filed as KeyPlanA0; its paper space holds the title texts and two revision rows at the Layout sheet's
         // positions. Model space is left current, so the commands must switch to paper space themselves.
         static void KeyPlan()
         {
@@ -24,10 +24,7 @@ namespace Tests
             using (var tr = Draw.Db.TransactionManager.StartTransaction())
             {
                 var d = (DBDictionary)tr.GetObject(Draw.Db.LayoutDictionaryId, OpenMode.ForWrite);
-                var l = (Layout)tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite);
-                d.Remove("Layout1");
-                d.SetAt("KeyPlanA0", l);
-                l.LayoutName = "KeyPlanA0";
+                d.SetAt("KeyPlanA0", tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
                 tr.Commit();
             }
             AcApp.SetSystemVariable("TILEMODE", 0);
@@ -50,7 +47,7 @@ namespace Tests
             {
                 var bt = (BlockTable)tr.GetObject(Draw.Db.BlockTableId, OpenMode.ForRead);
                 var ps = (BlockTableRecord)tr.GetObject(bt[BlockTableRecord.PaperSpace], OpenMode.ForRead);
-                return ps.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).Where(o => !o.IsErased && ((Entity)o).Layer == Lay)
+                return ps.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).Where(o => ((Entity)o).Layer == Lay)
                     .Select(o => o is DBText t ? string.Format(CultureInfo.InvariantCulture, "{0}@{1},{2}/{3}", t.TextString, t.Position.X, t.Position.Y, t.Height)
                         : string.Format(CultureInfo.InvariantCulture, "point@{0},{1}:{2}", ((DBPoint)o).Position.X, ((DBPoint)o).Position.Y,
                             string.Join(",", Draw.Values(o.ObjectId, Lay)))).ToArray();

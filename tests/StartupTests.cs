@@ -71,7 +71,7 @@ namespace Tests
                 Host.Run("SyroRioBar\n");
                 Assert.Equal(2, Convert.ToInt32(AcApp.GetSystemVariable("SECURELOAD")));
                 var toolbars = ((AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication).MenuGroups.Item(0).Toolbars;
-                Assert.Equal(1, Enumerable.Range(0, toolbars.Count).Count(i => toolbars.Item(i).Name == "SyroRioBars"));
+                Assert.Equal(1, Enumerable.Range(0, 9).Count(i => toolbars.Item(i)?.Name == "SyroRioBars"));
                 var bar = Toolbar();
                 Assert.Equal(Autodesk.AutoCAD.Interop.Common.AcToolbarDockStatus.acToolbarDockTop, bar.DockStatus);
                 var items = Enumerable.Range(0, bar.Count).Select(i => bar.Item(i)).ToList();

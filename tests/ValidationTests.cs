@@ -20,7 +20,7 @@ namespace Tests
         public ValidationTests() { Plugin.Load(); Draw.New(Pipe, Valve, "SERVICE_AREA"); }
 
         static string H(ObjectId id) => Draw.Get<Entity>(id).Handle.ToString();
-        static ObjectId Point(double x, double y) => Draw.Add(new DBPoint(new Point3d(x, y, 0)), Valve);
+        static ObjectId Point(double x, double y) => Draw.Add(new DBPoint { Position = new Point3d(x, y, 0) }, Valve);
 
         // The palette's last tab, reached as the user opens the palette.
         static Control Tab()

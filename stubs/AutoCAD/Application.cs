@@ -29,11 +29,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
 
-    public class DocumentCollectionEventArgs : EventArgs
-    {
-        internal DocumentCollectionEventArgs(Document document) { Document = document; }
-        public Document Document { get; }
-    }
+    public class DocumentCollectionEventArgs : EventArgs { }
 
     // Locks nest freely and guard nothing: the stand-in runs everything on one thread.
     public class DocumentLock : IDisposable
@@ -83,7 +79,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var doc = new Document(db);
             documents.Add(doc);
             MdiActiveDocument = doc;
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(doc));
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs());
             return doc;
         }
     }

@@ -1,6 +1,5 @@
 // Stand-in for the CAD host's managed API (DatabaseServices): database objects, Xrecords and typed values.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.AutoCAD.Runtime;
@@ -21,10 +20,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId ObjectId => new ObjectId(db, handle);
         public ObjectId Id => ObjectId;
         public Handle Handle => new Handle(handle);
-        public Database Database => db;
-        public ObjectId OwnerId => ownerId;
         public ObjectId ExtensionDictionary => xdict;
-        public bool IsErased => erased;
         internal virtual string ClassName => "AcDbObject";
 
         // Open modes are not enforced, and objects stay usable after their transaction ends.
@@ -43,13 +39,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             xdict = db.Register(new DBDictionary(), ObjectId);
         }
 
-        public void Erase() => Erase(true);
-        public void Erase(bool erasing)
+        public void Erase()
         {
-            if (erased == erasing) return;
+            if (erased) return;
             Touch();
-            erased = erasing;
-            if (erasing) foreach (var id in OwnedIds().ToList()) id.Object?.Erase();
+            erased = true;
+            foreach (var id in OwnedIds().ToList()) id.Object?.Erase();
         }
 
         // Objects this one owns: erased with it and copied with it.
@@ -77,16 +72,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (xdict.Object != null) xdict.Object.ownerId = ObjectId;
                 if (other.xdict.Object != null) other.xdict.Object.ownerId = other.ObjectId;
             }
-        }
-
-        // A non-resident copy made through Save/Load (ids still point into the source database).
-        public virtual object Clone()
-        {
-            var copy = (DBObject)Activator.CreateInstance(GetType(), true);
-            var w = new DrawingWriter(); Save(w);
-            copy.Load(new DrawingReader(w.ToString(), db, null));
-            copy.xdict = ObjectId.Null; copy.erased = false;
-            return copy;
         }
 
         internal virtual void Save(DrawingWriter w)
@@ -175,7 +160,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
     }
 
-    public class ResultBuffer : IEnumerable, IDisposable
+    public class ResultBuffer : IDisposable
     {
         readonly List<TypedValue> values = new List<TypedValue>();
         public ResultBuffer() { }
@@ -183,18 +168,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void Add(TypedValue value) => values.Add(value);
         public TypedValue[] AsArray() => values.ToArray();
         public ResultBufferEnumerator GetEnumerator() => new ResultBufferEnumerator(values.ToArray());
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
     }
 
-    public class ResultBufferEnumerator : IEnumerator
+    public class ResultBufferEnumerator
     {
         readonly TypedValue[] values;
         int pos = -1;
         internal ResultBufferEnumerator(TypedValue[] values) { this.values = values; }
         public TypedValue Current => values[pos];
-        object IEnumerator.Current => Current;
         public bool MoveNext() => ++pos < values.Length;
-        public void Reset() => pos = -1;
     }
 }

@@ -33,7 +33,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Handle Handle => new Handle(h);
         public bool IsNull => h == 0;
         public bool IsValid => Object != null;
-        public bool IsErased => Object?.IsErased ?? false;
+        public bool IsErased => Object?.erased ?? false;
         public RXClass ObjectClass { get { var o = Object; return o == null ? null : RXClass.Get(o.ClassName); } }
         // The live object for this id (null for Null or an unknown handle).
         internal DBObject Object => db?.Find(h);
@@ -55,7 +55,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class IntegerCollection : Collection<int>
     {
-        public IntegerCollection() { }
         public IntegerCollection(int[] values) : base(new List<int>(values)) { }
     }
 
@@ -146,7 +145,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal IEnumerable<Entity> Entities(ObjectId spaceId)
         {
             if (spaceId.Object is BlockTableRecord btr)
-                foreach (var id in btr) if (id.Object is Entity e && !e.IsErased) yield return e;
+                foreach (var id in btr) if (id.Object is Entity e && !e.erased) yield return e;
         }
 
         internal IEnumerable<ObjectId> LayoutBlockIds()
@@ -179,8 +178,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Textstyle = tt.Add(new TextStyleTableRecord { Name = "Standard" });
             var ms = new BlockTableRecord { Name = BlockTableRecord.ModelSpace }; bt.Add(ms);
             var ps = new BlockTableRecord { Name = BlockTableRecord.PaperSpace }; bt.Add(ps);
-            lod.SetAt("Model", new Layout { LayoutName = "Model", TabOrder = 0, BlockTableRecordId = ms.ObjectId });
-            lod.SetAt("Layout1", new Layout { LayoutName = "Layout1", TabOrder = 1, BlockTableRecordId = ps.ObjectId });
+            lod.SetAt("Model", new Layout { BlockTableRecordId = ms.ObjectId });
+            lod.SetAt("Layout1", new Layout { BlockTableRecordId = ps.ObjectId });
         }
 
         // Loads the linetypes named by ltName ("*" or a wildcard list) from a .lin file.
@@ -198,8 +197,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 string name = (comma < 0 ? line.Substring(1) : line.Substring(1, comma - 1)).Trim();
                 if (!WildMatch(name, ltName)) continue;
                 if (table.Has(name)) { duplicate = true; continue; }
-                string pattern = i + 1 < lines.Length && lines[i + 1].TrimStart().StartsWith("A", StringComparison.OrdinalIgnoreCase) ? lines[i + 1].Trim() : "";
-                table.Add(new LinetypeTableRecord { Name = name, Comments = comma < 0 ? "" : line.Substring(comma + 1).Trim(), Pattern = pattern });
+                table.Add(new LinetypeTableRecord { Name = name });
             }
             if (duplicate) throw new RtException(ErrorStatus.DuplicateKey);
         }
@@ -242,7 +240,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var copy = (DBObject)Activator.CreateInstance(src.GetType(), true);
             map[src.handle] = Register(copy, owner);
             foreach (var child in src.OwnedIds().ToList())
-                if (child.Object is DBObject c && !c.IsErased) CopyTree(c, copy.ObjectId, map);
+                if (child.Object is DBObject c && !c.erased) CopyTree(c, copy.ObjectId, map);
             var w = new DrawingWriter(); src.Save(w);
             copy.Load(new DrawingReader(w.ToString(), this, map));
             return copy;
@@ -250,9 +248,4 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void Dispose() { }
     }
-}
-
-namespace Autodesk.AutoCAD.DatabaseServices.Filters
-{
-    public class SpatialFilter { internal SpatialFilter() { } }
 }

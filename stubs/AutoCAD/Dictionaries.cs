@@ -14,12 +14,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         SortedDictionary<string, ObjectId> entries = new SortedDictionary<string, ObjectId>(StringComparer.OrdinalIgnoreCase);
         internal override string ClassName => "AcDbDictionary";
 
-        List<DBDictionaryEntry> Live => entries.Where(e => e.Value.Object != null && !e.Value.Object.IsErased)
+        List<DBDictionaryEntry> Live => entries.Where(e => e.Value.Object != null && !e.Value.Object.erased)
             .Select(e => new DBDictionaryEntry(e.Key, e.Value)).ToList();
 
-        public int Count => Live.Count;
         public bool Contains(string searchKey) =>
-            entries.TryGetValue(searchKey, out var id) && id.Object != null && !id.Object.IsErased;
+            entries.TryGetValue(searchKey, out var id) && id.Object != null && !id.Object.erased;
 
         public ObjectId GetAt(string entryName)
         {
@@ -38,14 +37,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             else { newValue.Touch(); newValue.ownerId = ObjectId; }
             entries[searchKey] = newValue.ObjectId;
             return newValue.ObjectId;
-        }
-
-        public ObjectId Remove(string key)
-        {
-            var id = GetAt(key);
-            Touch();
-            entries.Remove(key);
-            return id;
         }
 
         public DbDictionaryEnumerator GetEnumerator() => new DbDictionaryEnumerator(Live);
@@ -94,20 +85,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Layout : DBObject
     {
         internal override string ClassName => "AcDbLayout";
-        public string LayoutName { get; set; } = "";
-        public int TabOrder { get; set; }
         public ObjectId BlockTableRecordId { get; set; }
 
-        internal override void Save(DrawingWriter w)
-        {
-            base.Save(w);
-            w.Set("LayoutName", LayoutName); w.Set("TabOrder", TabOrder); w.Set("BlockTableRecord", BlockTableRecordId);
-        }
-
-        internal override void Load(DrawingReader r)
-        {
-            base.Load(r);
-            LayoutName = r.Get("LayoutName") ?? ""; TabOrder = r.Int("TabOrder"); BlockTableRecordId = r.Id("BlockTableRecord");
-        }
+        internal override void Save(DrawingWriter w) { base.Save(w); w.Set("BlockTableRecord", BlockTableRecordId); }
+        internal override void Load(DrawingReader r) { base.Load(r); BlockTableRecordId = r.Id("BlockTableRecord"); }
     }
 }

@@ -13,7 +13,7 @@ using AutoCADHost;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
-    public enum PromptStatus { Error = -5001, Cancel = -5002, Keyword = -5005, None = 5000, OK = 5100 }
+    public enum PromptStatus { Error = -5001, Cancel = -5002, None = 5000, OK = 5100 }
 
     public abstract class PromptOptions
     {
@@ -36,12 +36,11 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowNone { get; set; }
     }
 
-    public class KeywordCollection : IEnumerable
+    public class KeywordCollection
     {
         internal readonly List<string> items = new List<string>();
         public void Add(string globalAndLocalName) => items.Add(globalAndLocalName);
         public string Default { get; set; }
-        public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
     public class PromptSelectionOptions
@@ -83,7 +82,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public ObjectId ObjectId { get; }
     }
 
-    public class SelectionSet : IEnumerable
+    public class SelectionSet
     {
         readonly List<SelectedObject> items;
         internal SelectionSet(IEnumerable<ObjectId> ids) { items = ids.Select(i => new SelectedObject(i)).ToList(); }
@@ -209,7 +208,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 try
                 {
                     var id = doc.Database.GetObjectId(false, new Handle(Convert.ToInt64(h, 16)), 0);
-                    if (id.Object is Entity e && !e.IsErased) { ids.Add(id); continue; }
+                    if (id.Object is Entity e && !e.erased) { ids.Add(id); continue; }
                 }
                 catch (System.Exception) { }
                 Host.Write("\n*Invalid selection*: " + h);

@@ -71,25 +71,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         internal ObjectId Resolve(ref ObjectId id, Func<Database, ObjectId> table, string name)
         {
-            if (id.IsNull || id.Object == null || id.Object.IsErased) id = Lookup(Database, table, name);
+            if (id.IsNull || id.Object == null || id.Object.erased) id = Lookup(db, table, name);
             return id;
         }
         internal static string NameOf(ObjectId id) => (id.Object as SymbolTableRecord)?.Name;
 
         public string Layer
         {
-            get => NameOf(LayerId) ?? layer;
+            get => NameOf(Resolve(ref layerId, d => d.LayerTableId, layer)) ?? layer;
             set { Touch(); layer = value; layerId = ObjectId.Null; }
-        }
-        public ObjectId LayerId
-        {
-            get => Resolve(ref layerId, d => d.LayerTableId, layer);
-            set { Touch(); layerId = value; layer = NameOf(value) ?? layer; }
-        }
-        public string Linetype
-        {
-            get => NameOf(LinetypeId) ?? linetype;
-            set { Touch(); linetype = value; linetypeId = ObjectId.Null; }
         }
         public ObjectId LinetypeId
         {
@@ -106,16 +96,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Visible { get => visible; set { Touch(); visible = value; } }
 
         public void Highlight() => Highlighted = true;
-        public void Unhighlight() => Highlighted = false;
 
         // Current layer, colour and linetype of the working database.
         public virtual void SetDatabaseDefaults()
         {
             var db = HostApplicationServices.WorkingDatabase;
             if (db == null) return;
-            LayerId = db.Clayer;
+            Touch();
+            layerId = db.Clayer; layer = NameOf(layerId) ?? layer;
             Color = db.Cecolor;
-            Linetype = "ByLayer";
+            linetype = "ByLayer"; linetypeId = ObjectId.Null;
             LineWeight = LineWeight.ByLayer;
         }
 
@@ -136,7 +126,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Entity CopyEntity() => NewCopy().CopyPropsFrom(this);
         internal Entity CopyPropsFrom(Entity e)
         {
-            layer = e.Layer; linetype = e.Linetype; color = e.color; LineWeight = e.LineWeight; Visible = e.Visible;
+            layer = e.Layer; linetype = NameOf(e.LinetypeId) ?? e.linetype; color = e.color; LineWeight = e.LineWeight; Visible = e.Visible;
             return this;
         }
 
@@ -145,7 +135,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             base.Save(w);
             w.Set("Layer", Layer);
             w.Set("Color", (int)color.ColorIndex);
-            w.Set("Linetype", Linetype);
+            w.Set("Linetype", NameOf(LinetypeId) ?? linetype);
             w.Set("LineWeight", (int)LineWeight);
             w.Set("Visible", Visible ? 1 : 0);
         }

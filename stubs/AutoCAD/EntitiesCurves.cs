@@ -53,7 +53,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Touch();
             v.Insert(index, new Vx { P = pt, Bulge = bulge, W0 = startWidth, W1 = endWidth });
         }
-        public void RemoveVertexAt(int index) { At(index); Touch(); v.RemoveAt(index); }
         public Point2d GetPoint2dAt(int index) => At(index).P;
         public Point3d GetPoint3dAt(int index) => new Point3d(At(index).P.X, v[index].P.Y, Elevation);
         public double GetBulgeAt(int index) => At(index).Bulge;
@@ -129,9 +128,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Polyline3d : Curve
     {
         List<Point3d> v = new List<Point3d>();
-        public Polyline3d() { }
         internal override Point3d[] Pts => v.ToArray();
-        public new bool Closed { get => closed; set => closed = value; }
 
         public override void TransformBy(Matrix3d transform) { v = v.Select(p => p.TransformBy(transform)).ToList(); }
         internal override Curve MakePiece(List<ChainVertex> c) => new Polyline3d { v = c.Select(x => x.P).ToList() };
@@ -153,21 +150,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     // Old-style 2D polyline; its vertices are Vertex2d objects owned by the polyline.
-    public class Polyline2d : Curve, IEnumerable
+    public class Polyline2d : Curve
     {
         internal List<Vertex2d> Vertices = new List<Vertex2d>();
-        public Polyline2d() { }
         internal override Point3d[] Pts => Vertices.Select(x => x.Position).ToArray();
         internal override double BulgeAt(int i) => Vertices[i].Bulge;
-        public new bool Closed { get => closed; set => closed = value; }
         public double Length => Len;
 
         // Ids of the vertex objects, in order.
         public IEnumerator GetEnumerator() { RegisterVertices(); return Vertices.Select(x => x.ObjectId).ToList().GetEnumerator(); }
         internal void RegisterVertices()
         {
-            if (Database == null) return;
-            foreach (var x in Vertices) if (x.ObjectId.IsNull) Database.AddSubObject(x, ObjectId);
+            if (db == null) return;
+            foreach (var x in Vertices) if (x.ObjectId.IsNull) db.AddSubObject(x, ObjectId);
         }
 
         public override void TransformBy(Matrix3d transform)
@@ -204,7 +199,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class Vertex2d : Entity
     {
-        public Vertex2d() { }
         public Point3d Position { get; set; }
         // Bulge of the segment starting at this vertex.
         public double Bulge { get; set; }
@@ -223,7 +217,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Circle : Curve
     {
         public Circle() { closed = true; }
-        public Circle(Point3d center, Vector3d normal, double radius) : this() { Center = center; Radius = radius; }
         public Point3d Center { get; set; }
         public double Radius { get; set; }
         internal override Point3d[] Pts => new[] { Center + new Vector3d(Radius, 0, 0), Center - new Vector3d(Radius, 0, 0) };

@@ -9,11 +9,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class DBPoint : Entity
     {
-        public DBPoint() { }
-        public DBPoint(Point3d position) { Position = position; }
         public Point3d Position { get; set; }
         public override void TransformBy(Matrix3d transform) => Position = Position.TransformBy(transform);
-        internal override Entity NewCopy() => new DBPoint(Position);
+        internal override Entity NewCopy() => new DBPoint { Position = Position };
         internal override string DxfName => "POINT";
         internal override string ClassName => "AcDbPoint";
         internal override List<Point3d[]> Outline() => new List<Point3d[]> { new[] { Position } };
@@ -26,7 +24,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         string style = "Standard";
         ObjectId styleId;
-        public DBText() { }
         public Point3d Position { get; set; }
         // Used as the location when Justify is not BaseLeft.
         public Point3d AlignmentPoint { get; set; }
@@ -88,7 +85,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     // Multiline text attached at its top left corner; lines are separated by "\P".
     public class MText : Entity
     {
-        public MText() { }
         public Point3d Location { get; set; }
         public string Contents { get; set; } = "";
         public double TextHeight { get; set; } = 0.2;
@@ -128,15 +124,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         ObjectId blockId;
         double rotation;
         internal BlockReference() { }
-        public BlockReference(Point3d position, ObjectId blockTableRecord) { Position = position; BlockTableRecord = blockTableRecord; }
+        public BlockReference(Point3d position, ObjectId blockTableRecord) { Position = position; blockId = blockTableRecord; block = NameOf(blockTableRecord) ?? ""; }
         public Point3d Position { get; set; }
         // Radians, kept in [0, 2pi).
         public double Rotation { get => rotation; set { Touch(); rotation = Vector2d.Norm(value); } }
-        public ObjectId BlockTableRecord
-        {
-            get => Resolve(ref blockId, d => d.BlockTableId, block);
-            set { blockId = value; block = NameOf(value) ?? block; }
-        }
+        public ObjectId BlockTableRecord => Resolve(ref blockId, d => d.BlockTableId, block);
         public string Name => NameOf(BlockTableRecord) ?? block;
 
         internal Matrix3d BlockTransform =>
@@ -150,7 +142,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var m = BlockTransform;
             foreach (ObjectId id in btr)
             {
-                if (!(id.Object is Entity e) || e.IsErased) continue;
+                if (!(id.Object is Entity e) || e.erased) continue;
                 var c = e.CopyEntity();
                 c.TransformBy(m);
                 r.Add(c);
@@ -204,7 +196,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d CrossingPoint { get; }
     }
 
-    public class MPolygonCrossingCollection : IEnumerable
+    public class MPolygonCrossingCollection
     {
         internal readonly List<MPolygonCrossing> Items = new List<MPolygonCrossing>();
         public int Count => Items.Count;

@@ -1,6 +1,5 @@
 // Stand-in for the CAD host's managed API (Geometry): only the members this plug-in calls.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 
@@ -27,7 +26,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Angle => Norm(Math.Atan2(Y, X));
         internal static double Norm(double a) { a %= 2 * Math.PI; return a < 0 ? a + 2 * Math.PI : a; }
         public static Vector2d operator /(Vector2d v, double d) => new Vector2d(v.X / d, v.Y / d);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1})", X, Y);
     }
 
     public struct Point3d : IEquatable<Point3d>
@@ -68,7 +66,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d TransformBy(Matrix3d m) { var p = m.Apply(X, Y, Z, 0); return new Vector3d(p.X, p.Y, p.Z); }
         public static Vector3d operator *(Vector3d v, double d) => new Vector3d(v.X * d, v.Y * d, v.Z * d);
         public static Vector3d operator /(Vector3d v, double d) => new Vector3d(v.X / d, v.Y / d, v.Z / d);
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0},{1},{2})", X, Y, Z);
     }
 
     // 4x4 row-major affine matrix acting on column vectors; the default value is the identity.
@@ -138,14 +135,13 @@ namespace Autodesk.AutoCAD.Geometry
         }
     }
 
-    public class Point3dCollection : IEnumerable<Point3d>
+    public class Point3dCollection
     {
         readonly List<Point3d> items = new List<Point3d>();
         public int Count => items.Count;
-        public Point3d this[int i] { get => items[i]; set => items[i] = value; }
+        public Point3d this[int i] => items[i];
         public int Add(Point3d p) { items.Add(p); return items.Count - 1; }
         public IEnumerator<Point3d> GetEnumerator() => items.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => items.GetEnumerator();
     }
 
     public class LineSegment2d

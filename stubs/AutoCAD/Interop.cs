@@ -9,7 +9,7 @@ using Autodesk.AutoCAD.Interop.Common;
 
 namespace Autodesk.AutoCAD.Interop.Common
 {
-    public enum AcToolbarDockStatus { acToolbarDockTop = 0, acToolbarDockBottom = 1, acToolbarDockLeft = 2, acToolbarDockRight = 3, acToolbarFloating = 4 }
+    public enum AcToolbarDockStatus { acToolbarDockTop = 0, acToolbarFloating = 4 }
 }
 
 namespace Autodesk.AutoCAD.Interop
@@ -35,7 +35,6 @@ namespace Autodesk.AutoCAD.Interop
     {
         readonly List<AcadMenuGroup> groups = new List<AcadMenuGroup> { new AcadMenuGroup("ACAD") };
         internal AcadMenuGroups() { }
-        public int Count => groups.Count;
         public AcadMenuGroup Item(object Index) => Pick.Find(groups, Index, g => g.Name);
     }
 
@@ -50,7 +49,6 @@ namespace Autodesk.AutoCAD.Interop
     {
         internal readonly List<AcadToolbar> items = new List<AcadToolbar>();
         internal AcadToolbars() { }
-        public int Count => items.Count;
 
         public AcadToolbar Item(object Index) => Pick.Find(items, Index, t => t.Name);
 
@@ -119,7 +117,7 @@ namespace Autodesk.AutoCAD.Interop
         }
 
         public string Name { get; }
-        public string Macro { get; set; }
+        public string Macro { get; }
         public string HelpString { get => button.ToolTipText; set => button.ToolTipText = value; }
 
         public void GetBitmaps(out string SmallIconName, out string LargeIconName) { SmallIconName = small; LargeIconName = large; }

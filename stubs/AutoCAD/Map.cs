@@ -11,7 +11,7 @@ namespace Autodesk.Gis.Map
 {
     public static class Constants
     {
-        public enum OpenMode { OpenForRead = 0, OpenForWrite = 1 }
+        public enum OpenMode { OpenForRead = 0 }
     }
 
     public static class HostMapApplicationServices
@@ -56,7 +56,7 @@ namespace Autodesk.Gis.Map.ObjectData
         internal object[] Values { get; }
     }
 
-    public class Records : IEnumerable, IDisposable
+    public class Records : IDisposable
     {
         readonly List<Record> items;
         internal Records(List<Record> items) { this.items = items; }
@@ -68,7 +68,6 @@ namespace Autodesk.Gis.Map.ObjectData
     public class Table
     {
         internal readonly Dictionary<ObjectId, List<Record>> records = new Dictionary<ObjectId, List<Record>>();
-        internal Table(string name) { Name = name; }
         public string Name { get; }
 
         public void AddRecord(Record record, ObjectId id)
@@ -84,7 +83,6 @@ namespace Autodesk.Gis.Map.ObjectData
         internal Tables() { }
         public int TablesCount => tables.Count;
         public Table this[string name] => tables.TryGetValue(name, out var t) ? t : throw new KeyNotFoundException(name);
-        internal Table Add(string name) => tables.TryGetValue(name, out var t) ? t : tables[name] = new Table(name);
 
         // Every record attached to the object, over all tables.
         public Records GetObjectRecords(uint index, ObjectId id, Constants.OpenMode openMode, bool useXData) =>

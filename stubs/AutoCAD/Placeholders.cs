@@ -6,5 +6,10 @@ namespace Autodesk.AutoCAD.PlottingServices
 
 namespace Autodesk.AutoCAD.GraphicsInterface
 {
-    public enum TransientDrawingMode { DirectShortTerm = 0 }
+    public enum TransientDrawingMode { }
+}
+
+namespace Autodesk.AutoCAD.DatabaseServices.Filters
+{
+    public static class SpatialFilter { }
 }

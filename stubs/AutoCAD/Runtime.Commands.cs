@@ -4,7 +4,7 @@ using System;
 namespace Autodesk.AutoCAD.Runtime
 {
     [Flags]
-    public enum CommandFlags { Modal = 0, Session = 0x200000 }
+    public enum CommandFlags { Session = 0x200000 }
 
     // On an assembly it limits the host's search for commands to the named class.
     [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
@@ -17,10 +17,9 @@ namespace Autodesk.AutoCAD.Runtime
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public CommandMethodAttribute(string globalName) : this(globalName, CommandFlags.Modal) { }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
+        public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
+        public CommandMethodAttribute(string globalName, CommandFlags flags) : this(globalName) { }
         public string GlobalName { get; }
-        public CommandFlags Flags { get; }
     }
 
     public interface IExtensionApplication

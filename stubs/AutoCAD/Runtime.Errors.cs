@@ -5,7 +5,7 @@ namespace Autodesk.AutoCAD.Runtime
 {
     public enum ErrorStatus
     {
-        OK = 0, KeyNotFound, DuplicateKey, DuplicateRecordName, NullObjectId, UnknownHandle, WasErased,
+        KeyNotFound, DuplicateKey, DuplicateRecordName, NullObjectId, UnknownHandle, WasErased,
         NotInDatabase, AlreadyInDb, InvalidInput, InvalidKey, FileNotFound, FileNotFoundInSearchPath,
         BadDwgHeader, WrongDatabase, NotApplicable, InvalidIndex, NullExtents
     }

@@ -14,13 +14,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal List<ObjectId> ids = new List<ObjectId>();
 
         IEnumerable<SymbolTableRecord> Live =>
-            ids.Select(i => i.Object as SymbolTableRecord).Where(r => r != null && !r.IsErased).ToList();
+            ids.Select(i => i.Object as SymbolTableRecord).Where(r => r != null && !r.erased).ToList();
         // Names are case-insensitive.
         SymbolTableRecord Find(string name) =>
             Live.FirstOrDefault(r => string.Equals(r.Name, name, System.StringComparison.OrdinalIgnoreCase));
 
         public bool Has(string key) => Find(key) != null;
-        public bool Has(ObjectId id) => Live.Any(r => r.ObjectId == id);
         public ObjectId this[string key] => (Find(key) ?? throw new RtException(ErrorStatus.KeyNotFound)).ObjectId;
 
         public ObjectId Add(SymbolTableRecord value)
@@ -89,7 +88,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         // Enumerates the ids of the entities that are not erased.
         public IEnumerator<ObjectId> GetEnumerator() =>
-            entities.Where(i => i.Object != null && !i.Object.IsErased).ToList().GetEnumerator();
+            entities.Where(i => i.Object != null && !i.Object.erased).ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 
         internal override IEnumerable<ObjectId> OwnedIds() => base.OwnedIds().Concat(entities);
@@ -102,7 +101,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override string ClassName => "AcDbLayerTableRecord";
         public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByColor, 7);
         public bool IsOff { get; set; }
-        public bool IsFrozen { get; set; }
         public ObjectId LinetypeObjectId { get; set; }
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
 
@@ -110,7 +108,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             base.Save(w);
             w.Set("Color", (int)Color.ColorIndex); w.Set("Linetype", LinetypeObjectId); w.Set("LineWeight", (int)LineWeight);
-            w.Set("IsOff", IsOff ? 1 : 0); w.Set("IsFrozen", IsFrozen ? 1 : 0);
+            w.Set("IsOff", IsOff ? 1 : 0);
         }
 
         internal override void Load(DrawingReader r)
@@ -119,16 +117,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Color = Color.FromColorIndex(ColorMethod.ByColor, (short)r.Int("Color", 7));
             LinetypeObjectId = r.Id("Linetype");
             LineWeight = (LineWeight)r.Int("LineWeight", (int)LineWeight.ByLineWeightDefault);
-            IsOff = r.Int("IsOff") == 1; IsFrozen = r.Int("IsFrozen") == 1;
+            IsOff = r.Int("IsOff") == 1;
         }
     }
 
     public class LinetypeTableRecord : SymbolTableRecord
     {
         internal override string ClassName => "AcDbLinetypeTableRecord";
-        internal string Comments = "", Pattern = "";
-        internal override void Save(DrawingWriter w) { base.Save(w); w.Set("Comments", Comments); w.Set("Pattern", Pattern); }
-        internal override void Load(DrawingReader r) { base.Load(r); Comments = r.Get("Comments") ?? ""; Pattern = r.Get("Pattern") ?? ""; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord

@@ -48,7 +48,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             if (id.IsNull) throw new RtException(ErrorStatus.NullObjectId);
             var o = id.Object ?? throw new RtException(ErrorStatus.UnknownHandle);
-            if (o.IsErased && !openErased) throw new RtException(ErrorStatus.WasErased);
+            if (o.erased && !openErased) throw new RtException(ErrorStatus.WasErased);
             o.Touch();
             return o;
         }
@@ -59,7 +59,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public void Commit() => End(true);
-        public void Abort() => End(false);
         public void Dispose() => End(false);
 
         void End(bool commit)

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace Autodesk.AutoCAD.Windows
 {
     [Flags]
-    public enum DockSides { None = 0, Left = 0x1000, Right = 0x2000, Top = 0x4000, Bottom = 0x8000 }
+    public enum DockSides { Left = 0x1000, Right = 0x2000 }
 
     public class PaletteSet
     {
