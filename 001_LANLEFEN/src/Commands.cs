@@ -18,6 +18,14 @@ using System.IO.IsolatedStorage;
 using System.Drawing.Imaging;
 
 
+[assembly: CommandClass(typeof(LANLEFEN.Commands))]
+[assembly: CommandClass(typeof(LANLEFEN.clsToolBar))]
+[assembly: CommandClass(typeof(LANLEFEN.CreateFeature))]
+[assembly: CommandClass(typeof(LANLEFEN.DeleteFeatureClass))]
+[assembly: CommandClass(typeof(LANLEFEN.ReadAttributes))]
+[assembly: CommandClass(typeof(LANLEFEN.ReadFeatureClass))]
+[assembly: CommandClass(typeof(LANLEFEN.SelectFeatureClass))]
+// This line is not mandatory, but improves loading performances
 namespace LANLEFEN
 {
     
