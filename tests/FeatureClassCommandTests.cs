@@ -63,7 +63,7 @@ namespace Tests
         public void AddAppEventMakesADrawingOpenedLaterRunLoadToolOnceMore()
         {
             Draw.New();
-            // The added run stays for the rest of the session: the other tests get the host's handlers back.
+            // The added run stays for the rest of the run: the other tests get the host's handlers back.
             var docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             var created = typeof(DocumentCollection).GetField("DocumentCreated", BindingFlags.NonPublic | BindingFlags.Instance);
             var handlers = created.GetValue(docs);

@@ -139,7 +139,7 @@ namespace Tests
         [Fact]
         public void AWorkbookThatCannotBeOpenedGivesItsMessageAndNoLayers()
         {
-            Draw.New();   // the palette and the tables read once per session come from the good workbook
+            Draw.New();   // the palette and the tables read once per process come from the good workbook
             string xlsx = Path.Combine(Plugin.Dir001, "Configuration", "VALVANIX_CADTemplate_Configuration.xlsx");
             File.Move(xlsx, xlsx + ".bak");
             try
