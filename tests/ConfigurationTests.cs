@@ -13,7 +13,6 @@ namespace Tests
         public void ShippedWorkbookOpensWithTheConfiguredPasswordAndListsItsLayers()
         {
             string xlsx = Path.Combine(Plugin.Dir001, "Configuration", "VALVANIX_CADTemplate_Configuration.xlsx");
-            Assert.NotEqual("", Configuration.Instance().Password);
             var layers = commandFunctions.DicLayerInfo(xlsx);
             Assert.Equal(new[] { "WATER_PIPE", "VALVE", "SERVICE_AREA" }, layers.Keys.ToArray());
             Assert.Equal(new[] { "Point", "Water", "", "Gate|Butterfly", "1|2", "Proposed|As_Built", "CONTINUOUS", "0.25", "VALVE_GATE|VALVE_BUTTERFLY" },

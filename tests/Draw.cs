@@ -65,9 +65,10 @@ namespace Tests
             }
         }
 
-        /// <summary>A polyline through x,y pairs; a bulge follows a pair as a third value when bulges is true.</summary>
+        /// <summary>A polyline through x,y pairs, on that layer.</summary>
         public static ObjectId Pline(string layer, params double[] xy) => Add(Polyline(xy), layer);
 
+        /// <summary>A polyline through x,y pairs; bulges, when given, has one per vertex.</summary>
         public static Polyline Polyline(double[] xy, double[] bulges = null)
         {
             var p = new Polyline();

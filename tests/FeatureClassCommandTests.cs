@@ -14,8 +14,6 @@ namespace Tests
     /// <summary>The commands declared outside class Commands, typed on the host's command line.</summary>
     public class FeatureClassCommandTests
     {
-        static string H(ObjectId id) => id.Handle.ToString();
-
         // Puts an Xrecord at a path of nested dictionaries under dictId, making the dictionaries that are missing.
         static void Put(ObjectId dictId, string path, params TypedValue[] values)
         {
@@ -88,7 +86,7 @@ namespace Tests
             var first = Draw.Pline("WATER_PIPE", 0, 0, 10, 0);
             var second = Draw.Pline("WATER_PIPE", 0, 5, 10, 5);
 
-            Host.Run("CreateFeatureClass\n" + H(first) + " " + H(second) + "\n");
+            Host.Run("CreateFeatureClass\n" + first.Handle + " " + second.Handle + "\n");
 
             Assert.False(Draw.Get<Entity>(first).ExtensionDictionary.IsNull);
             Assert.True(Draw.Get<Entity>(second).ExtensionDictionary.IsNull);
@@ -117,7 +115,7 @@ namespace Tests
             Put(ext, "ESRI_Attributes/DIAMETER_MM", new TypedValue(90, 150));
             Put(ext, "ESRI_Attributes/MATERIAL", new TypedValue(1, "PVC"));
 
-            string output = Host.Run("ListAttributes\n" + H(pipe) + "\n");
+            string output = Host.Run("ListAttributes\n" + pipe.Handle + "\n");
 
             Assert.EndsWith("1 found\nDIAMETER_MM(90) = 150\nMATERIAL(1) = PVC", output);
         }

@@ -12,8 +12,6 @@ namespace Tests
 {
     public class GeometryCommandTests
     {
-        static Polyline[] ModelPolylines() => Draw.All<Polyline>().ToArray();
-
         static Point2d[] Vertices(ObjectId id)
         {
             var p = Draw.Get<Polyline>(id);
@@ -66,12 +64,12 @@ namespace Tests
             Assert.Equal(handle, Draw.Get<Polyline>(pipe).Handle);
             Assert.Equal(new[] { new Point2d(0, 0), new Point2d(4, 0) }, Vertices(pipe));
             Assert.Equal(new[] { "MATERIAL|PVC", "DIAMETER_MM|150" }, Draw.Values(pipe, "WATER_PIPE"));
-            var piece = ModelPolylines().Single(p => p.ObjectId != pipe && p.ObjectId != other);
+            var piece = Draw.All<Polyline>().Single(p => p.ObjectId != pipe && p.ObjectId != other);
             Assert.Equal("WATER_PIPE", piece.Layer);
             Assert.Equal(new[] { new Point2d(4, 0), new Point2d(10, 0) }, Vertices(piece.ObjectId));
             Assert.Equal(new[] { "MATERIAL|PVC", "DIAMETER_MM|150" }, Draw.Values(piece.ObjectId, "WATER_PIPE"));
             Assert.Equal(2, Vertices(other).Length);
-            Assert.Equal(3, ModelPolylines().Length);
+            Assert.Equal(3, Draw.All<Polyline>().Count);
         }
 
         [Fact]
@@ -82,11 +80,8 @@ namespace Tests
             Host.Run("BrkXrec\n4,3\n");
             Assert.Equal(new[] { "please pick on linear feature" }, Ui.Boxes);
             Assert.Equal(new[] { new Point2d(0, 0), new Point2d(10, 0) }, Vertices(pipe));
-            Assert.Single(ModelPolylines());
+            Assert.Single(Draw.All<Polyline>());
         }
-
-        static Form ZoomForm() =>
-            Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.Name == "Form_Zoom2Handles");
 
         // Opens the form through the command (twice), types the handles, queues the prompt answers and presses Zoom;
         // returns the command-line text.
@@ -95,8 +90,7 @@ namespace Tests
             int start = Host.Output.Length;
             Host.Run("Z2H\n");
             Host.Run("Z2H\n");
-            var form = ZoomForm();
-            Assert.Equal("Navigate to Feature", form.Text);
+            var form = Ui.Window("Navigate to Feature");
             Ui.Find<TextBox>(form, "txtBxhandles").Text = handles;
             Draw.Doc.SendStringToExecute(answers, true, false, false);
             Ui.Invoke(form, "btnZoom_Click");
@@ -117,7 +111,7 @@ namespace Tests
             Assert.Contains("View: centre (12.5,2.5), width 25, height 11", output);
             Assert.Contains("No entity is found with handle [ZZ]", output);
             Assert.True(Highlighted(a) && Highlighted(b) && !Highlighted(c));
-            Assert.Null(ZoomForm());
+            Assert.Null(Ui.Window("Navigate to Feature"));
         }
 
         [Fact]
@@ -137,10 +131,9 @@ namespace Tests
         public void Z2HWithAnEmptyBoxAsksForHandlesAndStaysOpen()
         {
             Draw.New();
-            Ui.Answer();
             Zoom("  ");
             Assert.Equal(new[] { "No Handles Entered" }, Ui.Boxes);
-            ZoomForm().Close();
+            Ui.Window("Navigate to Feature").Close();
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using AutoCADHost;
-using LANLEFEN;
 using Xunit;
 
 namespace Tests
@@ -17,14 +16,8 @@ namespace Tests
         static string Bitmap(string button) => Path.GetFileNameWithoutExtension(StartupTests.Bitmap(button));
         static string Help(string button) => StartupTests.Toolbar().Item(button).HelpString;
 
-        // A drawing just started (bulb On, flag Red, counters odd); the shared counters and toolbar are put back after.
-        static void Fresh(Action body)
-        {
-            int v = Commands.val, f = Commands.Fval;
-            Commands.val = Commands.Fval = 1;
-            try { Draw.New("OTHER"); body(); }
-            finally { Commands.val = v; Commands.Fval = f; clsToolBar.SyroRiobars(); }
-        }
+        // A drawing just started, with one more layer that is not configured.
+        static void Fresh(Action body) => StartupTests.Fresh(() => { Draw.New("OTHER"); body(); });
 
         [Fact]
         public void LayOnOffSwitchesOnlyTheConfiguredLayersAndTheBulb() => Fresh(() =>

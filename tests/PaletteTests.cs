@@ -20,7 +20,7 @@ namespace Tests
         static UserControl Palette()
         {
             Host.Run("Valvanix\n");
-            var p = Application.OpenForms.Cast<Form>().SelectMany(f => f.Controls.OfType<UserControl>()).First(c => c.Name == "User_SyroRios");
+            var p = Ui.Find<UserControl>(Ui.Window("TEST_Valvanix"), "User_SyroRios");
             Ui.Invoke(p, "UserSyroRiosLoad");
             return p;
         }
@@ -57,7 +57,7 @@ namespace Tests
         [Fact]
         public void UpdateShowsTheTabsOfTheChosenTypeAndRewritesBlockAngles()
         {
-            Draw.New("VALVE");
+            Draw.New();
             var valve = Draw.Block("VALVE", "OLD_VALVE", 5, 5, Math.PI / 2);
             Draw.Record(valve, "VALVE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "ANGLE|0");
             var p = Palette();
@@ -100,7 +100,7 @@ namespace Tests
             Assert.Equal(150, Draw.Attributes(pipe.ObjectId)["DIAMETER_MM"]);
             Assert.Equal(new object[] { "WATER_PIPE", 5, "CONTINUOUS", LineWeight.LineWeight050 }, new object[] { pipe.Layer, pipe.ColorIndex, Draw.Linetype(pipe), pipe.LineWeight });
 
-            Ui.Answer(f => Ui.Invoke(f, "btnCancel_Click"));
+            Ui.Answer(AttributeForm.Cancel);
             Host.Run("0,10\n10,10\n\n", Click(p, "WATER_PIPE", "Service"));
             Assert.Equal(pipe.ObjectId, Draw.All<Polyline>().Single().ObjectId);
             Assert.Empty(Ui.Boxes);
@@ -130,7 +130,7 @@ namespace Tests
         [Fact]
         public void PointFeatureInsertsTheMappedBlockOnAPipeAndSplitsIt()
         {
-            Draw.New("WATER_PIPE");
+            Draw.New();
             var pipe = Draw.Pline("WATER_PIPE", 0, 0, 60, 80);
             Draw.Record(pipe, "WATER_PIPE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150");
             var p = Palette("Proposed");
@@ -160,13 +160,13 @@ namespace Tests
         [Fact]
         public void SplitRuleNoOnlyTurnsTheValveAndNoRuleLeavesIt()
         {
-            Draw.New("WATER_PIPE");
+            Draw.New();
             var main = Draw.Pline("WATER_PIPE", 0, 0, 60, 80);
             Draw.Record(main, "WATER_PIPE", "SUBTYPECD|1");
             var service = Draw.Pline("WATER_PIPE", 100, 0, 100, 50);
             Draw.Record(service, "WATER_PIPE", "SUBTYPECD|2");
             var p = Palette("Proposed");
-            Ui.Answer(Submit(new List<string>(), new string[0]), Submit(new List<string>(), new string[0]));
+            Ui.Answer(AttributeForm.Submitting(), AttributeForm.Submitting());
             Host.Run("30,40\n", Click(p, "VALVE", "Butterfly"));   // VALVE_BUTTERFLY | WATER_PIPE | Main | NO
             Host.Run("100,25\n", Click(p, "VALVE", "Gate"));       // no rule for a Service pipe
 
@@ -181,7 +181,7 @@ namespace Tests
         [Fact]
         public void ConvertReplacesTheOneSelectedEntity()
         {
-            Draw.New("VALVE");
+            Draw.New();
             var oldValve = Draw.Block("VALVE", "OLD_VALVE", 50, 50, 0);
             var line = Draw.Add(new Line(new Point3d(0, 0, 0), new Point3d(20, 0, 0)), "0");
             var p = Palette("Proposed");

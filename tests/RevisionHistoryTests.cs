@@ -14,7 +14,6 @@ namespace Tests
     public class RevisionHistoryTests
     {
         const string Lay = "DrgRevisionHistory";
-        const BindingFlags Own = BindingFlags.NonPublic | BindingFlags.Instance;
 
         // Layout1 also filed as KeyPlanA0; its paper space holds the title texts and two revision rows at the Layout sheet's
         // positions. Model space is left current, so the commands must switch to paper space themselves.
@@ -54,13 +53,11 @@ namespace Tests
             }
         }
 
-        static T Field<T>(Form f, string name) where T : class => f.GetType().GetField(name, Own).GetValue(f) as T;
-        static DataGridView Grid(Form f) => Field<DataGridView>(f, "dataGridView1");
-        static void Call(object o, string handler, EventArgs e) => o.GetType().GetMethod(handler, Own).Invoke(o, new[] { o, e });
+        static DataGridView Grid(Form f) => Ui.Find<DataGridView>(f, "dataGridView1");
 
         // Drawing, project, car and sheet numbers, then the grid's rows.
         static string[] Shown(Form f) =>
-            new[] { "txtDwgName", "ProjectNoTxt", "CartextBox", "SheetNotextBox" }.Select(n => Field<TextBox>(f, n).Text)
+            new[] { "txtDwgName", "ProjectNoTxt", "CartextBox", "SheetNotextBox" }.Select(n => Ui.Find<TextBox>(f, n).Text)
                 .Concat(Grid(f).Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow)
                     .Select(r => string.Join("|", r.Cells.Cast<DataGridViewCell>().Select(c => c.Value)))).ToArray();
 
@@ -95,13 +92,13 @@ namespace Tests
                 var g = Grid(f);
                 g.Rows.Add("C", null, "Hydrants");
                 g.CurrentCell = g[1, 2];
-                Call(f, "dataGridView1_CellClick", new DataGridViewCellEventArgs(1, 2));
+                Ui.Invoke(f, "dataGridView1_CellClick", new DataGridViewCellEventArgs(1, 2));
                 clicked = (string)g[1, 2].Value;
                 // A date picked in the drop-down: the host's .NET raises TextChanged for it, Mono's picker does not.
-                var dtp = Field<DateTimePicker>(f, "_dtp");
+                var dtp = g.Controls.OfType<DateTimePicker>().Single();
                 dtp.Value = new DateTime(2024, 3, 5);
-                typeof(Control).GetMethod("OnTextChanged", Own).Invoke(dtp, new object[] { EventArgs.Empty });
-                Field<TextBox>(f, "ProjectNoTxt").Text = "Water Main 2";
+                typeof(Control).GetMethod("OnTextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dtp, new object[] { EventArgs.Empty });
+                Ui.Find<TextBox>(f, "ProjectNoTxt").Text = "Water Main 2";
                 Ui.Invoke(f, "btnUpdate_Click");
                 open = f.Visible;
             });
@@ -132,9 +129,9 @@ namespace Tests
             Ui.Answer(f =>
             {
                 var g = Grid(f);
-                Field<TextBox>(f, "txtDwgName").Text = "";
+                Ui.Find<TextBox>(f, "txtDwgName").Text = "";
                 Ui.Invoke(f, "btnUpdate_Click");
-                Field<TextBox>(f, "txtDwgName").Text = "DWG-001";
+                Ui.Find<TextBox>(f, "txtDwgName").Text = "DWG-001";
                 g[2, 1].Value = "";
                 Ui.Invoke(f, "btnUpdate_Click");
                 after = Sheet();

@@ -17,13 +17,22 @@ namespace Tests
 
         static readonly string[] Configured = { "WATER_PIPE", "VALVE", "SERVICE_AREA" };
 
-        public static AcadToolbar Toolbar() =>
-            ((AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication).MenuGroups.Item(0).Toolbars.Item("SyroRioBars");
+        static AcadToolbars Toolbars() => ((AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication).MenuGroups.Item(0).Toolbars;
+        public static AcadToolbar Toolbar() => Toolbars().Item("SyroRioBars");
 
         public static string Bitmap(string button)
         {
             Toolbar().Item(button).GetBitmaps(out string small, out _);
             return small;
+        }
+
+        /// <summary>Runs body with the toolbar counters of a drawing just started (bulb On, flag Red); the shared counters and toolbar are put back after.</summary>
+        internal static void Fresh(Action body)
+        {
+            int v = Commands.val, f = Commands.Fval;
+            Commands.val = Commands.Fval = 1;
+            try { body(); }
+            finally { Commands.val = v; Commands.Fval = f; clsToolBar.SyroRiobars(); }
         }
 
         // ESRI_FEATURES as text: per layer its FeatureType, FeatureQuery and each field's code/type/value.
@@ -60,40 +69,32 @@ namespace Tests
         }
 
         [Fact]
-        public void SyroRioBarBuildsOneDockedToolbarWhoseButtonsSendTheirMacros()
+        public void SyroRioBarBuildsOneDockedToolbarWhoseButtonsSendTheirMacros() => Fresh(() =>
         {
-            int v = Commands.val, f = Commands.Fval;
-            Commands.val = Commands.Fval = 1;
-            try
-            {
-                Draw.New();
-                AcApp.SetSystemVariable("SECURELOAD", 2);
-                Host.Run("SyroRioBar\n");
-                Assert.Equal(2, Convert.ToInt32(AcApp.GetSystemVariable("SECURELOAD")));
-                var toolbars = ((AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication).MenuGroups.Item(0).Toolbars;
-                Assert.Equal(1, Enumerable.Range(0, 9).Count(i => toolbars.Item(i)?.Name == "SyroRioBars"));
-                var bar = Toolbar();
-                Assert.Equal(Autodesk.AutoCAD.Interop.Common.AcToolbarDockStatus.acToolbarDockTop, bar.DockStatus);
-                var items = Enumerable.Range(0, bar.Count).Select(i => bar.Item(i)).ToList();
-                Assert.Equal(new[] {
-                    "Load VALVANIX CAD data capture tools|Load VALVANIX CAD data capture tools|LoadTools |Load",
-                    "Non-ValvanixLayersOnOff|Turn ON OFF Non-GIS layers|NonLayOnOff |GIS_RedFlag",
-                    "ValvanixLayersOnOff|Turn ON OFF VALVANIX GIS layers|LayOnOff |Bulb_On",
-                    "Edit Attributes|Edit Selected Entity Attributes|EditXrec |AttributeEdit",
-                    "Data transfer|Transfer Attributes within same subtype|DataTrans |DataTransfor",
-                    "Break Linear|Break Lines without losing attributes|BrkXrec |LinearBreak",
-                    "Zoom to Handle|Enter Handle and Navigate to entity|Z2H |ZoomHandle",
-                    "EnterLayoutInformation|Update DRG No & Revision History |RetriveData |Layout" },
-                    items.Select(b => b.Name + "|" + b.HelpString + "|" + b.Macro + "|" + Path.GetFileNameWithoutExtension(Bitmap(b.Name))));
-                Assert.All(items, b => Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(Bitmap(b.Name))))));
+            Draw.New();
+            AcApp.SetSystemVariable("SECURELOAD", 2);
+            Host.Run("SyroRioBar\n");
+            Assert.Equal(2, Convert.ToInt32(AcApp.GetSystemVariable("SECURELOAD")));
+            Assert.Equal(1, Enumerable.Range(0, 9).Count(i => Toolbars().Item(i)?.Name == "SyroRioBars"));
+            var bar = Toolbar();
+            Assert.Equal(Autodesk.AutoCAD.Interop.Common.AcToolbarDockStatus.acToolbarDockTop, bar.DockStatus);
+            var items = Enumerable.Range(0, bar.Count).Select(i => bar.Item(i)).ToList();
+            Assert.Equal(new[] {
+                "Load VALVANIX CAD data capture tools|Load VALVANIX CAD data capture tools|LoadTools |Load",
+                "Non-ValvanixLayersOnOff|Turn ON OFF Non-GIS layers|NonLayOnOff |GIS_RedFlag",
+                "ValvanixLayersOnOff|Turn ON OFF VALVANIX GIS layers|LayOnOff |Bulb_On",
+                "Edit Attributes|Edit Selected Entity Attributes|EditXrec |AttributeEdit",
+                "Data transfer|Transfer Attributes within same subtype|DataTrans |DataTransfor",
+                "Break Linear|Break Lines without losing attributes|BrkXrec |LinearBreak",
+                "Zoom to Handle|Enter Handle and Navigate to entity|Z2H |ZoomHandle",
+                "EnterLayoutInformation|Update DRG No & Revision History |RetriveData |Layout" },
+                items.Select(b => b.Name + "|" + b.HelpString + "|" + b.Macro + "|" + Path.GetFileNameWithoutExtension(Bitmap(b.Name))));
+            Assert.All(items, b => Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(Bitmap(b.Name))))));
 
-                Ui.Click("SyroRioBars", "Zoom to Handle");
-                Assert.Contains("Command: Z2H", Host.Run(""));
-                var zoom = Application.OpenForms.Cast<Form>().Single(x => x.Name == "Form_Zoom2Handles");
-                zoom.Close();
-            }
-            finally { Commands.val = v; Commands.Fval = f; clsToolBar.SyroRiobars(); }
-        }
+            Ui.Click("SyroRioBars", "Zoom to Handle");
+            Assert.Contains("Command: Z2H", Host.Run(""));
+            Ui.Window("Navigate to Feature").Close();
+        });
 
         [Fact]
         public void OpeningADrawingLoadsTheLinetypesAndCreatesTheConfiguredLayers()
@@ -115,15 +116,14 @@ namespace Tests
         public void ThePaletteShowsOnceWithTheStagesAndLoadToolsShowsItAgain()
         {
             Draw.New();
-            Form Palette() => Application.OpenForms.Cast<Form>().Single(x => x.Text == "TEST_Valvanix");
-            Assert.True(Palette().Visible);
-            var stages = Ui.Find<ComboBox>(Palette(), "combLfCycle");
+            Assert.True(Ui.Window("TEST_Valvanix").Visible);
+            var stages = Ui.Find<ComboBox>(Ui.Window("TEST_Valvanix"), "combLfCycle");
             Assert.Equal(new[] { "Proposed", "As_Built" }, stages.Items.Cast<string>());
             var set = Commands.mainPalette;
             set.Visible = false;
             Host.Run("LoadTools\n");
             Assert.Same(set, Commands.mainPalette);
-            Assert.True(Palette().Visible);
+            Assert.True(Ui.Window("TEST_Valvanix").Visible);
         }
 
         [Fact]

@@ -50,18 +50,20 @@ namespace Tests
             }
         }
 
+        /// <summary>The open window with that title, or null.</summary>
+        public static Form Window(string text) => Application.OpenForms.Cast<Form>().SingleOrDefault(f => f.Text == text);
+
         /// <summary>Clicks a button of a toolbar window, as the user does (its macro runs at the next Host.Run).</summary>
         public static void Click(string toolbar, string button) =>
-            Application.OpenForms.Cast<Form>().Where(f => f.Visible && f.Text == toolbar).SelectMany(f => f.Controls.OfType<ToolStrip>())
-                .SelectMany(t => t.Items.Cast<ToolStripItem>()).First(b => b.Text == button).PerformClick();
+            Window(toolbar).Controls.OfType<ToolStrip>().Single().Items.Cast<ToolStripItem>().First(b => b.Text == button).PerformClick();
 
         /// <summary>The control of that name anywhere on the form.</summary>
         public static T Find<T>(Control parent, string name) where T : Control =>
             (T)parent.Controls.Find(name, true).First();
 
-        /// <summary>Calls a private event handler of a form or control, as its click would.</summary>
-        public static void Invoke(object owner, string handler) =>
+        /// <summary>Calls a private event handler of a form or control, as its click (or the given event) would.</summary>
+        public static void Invoke(object owner, string handler, EventArgs e = null) =>
             owner.GetType().GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
-                 .Invoke(owner, new object[] { owner, EventArgs.Empty });
+                 .Invoke(owner, new object[] { owner, e ?? EventArgs.Empty });
     }
 }

@@ -17,17 +17,15 @@ namespace Tests
         const string Pipe = "WATER_PIPE", Valve = "VALVE";
         static readonly string[] Good = { "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150" };
 
-        public ValidationTests() { Plugin.Load(); Draw.New(Pipe, Valve, "SERVICE_AREA"); }
+        public ValidationTests() { Draw.New(); }
 
-        static string H(ObjectId id) => Draw.Get<Entity>(id).Handle.ToString();
         static ObjectId Point(double x, double y) => Draw.Add(new DBPoint { Position = new Point3d(x, y, 0) }, Valve);
 
         // The palette's last tab, reached as the user opens the palette.
         static Control Tab()
         {
             Host.Run("VALVANIX\n");
-            var palette = Application.OpenForms.Cast<Form>().First(f => f.Controls.OfType<User_SyroRios>().Any());
-            var tabs = Ui.Find<TabControl>(palette, "DewatabControl");
+            var tabs = Ui.Find<TabControl>(Ui.Window("TEST_Valvanix"), "DewatabControl");
             return tabs.TabPages[tabs.TabCount - 1].Controls.OfType<Validationsfrm>().Single();
         }
 
@@ -85,7 +83,7 @@ namespace Tests
             var zero = Draw.Pline(Pipe, 0, 0, 0.005, 0);
             Draw.Pline(Pipe, 0, 10, 50, 10);
             var report = Validate("Zero Length Entities");
-            Assert.Equal(new[] { H(zero) + " -------> WATER_PIPE entity length should not <= 0" }, Errors(report));
+            Assert.Equal(new[] { zero.Handle + " -------> WATER_PIPE entity length should not <= 0" }, Errors(report));
             Assert.Contains("Validation Execued     : Zero Length Entities", report);
             Assert.Contains("Total Errors Found    : 1", report);
             Assert.Contains("User Name             : " + Environment.UserName, report);
@@ -99,7 +97,7 @@ namespace Tests
             var thin = Draw.Pline(Pipe, 0, 0, 50, 0);
             Draw.Record(thin, Pipe, "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|40");
             Draw.Record(Draw.Pline(Pipe, 0, 10, 50, 10), Pipe, Good);
-            Assert.Equal(new[] { H(thin) + " -------> WATER_PIPE Pipe diameter below 50 mm" }, Errors(Validate("Invalid Features")));
+            Assert.Equal(new[] { thin.Handle + " -------> WATER_PIPE Pipe diameter below 50 mm" }, Errors(Validate("Invalid Features")));
         }
 
         [Fact]
@@ -108,7 +106,7 @@ namespace Tests
             var a = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             var b = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             Draw.Pline(Pipe, 0, 0, 30, 0, 30, 40);
-            Assert.Equal(new[] { H(a) + " -------> WATER_PIPE Duplicated", H(b) + " -------> WATER_PIPE Duplicated" },
+            Assert.Equal(new[] { a.Handle + " -------> WATER_PIPE Duplicated", b.Handle + " -------> WATER_PIPE Duplicated" },
                 Errors(Validate("Duplicate Features")));
         }
 
@@ -117,7 +115,7 @@ namespace Tests
         {
             var bow = Draw.Pline(Pipe, 0, 0, 10, 10, 10, 0, 0, 10);
             Draw.Pline(Pipe, 20, 0, 20, 10, 30, 10, 30, 0);
-            Assert.Equal(new[] { H(bow) + " -------> WATER_PIPE found with Self-Intersection at [ 5.0000 - 5.0000 - 0.000 ]" },
+            Assert.Equal(new[] { bow.Handle + " -------> WATER_PIPE found with Self-Intersection at [ 5.0000 - 5.0000 - 0.000 ]" },
                 Errors(Validate("Self-Intersections")));
         }
 
@@ -133,9 +131,9 @@ namespace Tests
             Draw.Record(Draw.Pline(Pipe, 0, 30, 50, 30), Pipe, "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150", "MATERIAL|");
             Assert.Equal(new[]
             {
-                H(bare) + " -------> WATER_PIPE Attribute table is not attached to the entity",
-                H(empty) + " -------->WATER_PIPE - MATERIAL Should be a mandatery field",
-                H(odd) + " -------> WATER_PIPE Invalid Value found-Attribute doesn't exist in VALVANIX layers",
+                bare.Handle + " -------> WATER_PIPE Attribute table is not attached to the entity",
+                empty.Handle + " -------->WATER_PIPE - MATERIAL Should be a mandatery field",
+                odd.Handle + " -------> WATER_PIPE Invalid Value found-Attribute doesn't exist in VALVANIX layers",
             }, Errors(Validate("Attribute Validations")));
         }
 
@@ -145,7 +143,7 @@ namespace Tests
             var a = Point(100, 200);
             var b = Point(100, 200);
             Point(100, 210);
-            Assert.Equal(new[] { "VALVE of ID " + H(a) + " is overlaped with  VALVE Of ID " + H(b) }, Errors(Validate("Overlap Junctions")));
+            Assert.Equal(new[] { "VALVE of ID " + a.Handle + " is overlaped with  VALVE Of ID " + b.Handle }, Errors(Validate("Overlap Junctions")));
         }
 
         [Fact]
@@ -158,9 +156,9 @@ namespace Tests
             var report = Validate("Duplicate Features", "Zero Length Entities", "Overlap Junctions");
             Assert.Equal(new[]
             {
-                H(a) + " -------> VALVE Duplicated", H(b) + " -------> VALVE Duplicated",
-                H(zero) + " -------> WATER_PIPE entity length should not <= 0",
-                "VALVE of ID " + H(a) + " is overlaped with  VALVE Of ID " + H(b),
+                a.Handle + " -------> VALVE Duplicated", b.Handle + " -------> VALVE Duplicated",
+                zero.Handle + " -------> WATER_PIPE entity length should not <= 0",
+                "VALVE of ID " + a.Handle + " is overlaped with  VALVE Of ID " + b.Handle,
             }, Errors(report));
             Assert.Contains("Validation Execued     :  Duplicate Features & Zero Length Entities & Overlap Junctions", report);
             Assert.Contains("Total Errors Found    : 4", report);
