@@ -36,6 +36,9 @@ namespace Tests
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
             {
                 if (!f.Modal || !f.Visible || !seen.Add(f)) continue;
+                // The code leaves its modal forms undisposed; finalized when the run ends, Mono's Form.Dispose lays
+                // out the owner off the UI thread and throws, which fails the run.
+                GC.SuppressFinalize(f);
                 var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                 if (text != null)
                 {
