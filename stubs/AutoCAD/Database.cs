@@ -195,16 +195,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (!line.StartsWith("*")) continue;
                 int comma = line.IndexOf(',');
                 string name = (comma < 0 ? line.Substring(1) : line.Substring(1, comma - 1)).Trim();
-                if (!WildMatch(name, ltName)) continue;
+                if (!EditorInput.Editor.WcMatch(name, ltName)) continue;
                 if (table.Has(name)) { duplicate = true; continue; }
                 table.Add(new LinetypeTableRecord { Name = name });
             }
             if (duplicate) throw new RtException(ErrorStatus.DuplicateKey);
         }
-
-        static bool WildMatch(string name, string patterns) => patterns.Split(',').Any(p =>
-            System.Text.RegularExpressions.Regex.IsMatch(name, "^" + System.Text.RegularExpressions.Regex.Escape(p.Trim())
-                .Replace("\\*", ".*").Replace("\\?", ".") + "$", System.Text.RegularExpressions.RegexOptions.IgnoreCase));
 
         // Copies the side database's model space into a new block definition called blockName.
         public ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase)

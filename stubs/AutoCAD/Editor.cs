@@ -125,8 +125,9 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             var pts = doc.Database.Entities(doc.Database.CurrentSpaceId).SelectMany(e => e.Outline()).SelectMany(c => c).ToList();
             if (pts.Count == 0) return;
-            double x0 = pts.Min(p => p.X), x1 = pts.Max(p => p.X), y0 = pts.Min(p => p.Y), y1 = pts.Max(p => p.Y);
-            SetCurrentView(new ViewTableRecord { CenterPoint = new Point2d((x0 + x1) / 2, (y0 + y1) / 2), Width = x1 - x0, Height = y1 - y0 });
+            var x = Extents3d.Of(pts);
+            Point3d a = x.MinPoint, b = x.MaxPoint;
+            SetCurrentView(new ViewTableRecord { CenterPoint = new Point2d((a.X + b.X) / 2, (a.Y + b.Y) / 2), Width = b.X - a.X, Height = b.Y - a.Y });
         }
 
         // ---- prompts: the answer is the next input line; null from Host.Ask means Esc ----
