@@ -141,8 +141,9 @@ namespace Tests
         }
 
         [Fact]
-        public void RotatingABlockInAnOpenedDrawingRewritesItsAngle()
+        public void RotatingABlockInAnOpenedDrawingRewritesItsAngleWhicheverEntityIsNewest()
         {
+            Draw.Pline("WATER_PIPE", 0, 30, 10, 30);
             Draw.SaveAs(Path.Combine(Path.GetTempPath(), "attrib-" + Guid.NewGuid().ToString("N"), "rotate.dwg"));
             b = Draw.Db.GetObjectId(false, b.Handle, 0);
             Host.Run("ROTATE\n" + b.Handle + "\n20,0\n90\n");

@@ -44,12 +44,13 @@ namespace Tests
             string dwg = CopyOfStartDrawing();
             var before = File.ReadAllLines(dwg);
 
-            Assert.Equal("Command: LOADTOOLS\nCommand: QSAVE\n", Start(dwg, "LoadTools\nQSAVE\n"));
+            // Opening creates the missing layers; LoadTools then finds them all.
+            Assert.Equal("\r CreateLayers.....:\nCommand: LOADTOOLS\nCommand: QSAVE\n", Start(dwg, "LoadTools\nQSAVE\n"));
 
-            // Every object comes back with its handle and fields; only the linetype table (acad.lin loaded) and
-            // the named objects dictionary (ESRI_FEATURES added) changed, as LoadTool does for an opened drawing.
+            // Every object comes back with its handle and fields; only the layer table (SERVICE_AREA added), the linetype
+            // table (acad.lin loaded) and the named objects dictionary (ESRI_FEATURES added) changed, as LoadTool does.
             var after = File.ReadAllLines(dwg);
-            Assert.Empty(before.Skip(2).Where(l => !l.StartsWith("4\t") && !l.StartsWith("5\t")).Except(after));
+            Assert.Empty(before.Skip(2).Where(l => !l.StartsWith("2\t") && !l.StartsWith("4\t") && !l.StartsWith("5\t")).Except(after));
             var db = new Database(false, true);
             db.ReadDwgFile(dwg, FileShare.ReadWrite, true, "");
             using (var tr = db.TransactionManager.StartTransaction())
@@ -58,6 +59,10 @@ namespace Tests
                 var features = (DBDictionary)tr.GetObject(nod.GetAt("ESRI_FEATURES"), OpenMode.ForRead);
                 Assert.True(features.Contains("WATER_PIPE") && features.Contains("VALVE") && features.Contains("SERVICE_AREA"));
                 Assert.True(((LinetypeTable)tr.GetObject(db.LinetypeTableId, OpenMode.ForRead)).Has("DASHED"));
+                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+                Assert.Equal(new[] { "WATER_PIPE 5 Continuous LineWeight050", "VALVE 1 Continuous LineWeight025", "SERVICE_AREA 4 DASHED LineWeight030" },
+                    new[] { "WATER_PIPE", "VALVE", "SERVICE_AREA" }.Where(layers.Has).Select(n => (LayerTableRecord)tr.GetObject(layers[n], OpenMode.ForRead)).Select(l =>
+                        l.Name + " " + l.Color.ColorIndex + " " + ((LinetypeTableRecord)tr.GetObject(l.LinetypeObjectId, OpenMode.ForRead)).Name + " " + l.LineWeight));
                 var pipe = (Polyline)tr.GetObject(db.GetObjectId(false, new Handle(0x13), 0), OpenMode.ForRead);
                 var rec = (Xrecord)tr.GetObject(((DBDictionary)tr.GetObject(pipe.ExtensionDictionary, OpenMode.ForRead)).GetAt("WATER_PIPE"), OpenMode.ForRead);
                 Assert.Equal("DIAMETER_MM|150", rec.Data.AsArray()[2].Value);

@@ -90,6 +90,12 @@ namespace Tests
                 "EnterLayoutInformation|Update DRG No & Revision History |RetriveData |Layout" },
                 items.Select(b => b.Name + "|" + b.HelpString + "|" + b.Macro + "|" + Path.GetFileNameWithoutExtension(Bitmap(b.Name))));
             Assert.All(items, b => Assert.True(File.Exists(Path.Combine(Path.GetTempPath(), Path.GetFileName(Bitmap(b.Name))))));
+            // All eight are on the screen, side by side, each showing its name beside its bitmap, none in an overflow.
+            var window = Ui.Window("SyroRioBars");
+            var strip = window.Controls.OfType<ToolStrip>().Single();
+            Assert.True(Screen.PrimaryScreen.WorkingArea.Contains(window.Bounds));
+            Assert.All(strip.Items.Cast<ToolStripItem>(), b => Assert.True(b.Placement == ToolStripItemPlacement.Main && b.Visible
+                && b.DisplayStyle == ToolStripItemDisplayStyle.ImageAndText && strip.ClientRectangle.Contains(b.Bounds), b.Text));
 
             Ui.Click("SyroRioBars", "Zoom to Handle");
             Assert.Contains("Command: Z2H", Host.Run(""));

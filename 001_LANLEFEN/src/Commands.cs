@@ -74,15 +74,13 @@ namespace LANLEFEN
                     LogManager.LogMessage("get All Layer of Documents ","");
                     List<string> LstLayers = commandFunctions.getAllLayerList(doc);
                     LogManager.LogMessage("layers info ready","");
-                    // Every path through the loop body ends in break, so only the first configured
-                    // layer name is checked. If that layer is missing, all configured layers are
-                    // passed to CreateLayers at once. An empty configuration skips both linetype
-                    // loading and layer creation.
+                    // Each configured layer name is checked in turn. At the first one missing, all
+                    // configured layers are passed to CreateLayers at once and the loop ends. An
+                    // empty configuration skips both linetype loading and layer creation.
                     foreach (var layer in LayerInfo.Keys)
                     {
-                        // This runs whenever the configuration has at least one layer, and always
-                        // before CreateLayers. The linetypes from acad.lin therefore exist by the
-                        // time the layers are created.
+                        // This runs for each layer checked, and always before CreateLayers. The
+                        // linetypes from acad.lin therefore exist by the time the layers are created.
                         LoadLinetypes();
                         if (!LstLayers.Contains(layer))
                         {
@@ -91,7 +89,6 @@ namespace LANLEFEN
                             LogManager.LogMessage("Finish Create Layers","");
                             break;
                         }
-                        break;
                     }
                     LogManager.LogMessage("Finish looping","");
                     // The palette is built only once and kept in a static field shared by all

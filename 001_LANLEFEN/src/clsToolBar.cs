@@ -72,9 +72,8 @@ namespace LANLEFEN
             // The command name is upper-cased so the match does not depend on case.
             if (e.GlobalCommandName.ToUpper() == "ROTATE" || e.GlobalCommandName.ToUpper() == "PROPERTIES")
             {
-                // SelectLast returns the most recently added entity, not the user's selection.
-                // Only its first object is used.
-                Entity acEnt = commandFunctions.ObjectIdToDbObject(doc, doc.Editor.SelectLast().Value[0].ObjectId) as Entity;
+                // SelectPrevious returns the objects the command worked on. Only the first is used.
+                Entity acEnt = commandFunctions.ObjectIdToDbObject(doc, doc.Editor.SelectPrevious().Value[0].ObjectId) as Entity;
                 Dictionary<string, List<string>> DicLayers = commandFunctions.DicLayerInfo(User_SyroRios.ExcelPath);
                 if (DicLayers.ContainsKey(acEnt.Layer))
                 {

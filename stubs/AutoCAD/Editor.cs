@@ -96,6 +96,7 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         readonly Document doc;
         List<ObjectId> implied = new List<ObjectId>();
+        internal List<ObjectId> previous = new List<ObjectId>();   // the last selection made at a prompt, by SELECT or by ROTATE
         Point2d viewCenter = new Point2d(0, 0);
         double viewWidth = 100, viewHeight = 100;
 
@@ -198,6 +199,7 @@ namespace Autodesk.AutoCAD.EditorInput
             var ids = found.Where(id => Matches((Entity)id.Object, filter)).ToList();
             if (found.Count > 0)
                 Host.Write("\n" + found.Count + " found" + (found.Count > ids.Count ? ", " + (found.Count - ids.Count) + " filtered out" : ""));
+            if (ids.Count > 0) previous = ids;
             return Result(ids);   // one answer is one pick or window: SingleOnly ends the prompt there, with all it found
         }
 
@@ -226,6 +228,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult SelectImplied() => Result(implied.Where(id => id.Object != null && !id.IsErased));
         public void SetImpliedSelection(ObjectId[] selectedObjects) => implied = selectedObjects.ToList();
         internal void ClearImplied() => implied = new List<ObjectId>();
+
+        public PromptSelectionResult SelectPrevious() => Result(previous.Where(id => id.Object != null && !id.IsErased));
 
         public PromptSelectionResult SelectLast()
         {

@@ -294,6 +294,7 @@ namespace AutoCADHost
             var ids = doc.Editor.ReadHandles(s).Distinct().ToArray();
             Write("\n" + ids.Length + " found");
             doc.Editor.SetImpliedSelection(ids);
+            doc.Editor.previous = ids.ToList();
             return true;
         }
 
@@ -305,6 +306,7 @@ namespace AutoCADHost
             ed.ClearImplied();
             if (sel.Status != PromptStatus.OK) sel = ed.GetSelection(new PromptSelectionOptions());
             if (sel.Status != PromptStatus.OK) return sel.Status != PromptStatus.Cancel;
+            ed.previous = sel.Value.GetObjectIds().ToList();   // its objects stay the previous selection
             var bp = ed.GetPoint("Specify base point: ");
             if (bp.Status != PromptStatus.OK) return bp.Status != PromptStatus.Cancel;
             double deg;

@@ -60,13 +60,14 @@ namespace Autodesk.AutoCAD.Interop
         }
     }
 
-    // A small window holding one button per item; a click sends the item's macro to the active drawing.
+    // A small window holding one button per item, in rows as wide as the screen, sized to show them all;
+    // a click sends the item's macro to the active drawing.
     public class AcadToolbar
     {
         readonly AcadToolbars owner;
         readonly List<AcadToolbarItem> items = new List<AcadToolbarItem>();
         internal readonly Form form;
-        internal readonly ToolStrip strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.Fill, ImageScalingSize = new Size(16, 16) };
+        internal readonly ToolStrip strip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, Dock = DockStyle.Fill, ImageScalingSize = new Size(16, 16), LayoutStyle = ToolStripLayoutStyle.Flow };
 
         internal AcadToolbar(AcadToolbars owner, string name)
         {
@@ -74,6 +75,7 @@ namespace Autodesk.AutoCAD.Interop
             Name = name;
             form = new Form { Text = name, FormBorderStyle = FormBorderStyle.FixedToolWindow, ShowInTaskbar = false, StartPosition = FormStartPosition.Manual, Location = new Point(0, 0), ClientSize = new Size(40, 30) };
             form.Controls.Add(strip);
+            strip.Layout += (s, e) => form.ClientSize = strip.GetPreferredSize(new Size(Screen.PrimaryScreen.WorkingArea.Width - (form.Width - form.ClientSize.Width), 0));
             form.FormClosing += (s, e) => { if (e.CloseReason == CloseReason.UserClosing) { e.Cancel = true; form.Hide(); } };
             form.Show();
         }
@@ -90,7 +92,6 @@ namespace Autodesk.AutoCAD.Interop
             var item = new AcadToolbarItem(Name, HelpString, Macro);
             items.Insert(i, item);
             strip.Items.Insert(i, item.button);
-            form.ClientSize = new Size(Math.Max(40, items.Count * 26 + 8), 30);
             return item;
         }
 
@@ -122,7 +123,7 @@ namespace Autodesk.AutoCAD.Interop
 
         public void GetBitmaps(out string SmallIconName, out string LargeIconName) { SmallIconName = small; LargeIconName = large; }
 
-        // Shows the small bitmap on the button (read through a stream so the file stays free).
+        // Shows the small bitmap beside the button's name (read through a stream so the file stays free).
         public void SetBitmaps(string SmallIconName, string LargeIconName)
         {
             small = SmallIconName; large = LargeIconName;
@@ -131,7 +132,7 @@ namespace Autodesk.AutoCAD.Interop
                 using (var fs = File.OpenRead(SmallIconName))
                 using (var img = Image.FromStream(fs))
                     button.Image = new Bitmap(img);
-                button.DisplayStyle = ToolStripItemDisplayStyle.Image;
+                button.DisplayStyle = ToolStripItemDisplayStyle.ImageAndText;
             }
             catch (Exception)
             {
