@@ -61,6 +61,20 @@ namespace Tests
         // The lines the checks wrote, between the report's head and its footer.
         static string[] Errors(string[] report) => report.Skip(2).TakeWhile(l => l != " ").ToArray();
 
+        // A single-check report's footer: the features the check looked at, on every layer, and the errors' share of them.
+        static void AssertTotals(string[] report, int features, string percent)
+        {
+            Assert.Contains("Total Features        : " + features, report);
+            Assert.Contains("Error Percent         : " + percent + "%", report);
+        }
+
+        // A valve and a service area beside the pipes: features on every configured layer.
+        static void OtherLayers()
+        {
+            Point(500, 500);
+            Draw.Pline("SERVICE_AREA", 500, 600, 600, 600, 600, 700);
+        }
+
         [Fact]
         public void ItemsShowTheirHelpAndSelectAllTogglesThemAll()
         {
@@ -82,7 +96,9 @@ namespace Tests
         {
             var zero = Draw.Pline(Pipe, 0, 0, 0.005, 0);
             Draw.Pline(Pipe, 0, 10, 50, 10);
+            OtherLayers();
             var report = Validate("Zero Length Entities");
+            AssertTotals(report, 4, "25");
             Assert.Equal(new[] { zero.Handle + " -------> WATER_PIPE entity length should not <= 0" }, Errors(report));
             Assert.Contains("Validation Execued     : Zero Length Entities", report);
             Assert.Contains("Total Errors Found    : 1", report);
@@ -97,7 +113,10 @@ namespace Tests
             var thin = Draw.Pline(Pipe, 0, 0, 50, 0);
             Draw.Record(thin, Pipe, "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|40");
             Draw.Record(Draw.Pline(Pipe, 0, 10, 50, 10), Pipe, Good);
-            Assert.Equal(new[] { thin.Handle + " -------> WATER_PIPE Pipe diameter below 50 mm" }, Errors(Validate("Invalid Features")));
+            OtherLayers();
+            var report = Validate("Invalid Features");
+            Assert.Equal(new[] { thin.Handle + " -------> WATER_PIPE Pipe diameter below 50 mm" }, Errors(report));
+            AssertTotals(report, 2, "50");   // only WATER_PIPE has checks
         }
 
         [Fact]
@@ -106,8 +125,10 @@ namespace Tests
             var a = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             var b = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             Draw.Pline(Pipe, 0, 0, 30, 0, 30, 40);
-            Assert.Equal(new[] { a.Handle + " -------> WATER_PIPE Duplicated", b.Handle + " -------> WATER_PIPE Duplicated" },
-                Errors(Validate("Duplicate Features")));
+            OtherLayers();
+            var report = Validate("Duplicate Features");
+            Assert.Equal(new[] { a.Handle + " -------> WATER_PIPE Duplicated", b.Handle + " -------> WATER_PIPE Duplicated" }, Errors(report));
+            AssertTotals(report, 5, "40");
         }
 
         [Fact]
@@ -143,7 +164,10 @@ namespace Tests
             var a = Point(100, 200);
             var b = Point(100, 200);
             Point(100, 210);
-            Assert.Equal(new[] { "VALVE of ID " + a.Handle + " is overlaped with  VALVE Of ID " + b.Handle }, Errors(Validate("Overlap Junctions")));
+            Draw.Pline(Pipe, 0, 0, 30, 0);
+            var report = Validate("Overlap Junctions");
+            Assert.Equal(new[] { "VALVE of ID " + a.Handle + " is overlaped with  VALVE Of ID " + b.Handle }, Errors(report));
+            AssertTotals(report, 3, "33.33");
         }
 
         [Fact]

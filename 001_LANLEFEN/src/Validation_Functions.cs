@@ -129,9 +129,9 @@ namespace LANLEFEN
                         }
                     }
                     // The key is "A-" plus the running error count. The value pairs the number of
-                    // objects selected on the layer last processed with the error count and
+                    // objects selected on the layers processed so far with the error count and
                     // CmpltChks.
-                    rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + Dupl_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(Objids.Count, new KeyValuePair<int, int>(Dupl_ErrCount, CmpltChks)));
+                    rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + Dupl_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(rtnval.Value.Key + Objids.Count, new KeyValuePair<int, int>(Dupl_ErrCount, CmpltChks)));
                 }
                 // This is a late-bound COM call on the AutoCAD application object.
                 dynamic AcadApp = Application.AcadApplication;
@@ -290,7 +290,7 @@ namespace LANLEFEN
                         }
                     }
                 }
-                rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + OverJunc_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(OverJunids.Count, new KeyValuePair<int, int>(OverJunc_ErrCount, CmpltChks)));
+                rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + OverJunc_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(ValvanixPoints.Count, new KeyValuePair<int, int>(OverJunc_ErrCount, CmpltChks)));
             }
             catch (System.Exception ex)
             {
@@ -342,7 +342,7 @@ namespace LANLEFEN
                             }
                         }
                     }
-                    rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + ZeroLen_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(Objids.Count, new KeyValuePair<int, int>(ZeroLen_ErrCount, CmpltChks)));
+                    rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + ZeroLen_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(rtnval.Value.Key + Objids.Count, new KeyValuePair<int, int>(ZeroLen_ErrCount, CmpltChks)));
                 }
             }
             catch (System.Exception ex)
@@ -377,6 +377,7 @@ namespace LANLEFEN
                     if (DicChecks.Count > 0)
                     {
                         List<ObjectId> Objids = commandFunctions.GetDrawingSel(Layer, "*");
+                        lstErrOids.AddRange(Objids);
                         Entity enty = commandFunctions.ObjectIdToDbObject(doc, Objids.FirstOrDefault()) as Entity;
                         Dictionary<string, string> dicXrecords = FrmXrecord.DicFlds(Layer, commandFunctions.DataTypeVal(User_SyroRios.ExcelPath));
                         DataTable DtValvanixValvanix = commandFunctions.GreateTable(dicXrecords);
