@@ -18,6 +18,16 @@ namespace Tests
             for (int i = 0; i + 1 < pairs.Length; i += 2) Row(form, pairs[i]).Cells[1].Value = pairs[i + 1];
         }
 
+        /// <summary>Clicks the field's value cell, picks the date in the picker shown over it and ends the cell's edit.</summary>
+        public static void PickDate(Form form, string field, System.DateTime date)
+        {
+            var grid = Ui.Find<DataGridView>(form, "DGVEditAttributes");
+            grid.CurrentCell = Row(form, field).Cells[1];
+            Ui.Invoke(form, "DGVEditAttributes_CellClick", new DataGridViewCellEventArgs(1, grid.CurrentCell.RowIndex));
+            grid.Controls.OfType<DateTimePicker>().Single().Value = date;
+            grid.EndEdit();
+        }
+
         public static void Submit(Form form) => Ui.Find<Button>(form, "btnSubmit").PerformClick();
         public static void Cancel(Form form) => Ui.Find<Button>(form, "btnCancel").PerformClick();
 

@@ -42,7 +42,7 @@ namespace Tests
             User_SyroRios.NodeInfo = "Service";
             Draw.Get<Polyline>(p).ColorIndex = 1;
             Form form = null;
-            Ui.Answer(f => { form = f; AttributeForm.Submitting("DIAMETER_MM", "200")(f); });
+            Ui.Answer(f => { form = f; AttributeForm.PickDate(f, "INSTALLDATE", new DateTime(2024, 3, 5)); AttributeForm.Submitting("DIAMETER_MM", "200")(f); });
             Host.Run("EditXrec\n" + p.Handle + "\n");
 
             Assert.Equal("WATER_PIPE", form.Text);
@@ -54,8 +54,10 @@ namespace Tests
             Assert.True(subtype.ReadOnly && AttributeForm.Row(form, "SUBMISSIONTYPE").ReadOnly && !AttributeForm.Row(form, "DIAMETER_MM").ReadOnly);
             Assert.Equal("", AttributeForm.Value(form, "DEPTH_M"));   // -9999 shows blank
 
-            Assert.Equal(PipeRecord.Select(r => r == "DIAMETER_MM|150" ? "DIAMETER_MM|200" : r), Draw.Values(p, "WATER_PIPE"));
-            AssertTyped(PipeTyped(200), p);
+            Assert.Equal(PipeRecord.Select(r => r == "DIAMETER_MM|150" ? "DIAMETER_MM|200" : r == "INSTALLDATE|" ? "INSTALLDATE|03/05/2024" : r), Draw.Values(p, "WATER_PIPE"));
+            var typed = PipeTyped(200);
+            typed["INSTALLDATE"] = "03/05/2024";
+            AssertTyped(typed, p);
             var pl = Draw.Get<Polyline>(p);
             Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));
             Assert.Empty(Ui.Boxes);

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -15,7 +14,7 @@ namespace Tests
     {
         const string Lay = "DrgRevisionHistory";
 
-        // Layout1 also filed as KeyPlanA0; its paper space holds the title texts and two revision rows at the Layout sheet's
+        // Layout1 also filed as KeyPlanA0 and, sorting before it, Cover; its paper space holds the title texts and two revision rows at the Layout sheet's
         // positions. Model space is left current, so the commands must switch to paper space themselves.
         static void KeyPlan()
         {
@@ -24,6 +23,7 @@ namespace Tests
             {
                 var d = (DBDictionary)tr.GetObject(Draw.Db.LayoutDictionaryId, OpenMode.ForWrite);
                 d.SetAt("KeyPlanA0", tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
+                d.SetAt("Cover", tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
                 tr.Commit();
             }
             AcApp.SetSystemVariable("TILEMODE", 0);
@@ -94,10 +94,8 @@ namespace Tests
                 g.CurrentCell = g[1, 2];
                 Ui.Invoke(f, "dataGridView1_CellClick", new DataGridViewCellEventArgs(1, 2));
                 clicked = (string)g[1, 2].Value;
-                // A date picked in the drop-down: the host's .NET raises TextChanged for it, Mono's picker does not.
-                var dtp = g.Controls.OfType<DateTimePicker>().Single();
-                dtp.Value = new DateTime(2024, 3, 5);
-                typeof(Control).GetMethod("OnTextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dtp, new object[] { EventArgs.Empty });
+                g.Controls.OfType<DateTimePicker>().Single().Value = new DateTime(2024, 3, 5);   // a date picked in the drop-down
+                g.EndEdit();
                 Ui.Find<TextBox>(f, "ProjectNoTxt").Text = "Water Main 2";
                 Ui.Invoke(f, "btnUpdate_Click");
                 open = f.Visible;

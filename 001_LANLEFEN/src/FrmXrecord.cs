@@ -1891,7 +1891,7 @@ namespace LANLEFEN
                                 _dtp.Size = new Size(oRectangle.Width, oRectangle.Height);
                                 _dtp.Location = new Point(oRectangle.X, oRectangle.Y);
                                 _dtp.CloseUp += new EventHandler(oDateTimePicker_CloseUp);
-                                _dtp.TextChanged += new EventHandler(dateTimePickerOnTextChange);
+                                _dtp.ValueChanged += new EventHandler(dateTimePickerOnTextChange);
                                 _dtp.Visible = true;
                                 _dtp.BringToFront();
                                 DGVEditAttributes[e.ColumnIndex, e.RowIndex].ErrorText = "";
@@ -1903,7 +1903,7 @@ namespace LANLEFEN
                     if (_dtp != null)
                     {
                         _dtp.CloseUp += new EventHandler(oDateTimePicker_CloseUp);
-                        _dtp.TextChanged += new EventHandler(dateTimePickerOnTextChange);
+                        _dtp.ValueChanged += new EventHandler(dateTimePickerOnTextChange);
                     }
 
 
@@ -1921,12 +1921,13 @@ namespace LANLEFEN
 
         /// <summary>
         /// Writes the picker text, in the MM/dd/yyyy format set on it, into the current cell, which
-        /// is the one clicked.
+        /// is the one clicked, and into its open editor, so ending the edit keeps it.
         /// </summary>
         private void dateTimePickerOnTextChange(object sender, EventArgs e)
         {
             DGVEditAttributes.CurrentCell.Value =
                 (sender as DateTimePicker).Text.ToString();
+            DGVEditAttributes.RefreshEdit();
         }
 
         /// <summary>

@@ -301,16 +301,16 @@ namespace SyroRio
                                         layoutName = item.Key;
                                         break;
                                     }
-                                    else
-                                    {
-                                        MessageBox.Show("Valvanix Template not found", "VALVANIX Toolbar");
-                                    }
                                 }
                                 if (!string.IsNullOrEmpty(layoutName))
                                 {
                                     // Every sheet size goes through the A0 routine. Sizes differ
                                     // only through the Excel rows for layoutName.
                                     UpdateForKeyPlanA0(acDoc, acTrans, LyrName, layoutName);
+                                }
+                                else
+                                {
+                                    MessageBox.Show("Valvanix Template not found", "VALVANIX Toolbar");
                                 }
                             }
                         }
@@ -2848,7 +2848,7 @@ namespace SyroRio
                     _dtp.Location = new Point(_Rectangle.X, _Rectangle.Y);
 
                     _dtp.CloseUp += new EventHandler(ODateTimePicker_CloseUp);
-                    _dtp.TextChanged += new EventHandler(dateTimePicker_OnTextChange);
+                    _dtp.ValueChanged += new EventHandler(dateTimePicker_OnTextChange);
 
                     _dtp.Visible = true;
                     // The cell is overwritten at once with the picker's value, so clicking a date
@@ -2859,7 +2859,7 @@ namespace SyroRio
                 if (_dtp != null)
                 {
                     _dtp.CloseUp += new EventHandler(ODateTimePicker_CloseUp);
-                    _dtp.TextChanged += new EventHandler(dateTimePicker_OnTextChange);
+                    _dtp.ValueChanged += new EventHandler(dateTimePicker_OnTextChange);
                 }
             }
             catch (System.Exception ex)
