@@ -59,10 +59,7 @@ namespace Tests
                 var features = (DBDictionary)tr.GetObject(nod.GetAt("ESRI_FEATURES"), OpenMode.ForRead);
                 Assert.True(features.Contains("WATER_PIPE") && features.Contains("VALVE") && features.Contains("SERVICE_AREA"));
                 Assert.True(((LinetypeTable)tr.GetObject(db.LinetypeTableId, OpenMode.ForRead)).Has("DASHED"));
-                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
-                Assert.Equal(new[] { "WATER_PIPE 5 Continuous LineWeight050", "VALVE 1 Continuous LineWeight025", "SERVICE_AREA 4 DASHED LineWeight030" },
-                    new[] { "WATER_PIPE", "VALVE", "SERVICE_AREA" }.Where(layers.Has).Select(n => (LayerTableRecord)tr.GetObject(layers[n], OpenMode.ForRead)).Select(l =>
-                        l.Name + " " + l.Color.ColorIndex + " " + ((LinetypeTableRecord)tr.GetObject(l.LinetypeObjectId, OpenMode.ForRead)).Name + " " + l.LineWeight));
+                StartupTests.AssertConfiguredLayers(db, tr);
                 var pipe = (Polyline)tr.GetObject(db.GetObjectId(false, new Handle(0x13), 0), OpenMode.ForRead);
                 var rec = (Xrecord)tr.GetObject(((DBDictionary)tr.GetObject(pipe.ExtensionDictionary, OpenMode.ForRead)).GetAt("WATER_PIPE"), OpenMode.ForRead);
                 Assert.Equal("DIAMETER_MM|150", rec.Data.AsArray()[2].Value);

@@ -112,10 +112,17 @@ namespace Tests
             {
                 var lt = (LinetypeTable)tr.GetObject(Draw.Db.LinetypeTableId, OpenMode.ForRead);
                 Assert.All(names, n => Assert.True(lt.Has(n), n));
-                Assert.Equal(new[] { "WATER_PIPE 5 Continuous LineWeight050", "VALVE 1 Continuous LineWeight025", "SERVICE_AREA 4 DASHED LineWeight030" },
-                    Configured.Select(n => Draw.LayerRecord(n)).Select(l => l.Name + " " + l.Color.ColorIndex + " "
-                        + ((LinetypeTableRecord)tr.GetObject(l.LinetypeObjectId, OpenMode.ForRead)).Name + " " + l.LineWeight));
+                AssertConfiguredLayers(Draw.Db, tr);
             }
+        }
+
+        /// <summary>The database holds every configured layer with the workbook's colour, linetype and lineweight.</summary>
+        internal static void AssertConfiguredLayers(Database db, Transaction tr)
+        {
+            var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+            Assert.Equal(new[] { "WATER_PIPE 5 Continuous LineWeight050", "VALVE 1 Continuous LineWeight025", "SERVICE_AREA 4 DASHED LineWeight030" },
+                Configured.Where(layers.Has).Select(n => (LayerTableRecord)tr.GetObject(layers[n], OpenMode.ForRead)).Select(l => l.Name + " "
+                    + l.Color.ColorIndex + " " + ((LinetypeTableRecord)tr.GetObject(l.LinetypeObjectId, OpenMode.ForRead)).Name + " " + l.LineWeight));
         }
 
         [Fact]
