@@ -125,10 +125,12 @@ namespace Tests
             var a = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             var b = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);
             Draw.Pline(Pipe, 0, 0, 30, 0, 30, 40);
+            Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20, 50, 20);   // runs on past a and b: no duplicate of them
+            Draw.Add(new Line(new Point3d(0, 0, 0), new Point3d(30, 0, 0)), Pipe);   // a line along their first leg
             OtherLayers();
             var report = Validate("Duplicate Features");
             Assert.Equal(new[] { a.Handle + " -------> WATER_PIPE Duplicated", b.Handle + " -------> WATER_PIPE Duplicated" }, Errors(report));
-            AssertTotals(report, 5, "40");
+            AssertTotals(report, 7, "28.57");
         }
 
         [Fact]

@@ -1262,8 +1262,8 @@ namespace LANLEFEN
                         // vertex sits at (4,0).
                         if (Coll1.Count == 2 && LstCorVals1.Count != 2)
                         {
-                            Polyline pLine = commandFunctions.ObjectIdToDbObject(doc, Targetoid) as Polyline;
-                            Point3d Middpoint = pLine.GetPointAtDist((pLine.Length / 2.000));
+                            Curve pLine = commandFunctions.ObjectIdToDbObject(doc, Targetoid) as Curve;
+                            Point3d Middpoint = pLine.GetPointAtDist((GetCurveLength(pLine) / 2.000));
                             Coll1.Add(Middpoint);
                         }
                         List<string> LstCorVals2 = new List<string>();
@@ -1289,9 +1289,9 @@ namespace LANLEFEN
                                     break;
                                 }
                                 isdup = true;
-                                if (!(lstOIDs.Contains(Targetoid)))
-                                    lstOIDs.Add(Targetoid);
                             }
+                            if (isdup && !(lstOIDs.Contains(Targetoid)))
+                                lstOIDs.Add(Targetoid);
                         }
                     }
                 }
