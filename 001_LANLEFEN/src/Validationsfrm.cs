@@ -136,9 +136,9 @@ namespace LANLEFEN
                     string sreport = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DWGPREFIX").ToString()
                         + Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("DWGNAME").ToString() + "_" + sreportname + ".txt";
                     sreport = sreport.Replace(".dwg", "");
+                    // This writer overwrites any earlier report with the same name.
+                    using (StreamWriter sw = new StreamWriter(sreport))
                     {
-                        // This writer overwrites any earlier report with the same name.
-                        StreamWriter sw = new StreamWriter(sreport);
                         sw.WriteLine("------------------------------------------------------------------------------------------");
                         sw.WriteLine(" ");
                         int err_count = 0;
@@ -149,78 +149,77 @@ namespace LANLEFEN
                         {
                             // Each check takes its own lock on the drawing, and that lock is
                             // released at the end of the same iteration.
-                            DocumentLock docLock = mdiActiveDocument.LockDocument();
-
-                            switch (lstitem.ToString())
+                            using (DocumentLock docLock = mdiActiveDocument.LockDocument())
                             {
+                                switch (lstitem.ToString())
+                                {
 
-                                case "Zero Length Entities":
+                                    case "Zero Length Entities":
 
-                                    GC.Collect();
-                                    // Each check returns its report text as Key and its feature
-                                    // count as Value.Key. Value.Value.Key holds the errors and
-                                    // Value.Value.Value the warnings.
-                                    var zerolength = Validation_Functions.CheckZeroLength(progressBar1, sw);
-                                    allvalidations = zerolength.Key;
-                                    // The feature, error and warning counts are overwritten by
-                                    // every check, so after the loop they hold only the last
-                                    // check's numbers. Only total_fcount adds up the errors across
-                                    // all checks.
-                                    total_tcount = zerolength.Value.Key;
-                                    err_count = zerolength.Value.Value.Key;
-                                    warnings_count = zerolength.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
-                                case "Invalid Features":
+                                        GC.Collect();
+                                        // Each check returns its report text as Key and its feature
+                                        // count as Value.Key. Value.Value.Key holds the errors and
+                                        // Value.Value.Value the warnings.
+                                        var zerolength = Validation_Functions.CheckZeroLength(progressBar1, sw);
+                                        allvalidations = zerolength.Key;
+                                        // The feature, error and warning counts are overwritten by
+                                        // every check, so after the loop they hold only the last
+                                        // check's numbers. Only total_fcount adds up the errors across
+                                        // all checks.
+                                        total_tcount = zerolength.Value.Key;
+                                        err_count = zerolength.Value.Value.Key;
+                                        warnings_count = zerolength.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
+                                    case "Invalid Features":
 
-                                    GC.Collect();
-                                    var invalid_Features = Validation_Functions.CheckInvalidFeatures(progressBar1, sw);
-                                    allvalidations = invalid_Features.Key;
-                                    total_tcount = invalid_Features.Value.Key;
-                                    err_count = invalid_Features.Value.Value.Key;
-                                    warnings_count = invalid_Features.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
+                                        GC.Collect();
+                                        var invalid_Features = Validation_Functions.CheckInvalidFeatures(progressBar1, sw);
+                                        allvalidations = invalid_Features.Key;
+                                        total_tcount = invalid_Features.Value.Key;
+                                        err_count = invalid_Features.Value.Value.Key;
+                                        warnings_count = invalid_Features.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
 
-                                case "Duplicate Features":
-                                    GC.Collect();
-                                    var dupfeatures = duplicateFeatures(progressBar1, sw);
-                                    allvalidations = dupfeatures.Key;
-                                    total_tcount = dupfeatures.Value.Key;
-                                    err_count = dupfeatures.Value.Value.Key;
-                                    warnings_count = dupfeatures.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
-                                case "Self-Intersections":
-                                    GC.Collect();
-                                    var SelfInt = CheckSelfInterSections(progressBar1, sw);
-                                    allvalidations = SelfInt.Key;
-                                    total_tcount = SelfInt.Value.Key;
-                                    err_count = SelfInt.Value.Value.Key;
-                                    warnings_count = SelfInt.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
-                                case "Attribute Validations":
-                                    GC.Collect();
-                                    var atr = CheckAttributes(progressBar1, sw);
-                                    allvalidations = atr.Key;
-                                    total_tcount = atr.Value.Key;
-                                    err_count = atr.Value.Value.Key;
-                                    warnings_count = atr.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
-                                case "Overlap Junctions":
-                                    GC.Collect();
-                                    var overlapedJunctions = Validation_Functions.CheckOverlapJunctions(progressBar1, sw);
-                                    allvalidations = overlapedJunctions.Key;
-                                    total_tcount = overlapedJunctions.Value.Key;
-                                    err_count = overlapedJunctions.Value.Value.Key;
-                                    warnings_count = overlapedJunctions.Value.Value.Value;
-                                    total_fcount = total_fcount + err_count;
-                                    break;
+                                    case "Duplicate Features":
+                                        GC.Collect();
+                                        var dupfeatures = duplicateFeatures(progressBar1, sw);
+                                        allvalidations = dupfeatures.Key;
+                                        total_tcount = dupfeatures.Value.Key;
+                                        err_count = dupfeatures.Value.Value.Key;
+                                        warnings_count = dupfeatures.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
+                                    case "Self-Intersections":
+                                        GC.Collect();
+                                        var SelfInt = CheckSelfInterSections(progressBar1, sw);
+                                        allvalidations = SelfInt.Key;
+                                        total_tcount = SelfInt.Value.Key;
+                                        err_count = SelfInt.Value.Value.Key;
+                                        warnings_count = SelfInt.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
+                                    case "Attribute Validations":
+                                        GC.Collect();
+                                        var atr = CheckAttributes(progressBar1, sw);
+                                        allvalidations = atr.Key;
+                                        total_tcount = atr.Value.Key;
+                                        err_count = atr.Value.Value.Key;
+                                        warnings_count = atr.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
+                                    case "Overlap Junctions":
+                                        GC.Collect();
+                                        var overlapedJunctions = Validation_Functions.CheckOverlapJunctions(progressBar1, sw);
+                                        allvalidations = overlapedJunctions.Key;
+                                        total_tcount = overlapedJunctions.Value.Key;
+                                        err_count = overlapedJunctions.Value.Value.Key;
+                                        warnings_count = overlapedJunctions.Value.Value.Value;
+                                        total_fcount = total_fcount + err_count;
+                                        break;
+                                }
                             }
-
-                            docLock.Dispose();
 
                         }
 
