@@ -176,7 +176,6 @@ namespace LANLEFEN
                     IList<string> HandilIds = GetDanglePoint3dCollection(Objids.ToArray(), cdbuff, doc);
                     if (HandilIds != null && HandilIds.Count > 0)
                     {
-                        int DngCount = 1;
                         foreach (string Handil in HandilIds)
                         {
                             // Handles that resolve to anything other than a Line, Polyline or
@@ -186,15 +185,15 @@ namespace LANLEFEN
                             if (DngEnt is Polyline || DngEnt is Line)
                             {
                                 SW.WriteLine(DngEnt.Handle.ToString() + " -------> " + DngEnt.Layer + " Dangle Error Found");
-                                DngCount++;
+                                Dng_ErrCount++;
                             }
                             if (DngEnt is BlockReference)
                             {
                                 SW.WriteLine(DngEnt.Handle.ToString() + " -------> " + DngEnt.Layer + " - " + (DngEnt as BlockReference).Name + " is not connected to the pipeline");
-                                DngCount++;
+                                Dng_ErrCount++;
                             }
                         }
-                        rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + DngCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(Objids.Count, new KeyValuePair<int, int>(DngCount, CmpltChks)));
+                        rtnval = new KeyValuePair<string, KeyValuePair<int, KeyValuePair<int, int>>>("A-" + Dng_ErrCount.ToString(), new KeyValuePair<int, KeyValuePair<int, int>>(Objids.Count, new KeyValuePair<int, int>(Dng_ErrCount, CmpltChks)));
                     }
                     // These view and system-variable settings run once for each layer, including
                     // layers with no dangles.
@@ -511,21 +510,23 @@ namespace LANLEFEN
                                 }
                                 // A transaction is opened for each curve because GetCurveBulges
                                 // opens Polyline2d vertices through it.
-                                Transaction tr = doc.TransactionManager.StartTransaction();
-                                Point3dCollection Pnt3Coll = GetCurveSelfInterSections(tr, pCurve);
-                                if (Pnt3Coll.Count > 0)
+                                using (Transaction tr = doc.TransactionManager.StartTransaction())
                                 {
-                                    for (int i = 0; i < Pnt3Coll.Count; i++)
+                                    Point3dCollection Pnt3Coll = GetCurveSelfInterSections(tr, pCurve);
+                                    if (Pnt3Coll.Count > 0)
                                     {
-                                        // Crossing points come from a 2D loop, so Z is always
-                                        // written as 0.000.
-                                        string XYP = Pnt3Coll[i].X.ToString("0.0000") + " - " + Pnt3Coll[i].Y.ToString("0.0000") + " - " + "0.000";
-                                        SW.WriteLine(ent.Handle.ToString() + " -------> " + ent.Layer + " found with Self-Intersection at [ " + XYP + " ]");
-                                        SelfInts_ErrCount++;
+                                        for (int i = 0; i < Pnt3Coll.Count; i++)
+                                        {
+                                            // Crossing points come from a 2D loop, so Z is always
+                                            // written as 0.000.
+                                            string XYP = Pnt3Coll[i].X.ToString("0.0000") + " - " + Pnt3Coll[i].Y.ToString("0.0000") + " - " + "0.000";
+                                            SW.WriteLine(ent.Handle.ToString() + " -------> " + ent.Layer + " found with Self-Intersection at [ " + XYP + " ]");
+                                            SelfInts_ErrCount++;
 
+                                        }
                                     }
+                                    tr.Commit();
                                 }
-                                tr.Commit();
                             }
                         }
                     }
@@ -1120,7 +1121,7 @@ namespace LANLEFEN
                             var lastPoint = Orpline.GetPointAtDist(Orpline.Length - 0.001);
                             ortRot = GetAngle(lastPoint, Orpline.EndPoint);
 
-                            var FirstPoint = Orpline.GetPointAtDist(0.001);
+                            var FirstPoint = Despline.GetPointAtDist(0.001);
                             EndRot = GetAngle(Despline.StartPoint, FirstPoint);
                             // Diameters are the keys, kept in ascending order. When both pipes
                             // share a diameter, only the incoming angle is stored and the result
@@ -1222,6 +1223,7 @@ namespace LANLEFEN
             catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message, "VALVANIX Toolbar");
+                ErrCont = ercnt;
             }
             return ErrCont;
         }
@@ -1592,10 +1594,17 @@ namespace LANLEFEN
             if ((pCurve is Polyline) || (pCurve is Polyline2d))
             {
                 Point3dCollection vertices = new Point3dCollection();
-                Polyline pline = (Polyline)pCurve;
-                for (int i = 0; i < pline.NumberOfVertices; i++)
+                Polyline pline = pCurve as Polyline;
+                for (int i = 0; pline != null && i < pline.NumberOfVertices; i++)
                 {
                     vertices.Add(pline.GetPoint3dAt(i));
+                }
+                // Polyline2d vertices are separate database objects, read through the caller's
+                // transaction.
+                if (pCurve is Polyline2d)
+                {
+                    foreach (ObjectId vID in (Polyline2d)pCurve)
+                        vertices.Add(((Vertex2d)tr.GetObject(vID, OpenMode.ForRead)).Position);
                 }
                 double len = GetCurveLength(pCurve);
                 Entity ent = (Entity)pCurve;
