@@ -1924,8 +1924,8 @@ namespace LANLEFEN
 
                                 pColl2.Add(new Point3d(560.16729089, 18.37692350, 0));
                                 pColl2.Add(new Point3d(574.00000000, 18.37692350, 0));
-                                pColl2.Add(new Point3d(560.16729089, 24.60164260, 0));
                                 pColl2.Add(new Point3d(574.00000000, 24.60164260, 0));
+                                pColl2.Add(new Point3d(560.16729089, 24.60164260, 0));
                                 pColl2.Add(new Point3d(560.16729089, 18.37692350, 0));
 
                                 pColl.Add(pColl1);
@@ -1988,30 +1988,32 @@ namespace LANLEFEN
                     {
                         foreach (ObjectId id in Drawing)
                         {
-                            DBText DrwTxt = commandFunctions.ObjectIdToDbObject(ddoc, id) as DBText;
+                            Entity DrwTxt = commandFunctions.ObjectIdToDbObject(ddoc, id) as Entity;
+                            string DrwStr = DrwTxt is MText ? (DrwTxt as MText).Text : (DrwTxt as DBText).TextString;
                             // The label itself is skipped, so every other text in the region is
                             // taken as a drawing number.
-                            if (DrwTxt.TextString.ToUpper() == "DRAWING NO:")
+                            if (DrwStr.ToUpper() == "DRAWING NO:")
                             {
                                 continue;
                             }
                             // The revision number is always read from the first text found in the
                             // second region.
-                            DBText RevNoTxt = commandFunctions.ObjectIdToDbObject(ddoc, Revisi[0]) as DBText;
+                            Entity RevNoTxt = commandFunctions.ObjectIdToDbObject(ddoc, Revisi[0]) as Entity;
+                            string RevStr = RevNoTxt is MText ? (RevNoTxt as MText).Text : (RevNoTxt as DBText).TextString;
                             // The layer name must match exactly, including case.
                             if (DrwTxt.Layer != "DrgRevisionHistory" || RevNoTxt.Layer != "DrgRevisionHistory")
                             {
                                 strw.WriteLine("Incorrect layer -------> DRG No/Rev No. should be on DrgRevisionHistory layer in KeyPlan layout");
                                 ErCount++;
-                                RevNum = DrwTxt.TextString;
+                                RevNum = RevStr;
                             }
                             if (DrwTxt.Layer == "DrgRevisionHistory")
                             {
-                                DrawingNum = DrwTxt.TextString;
+                                DrawingNum = DrwStr;
                             }
                             if (RevNoTxt.Layer == "DrgRevisionHistory")
                             {
-                                RevNum = RevNoTxt.TextString;
+                                RevNum = RevStr;
                             }
                         }
                     }

@@ -87,6 +87,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public Point3d Location { get; set; }
         public string Contents { get; set; } = "";
+        // The contents as plain text, one line per "\P".
+        public string Text => Contents.Replace("\\P", "\r\n");
         public double TextHeight { get; set; } = 0.2;
         public double Width { get; set; }
 
