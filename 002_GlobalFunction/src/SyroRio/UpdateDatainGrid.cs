@@ -1084,12 +1084,11 @@ namespace SyroRio
                                 else
                                 {
                                     // After an earlier error the duplicate message is not shown;
-                                    // the rest of this row's handling is skipped.
-                                    if (!isChk)
+                                    // the row still takes its line.
+                                    if (isChk)
                                     {
-                                        continue;
+                                        MessageBox.Show("Revision Number already existed", "VALVANIX Toolbar");
                                     }
-                                    MessageBox.Show("Revision Number already existed", "VALVANIX Toolbar");
                                     isChk = false;
                                 }
                             }
@@ -1587,136 +1586,128 @@ namespace SyroRio
                     //Create new rows to add existing information
                     for (int i = 0; i < lstObjId.Count; i++)
                     {
-                        // Rows are created only when three or fewer texts were found. With four or
-                        // more the grid stays empty and the read loop below does nothing.
-                        if (lstObjId.Count <= 3)
-                        {
-                            dataGridView1.Rows.Add();
-                        }
+                        dataGridView1.Rows.Add();
                     }
 
                     // Row i is read from the i-th band counted upward from the first one.
                     for (int i = 0; i < lstObjId.Count; i++)
                     {
-                        if (lstObjId.Count <= 3)
+                        for (int j = 0; j < 3; j++)
                         {
-                            for (int j = 0; j < 3; j++)
+                            if (j == 0)
                             {
-                                if (j == 0)
+                                string Val = "";
+                                Point3dCollection colPoints1 = new Point3dCollection();
+
+                                Point3d Q11 = new Point3d(recX1, recY, 0);
+                                Point3d Q12 = new Point3d(recX2, recY, 0);
+                                Point3d Q13 = new Point3d(recX2, txtY, 0);
+                                Point3d Q14 = new Point3d(recX1, txtY, 0);
+
+
+                                colPoints1.Add(Q11);
+                                colPoints1.Add(Q12);
+                                colPoints1.Add(Q13);
+                                colPoints1.Add(Q14);
+                                colPoints1.Add(Q11);
+
+                                List<ObjectId> lstObjIdRev = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints1);
+
+                                if (lstObjIdRev.Count > 0)
                                 {
-                                    string Val = "";
-                                    Point3dCollection colPoints1 = new Point3dCollection();
-
-                                    Point3d Q11 = new Point3d(recX1, recY, 0);
-                                    Point3d Q12 = new Point3d(recX2, recY, 0);
-                                    Point3d Q13 = new Point3d(recX2, txtY, 0);
-                                    Point3d Q14 = new Point3d(recX1, txtY, 0);
-
-
-                                    colPoints1.Add(Q11);
-                                    colPoints1.Add(Q12);
-                                    colPoints1.Add(Q13);
-                                    colPoints1.Add(Q14);
-                                    colPoints1.Add(Q11);
-
-                                    List<ObjectId> lstObjIdRev = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints1);
-
-                                    if (lstObjIdRev.Count > 0)
+                                    Entity ent = trans.GetObject(lstObjIdRev[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
                                     {
-                                        Entity ent = trans.GetObject(lstObjIdRev[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
+                                        DBText acText = ent as DBText;
 
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j].Value = Val;
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j].Value = Val;
 
-                                            //this is for revision number
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
-                                    }
-                                }
-                                if (j == 1)
-                                {
-                                    string Val = "";
-                                    Point3dCollection colPoints2 = new Point3dCollection();
-
-                                    // This window covers the description column, so its text goes
-                                    // to cell 2 rather than cell j.
-                                    Point3d Q21 = new Point3d(recX3, recY, 0);
-                                    Point3d Q22 = new Point3d(recX4, recY, 0);
-                                    Point3d Q23 = new Point3d(recX4, txtY, 0);
-                                    Point3d Q24 = new Point3d(recX3, txtY, 0);
-
-
-                                    colPoints2.Add(Q21);
-                                    colPoints2.Add(Q22);
-                                    colPoints2.Add(Q23);
-                                    colPoints2.Add(Q24);
-                                    colPoints2.Add(Q21);
-
-                                    List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints2);
-
-                                    if (lstObjIdLHM.Count > 0)
-                                    {
-                                        Entity ent = trans.GetObject(lstObjIdLHM[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
-
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j + 1].Value = Val;
-
-                                            //this is for description
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
-                                    }
-                                }
-                                if (j == 2)
-                                {
-                                    string Val = "";
-
-                                    Point3dCollection colPoints3 = new Point3dCollection();
-
-                                    // This window covers the date column and fills cell 1.
-                                    Point3d Q31 = new Point3d(recX2, recY, 0);
-                                    Point3d Q32 = new Point3d(recX3, recY, 0);
-                                    Point3d Q33 = new Point3d(recX3, txtY, 0);
-                                    Point3d Q34 = new Point3d(recX2, txtY, 0);
-
-
-                                    colPoints3.Add(Q31);
-                                    colPoints3.Add(Q32);
-                                    colPoints3.Add(Q33);
-                                    colPoints3.Add(Q34);
-                                    colPoints3.Add(Q31);
-
-                                    List<ObjectId> lstObjIdDE = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints3);
-
-                                    if (lstObjIdDE.Count > 0)
-                                    {
-                                        Entity ent = trans.GetObject(lstObjIdDE[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
-
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j - 1].Value = Val;
-                                            //this is for date
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
+                                        //this is for revision number
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
                                     }
                                 }
                             }
-                            //move to next line.
-                            recY = txtY;
-                            // Step to the next band. The pitch of 8 matches the Offval that
-                            // UpdateForKeyPlanA0 passes when writing.
-                            txtY = txtY + 8;
+                            if (j == 1)
+                            {
+                                string Val = "";
+                                Point3dCollection colPoints2 = new Point3dCollection();
+
+                                // This window covers the description column, so its text goes
+                                // to cell 2 rather than cell j.
+                                Point3d Q21 = new Point3d(recX3, recY, 0);
+                                Point3d Q22 = new Point3d(recX4, recY, 0);
+                                Point3d Q23 = new Point3d(recX4, txtY, 0);
+                                Point3d Q24 = new Point3d(recX3, txtY, 0);
+
+
+                                colPoints2.Add(Q21);
+                                colPoints2.Add(Q22);
+                                colPoints2.Add(Q23);
+                                colPoints2.Add(Q24);
+                                colPoints2.Add(Q21);
+
+                                List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints2);
+
+                                if (lstObjIdLHM.Count > 0)
+                                {
+                                    Entity ent = trans.GetObject(lstObjIdLHM[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
+                                    {
+                                        DBText acText = ent as DBText;
+
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j + 1].Value = Val;
+
+                                        //this is for description
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
+                                    }
+                                }
+                            }
+                            if (j == 2)
+                            {
+                                string Val = "";
+
+                                Point3dCollection colPoints3 = new Point3dCollection();
+
+                                // This window covers the date column and fills cell 1.
+                                Point3d Q31 = new Point3d(recX2, recY, 0);
+                                Point3d Q32 = new Point3d(recX3, recY, 0);
+                                Point3d Q33 = new Point3d(recX3, txtY, 0);
+                                Point3d Q34 = new Point3d(recX2, txtY, 0);
+
+
+                                colPoints3.Add(Q31);
+                                colPoints3.Add(Q32);
+                                colPoints3.Add(Q33);
+                                colPoints3.Add(Q34);
+                                colPoints3.Add(Q31);
+
+                                List<ObjectId> lstObjIdDE = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints3);
+
+                                if (lstObjIdDE.Count > 0)
+                                {
+                                    Entity ent = trans.GetObject(lstObjIdDE[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
+                                    {
+                                        DBText acText = ent as DBText;
+
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j - 1].Value = Val;
+                                        //this is for date
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
+                                    }
+                                }
+                            }
                         }
+                        //move to next line.
+                        recY = txtY;
+                        // Step to the next band. The pitch of 8 matches the Offval that
+                        // UpdateForKeyPlanA0 passes when writing.
+                        txtY = txtY + 8;
                     }
                 }
             }
