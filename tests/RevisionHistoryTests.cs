@@ -14,15 +14,15 @@ namespace Tests
     {
         const string Lay = "DrgRevisionHistory";
 
-        // Layout1 also filed as KeyPlanA0 and, sorting before it, Cover; its paper space holds the title texts and two revision rows at the Layout sheet's
-        // positions. Model space is left current, so the commands must switch to paper space themselves.
-        static void KeyPlan()
+        // Layout1 also filed as KeyPlanA0 (or the given name) and, sorting before it, Cover; its paper space holds the title texts and two revision rows
+        // at the Layout sheet's positions. Model space is left current, so the commands must switch to paper space themselves.
+        static void KeyPlan(string key = "KeyPlanA0")
         {
             Draw.New(Lay);
             using (var tr = Draw.Db.TransactionManager.StartTransaction())
             {
                 var d = (DBDictionary)tr.GetObject(Draw.Db.LayoutDictionaryId, OpenMode.ForWrite);
-                d.SetAt("KeyPlanA0", tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
+                d.SetAt(key, tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
                 d.SetAt("Cover", tr.GetObject(d.GetAt("Layout1"), OpenMode.ForWrite));
                 tr.Commit();
             }
@@ -152,6 +152,16 @@ namespace Tests
             Assert.Equal(new[] { "   Field Should not blank", "", "    Enter Date value(MM/DD/YYYY)" }, errors);
             Assert.Contains("Hydrants@1029.9338,359.3158/1.5", written);   // each row keeps its own line
             Assert.True(open);
+        }
+
+        [Fact]
+        public void AKeyLayoutWithoutLayoutRowsStillOpensTheDialog()
+        {
+            KeyPlan("KeyPlanA1");   // no rows in the Layout sheet: the drawing number is read at its usual position
+            string[] shown = null;
+            Ui.Answer(f => { shown = Shown(f); f.Close(); });
+            Host.Run("RetriveData\n");
+            Assert.Equal(new[] { "DWG-001", "", "", "" }, shown);
         }
 
         [Fact]

@@ -648,24 +648,24 @@ namespace SyroRio
                 // written rows.
                 PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 1.5, 8, layoutName);
 
-                // Project, car and sheet positions are optional. A missing Excel entry ends this
-                // inner block silently, and only those three fields are skipped.
+                // Project, car and sheet positions are optional. A missing Excel entry gives NaN
+                // and setData skips that field only.
                 try
                 {
                     //project no.
                     attributesPosition.TryGetValue("PROJECTNO", out list);
-                    double txtX6 = list[0];
-                    double txtY6 = list[1];
+                    double txtX6 = list?[0] ?? double.NaN;
+                    double txtY6 = list?[1] ?? double.NaN;
 
                     //car no.
                     attributesPosition.TryGetValue("CARNO", out list);
-                    double txtX7 = list[0];
-                    double txtY7 = list[1];
+                    double txtX7 = list?[0] ?? double.NaN;
+                    double txtY7 = list?[1] ?? double.NaN;
 
                     //sheet no.
                     attributesPosition.TryGetValue("SheetNO", out list);
-                    double txtX8 = list[0];
-                    double txtY8 = list[1];
+                    double txtX8 = list?[0] ?? double.NaN;
+                    double txtY8 = list?[1] ?? double.NaN;
 
                     //project title, car no  and sheet no update
                     UpdateProjectandCar(doc, txtX6, txtY6, txtX7, txtY7, txtX8, txtY8);
@@ -722,7 +722,7 @@ namespace SyroRio
         {
             // For each non-empty box, if exactly one text on DrgRevisionHistory crosses the buffer
             // around its point, that text is rewritten. With none or several, a new text is
-            // created at the point. An empty box writes nothing for its field.
+            // created at the point. An empty box, or a point of NaN, writes nothing for its field.
             try
             {
                 // This transaction is nested in the caller's, so its commit only lasts once the
@@ -731,7 +731,7 @@ namespace SyroRio
                 //
                 //update project number
                 //
-                if (!string.IsNullOrEmpty(ProjectNoTxt.Text))
+                if (!string.IsNullOrEmpty(ProjectNoTxt.Text) && !double.IsNaN(projNOpt.X))
                 {
                     Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
                     // Only DrgRevisionHistory text counts, so text on other layers near the point
@@ -788,7 +788,7 @@ namespace SyroRio
                 //
                 //update car number
                 //
-                if (!string.IsNullOrEmpty(CartextBox.Text))
+                if (!string.IsNullOrEmpty(CartextBox.Text) && !double.IsNaN(carNo.X))
                 {
                     Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
                     List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
@@ -835,7 +835,7 @@ namespace SyroRio
                 //
                 // update sheet number
                 //
-                if (!string.IsNullOrEmpty(SheetNotextBox.Text))
+                if (!string.IsNullOrEmpty(SheetNotextBox.Text) && !double.IsNaN(sheetNo.X))
                 {
                     // The sheet number always uses 2.5 for both search and height, whatever v is,
                     // matching the 2.5 that FillA0OtherAttributes reads with.
@@ -1170,11 +1170,11 @@ namespace SyroRio
                         Dictionary<string, List<double>> attributesPosition = GetAttributesPosition(layoutName);
                         List<double> list = new List<double>();
                         attributesPosition.TryGetValue("DRAWING NO", out list);
-                        // Fallback position, used when the Excel entry gives fewer than two
-                        // numbers.
+                        // Fallback position, used when the Excel sheet has no entry or it gives
+                        // fewer than two numbers.
                         Point3d Dwgpt = new Point3d(1104.3703, 47.9257, 0); //Attribute point
 
-                        if (list.Count >= 2)
+                        if (list != null && list.Count >= 2)
                         {
                             Dwgpt = new Point3d(list[0], list[1], 0); //Attribute point
                         }
@@ -1209,9 +1209,8 @@ namespace SyroRio
         private void FillA0OtherAttributes(Dictionary<string, List<double>> attributesPosition, Document Ndoc)
         {
             // Fills the project, car and sheet boxes from text near their Excel positions, using
-            // radii 6.5, 6.5 and 2.5 as in setData. A position with fewer than two numbers makes
-            // the search run around the origin. A key absent from Excel leaves list null, and the
-            // empty catch then ends the method with the later boxes unchanged.
+            // radii 6.5, 6.5 and 2.5 as in setData. A position absent from Excel or with fewer
+            // than two numbers makes the search run around the origin.
             try
             {
                 //attributes position
@@ -1220,7 +1219,7 @@ namespace SyroRio
                 //project no.
                 attributesPosition.TryGetValue("PROJECTNO", out list);
                 Point3d Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -1241,7 +1240,7 @@ namespace SyroRio
                 //car no.
                 attributesPosition.TryGetValue("CARNO", out list);
                 Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -1262,7 +1261,7 @@ namespace SyroRio
                 //sheet no.
                 attributesPosition.TryGetValue("SheetNO", out list);
                 Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -2431,23 +2430,22 @@ namespace SyroRio
 
                     for (int i = 3; i <= totalRows; i++)
                     {
-                        // A blank cell has a null Value and ToString on it throws. The catch then
-                        // returns the entries read so far, so a blank cell in columns A to E cuts
-                        // the result short at that row.
-                        if (worksheet.Cells[i, 1].Value.ToString().ToUpper() == LayoutName.ToUpper())
+                        // A blank cell reads as an empty string: a blank A or B skips the row,
+                        // a blank C, D or E counts as 0.
+                        if (Convert.ToString(worksheet.Cells[i, 1].Value).ToUpper() == LayoutName.ToUpper())
                         {
-                            if (!string.IsNullOrEmpty(worksheet.Cells[i, 2].Value.ToString()))
+                            if (!string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 2].Value)))
                             {
                                 List<double> positions = new List<double>();
                                 // Numbers are parsed with the current culture. Numeric cells
                                 // round-trip through ToString and Parse in that same culture, but
                                 // text cells must use the machine's decimal separator.
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 3].Value.ToString()) ? "0" : worksheet.Cells[i, 3].Value.ToString()));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 4].Value.ToString()) ? "0" : worksheet.Cells[i, 4].Value.ToString()));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 5].Value.ToString()) ? "0" : worksheet.Cells[i, 5].Value.ToString()));
+                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 3].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 3].Value)));
+                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 4].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 4].Value)));
+                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 5].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 5].Value)));
                                 // A second row with the same column B for this layout throws in
                                 // Add, and the catch drops every later row.
-                                attributesPosition.Add(worksheet.Cells[i, 2].Value.ToString(), positions);
+                                attributesPosition.Add(Convert.ToString(worksheet.Cells[i, 2].Value), positions);
                             }
                         }
                     }
