@@ -727,160 +727,162 @@ namespace SyroRio
             {
                 // This transaction is nested in the caller's, so its commit only lasts once the
                 // caller commits.
-                Transaction trans = doc.TransactionManager.StartTransaction();
-                //
-                //update project number
-                //
-                if (!string.IsNullOrEmpty(ProjectNoTxt.Text) && !double.IsNaN(projNOpt.X))
+                using (Transaction trans = doc.TransactionManager.StartTransaction())
                 {
-                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
-                    // Only DrgRevisionHistory text counts, so text on other layers near the point
-                    // is never taken over.
-                    List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                    string ProjNoVal = string.Empty;
-
-                    if (objId.Count == 1)
+                    //
+                    //update project number
+                    //
+                    if (!string.IsNullOrEmpty(ProjectNoTxt.Text) && !double.IsNaN(projNOpt.X))
                     {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
-                        if (NameTxt != null)
+                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
+                        // Only DrgRevisionHistory text counts, so text on other layers near the point
+                        // is never taken over.
+                        List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                        string ProjNoVal = string.Empty;
+
+                        if (objId.Count == 1)
                         {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            // SetDatabaseDefaults takes layer, linetype and similar settings from
-                            // the drawing's current values. Lineweight and colour are therefore
-                            // set ByLayer after it, not before.
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = ProjectNoTxt.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                // SetDatabaseDefaults takes layer, linetype and similar settings from
+                                // the drawing's current values. Lineweight and colour are therefore
+                                // set ByLayer after it, not before.
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = ProjectNoTxt.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            }
+                        }
+                        else
+                        {
+                            DBText txtProjNo = new DBText();
+                            txtProjNo.SetDatabaseDefaults();
+                            txtProjNo.Position = projNOpt;
+                            // Height equals the search radius v, which is 6.5 from
+                            // UpdateProjectandCar.
+                            txtProjNo.Height = v;
+                            txtProjNo.Layer = "DrgRevisionHistory";
+                            txtProjNo.TextString = ProjectNoTxt.Text;
+                            txtProjNo.LineWeight = LineWeight.ByLayer;
+                            txtProjNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtProjNo);
+                            trans.AddNewlyCreatedDBObject(txtProjNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            // ARIAL1 is applied only if the drawing already has that style; otherwise
+                            // the text keeps the style from SetDatabaseDefaults. Setting
+                            // Database.Textstyle also leaves ARIAL1 as the drawing's current style
+                            // after the dialog closes.
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtProjNo.TextStyleId = TStyle.ObjectId;
+                            }
                         }
                     }
-                    else
+                    //
+                    //update car number
+                    //
+                    if (!string.IsNullOrEmpty(CartextBox.Text) && !double.IsNaN(carNo.X))
                     {
-                        DBText txtProjNo = new DBText();
-                        txtProjNo.SetDatabaseDefaults();
-                        txtProjNo.Position = projNOpt;
-                        // Height equals the search radius v, which is 6.5 from
-                        // UpdateProjectandCar.
-                        txtProjNo.Height = v;
-                        txtProjNo.Layer = "DrgRevisionHistory";
-                        txtProjNo.TextString = ProjectNoTxt.Text;
-                        txtProjNo.LineWeight = LineWeight.ByLayer;
-                        txtProjNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                        Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
+                        List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
+                        string CarNoVal = string.Empty;
 
-                        acBlkTblRec.AppendEntity(txtProjNo);
-                        trans.AddNewlyCreatedDBObject(txtProjNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        // ARIAL1 is applied only if the drawing already has that style; otherwise
-                        // the text keeps the style from SetDatabaseDefaults. Setting
-                        // Database.Textstyle also leaves ARIAL1 as the drawing's current style
-                        // after the dialog closes.
-                        if (TStyleTbl.Has("ARIAL1"))
+                        if (objIdCar.Count == 1)
                         {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtProjNo.TextStyleId = TStyle.ObjectId;
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdCar[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = CartextBox.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            }
+                        }
+                        else
+                        {
+                            DBText txtCarNo = new DBText();
+                            txtCarNo.SetDatabaseDefaults();
+                            txtCarNo.Position = carNo;
+                            txtCarNo.Height = v;
+                            txtCarNo.Layer = "DrgRevisionHistory";
+                            txtCarNo.TextString = CartextBox.Text;
+                            txtCarNo.LineWeight = LineWeight.ByLayer;
+                            txtCarNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtCarNo);
+                            trans.AddNewlyCreatedDBObject(txtCarNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtCarNo.TextStyleId = TStyle.ObjectId;
+                            }
                         }
                     }
+                    //
+                    // update sheet number
+                    //
+                    if (!string.IsNullOrEmpty(SheetNotextBox.Text) && !double.IsNaN(sheetNo.X))
+                    {
+                        // The sheet number always uses 2.5 for both search and height, whatever v is,
+                        // matching the 2.5 that FillA0OtherAttributes reads with.
+                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(sheetNo, 2.5);
+                        List<ObjectId> objIdsheet = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                        string sheetVal = string.Empty;
+
+                        if (objIdsheet.Count == 1)
+                        {
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdsheet[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = SheetNotextBox.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            }
+                        }
+                        else
+                        {
+                            DBText txtSheetNo = new DBText();
+                            txtSheetNo.SetDatabaseDefaults();
+                            txtSheetNo.Position = sheetNo;
+                            txtSheetNo.Height = 2.5;
+                            txtSheetNo.Layer = "DrgRevisionHistory";
+                            txtSheetNo.TextString = SheetNotextBox.Text;
+                            txtSheetNo.LineWeight = LineWeight.ByLayer;
+                            txtSheetNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtSheetNo);
+                            trans.AddNewlyCreatedDBObject(txtSheetNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtSheetNo.TextStyleId = TStyle.ObjectId;
+                            }
+                        }
+                    }
+                    trans.Commit();
                 }
-                //
-                //update car number
-                //
-                if (!string.IsNullOrEmpty(CartextBox.Text) && !double.IsNaN(carNo.X))
-                {
-                    Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
-                    List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
-                    string CarNoVal = string.Empty;
-
-                    if (objIdCar.Count == 1)
-                    {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdCar[0]) as DBText;
-                        if (NameTxt != null)
-                        {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = CartextBox.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        }
-                    }
-                    else
-                    {
-                        DBText txtCarNo = new DBText();
-                        txtCarNo.SetDatabaseDefaults();
-                        txtCarNo.Position = carNo;
-                        txtCarNo.Height = v;
-                        txtCarNo.Layer = "DrgRevisionHistory";
-                        txtCarNo.TextString = CartextBox.Text;
-                        txtCarNo.LineWeight = LineWeight.ByLayer;
-                        txtCarNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        acBlkTblRec.AppendEntity(txtCarNo);
-                        trans.AddNewlyCreatedDBObject(txtCarNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        if (TStyleTbl.Has("ARIAL1"))
-                        {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtCarNo.TextStyleId = TStyle.ObjectId;
-                        }
-                    }
-                }
-                //
-                // update sheet number
-                //
-                if (!string.IsNullOrEmpty(SheetNotextBox.Text) && !double.IsNaN(sheetNo.X))
-                {
-                    // The sheet number always uses 2.5 for both search and height, whatever v is,
-                    // matching the 2.5 that FillA0OtherAttributes reads with.
-                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(sheetNo, 2.5);
-                    List<ObjectId> objIdsheet = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                    string sheetVal = string.Empty;
-
-                    if (objIdsheet.Count == 1)
-                    {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdsheet[0]) as DBText;
-                        if (NameTxt != null)
-                        {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = SheetNotextBox.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                        }
-                    }
-                    else
-                    {
-                        DBText txtSheetNo = new DBText();
-                        txtSheetNo.SetDatabaseDefaults();
-                        txtSheetNo.Position = sheetNo;
-                        txtSheetNo.Height = 2.5;
-                        txtSheetNo.Layer = "DrgRevisionHistory";
-                        txtSheetNo.TextString = SheetNotextBox.Text;
-                        txtSheetNo.LineWeight = LineWeight.ByLayer;
-                        txtSheetNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        acBlkTblRec.AppendEntity(txtSheetNo);
-                        trans.AddNewlyCreatedDBObject(txtSheetNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        if (TStyleTbl.Has("ARIAL1"))
-                        {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtSheetNo.TextStyleId = TStyle.ObjectId;
-                        }
-                    }
-                }
-                trans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -2421,31 +2423,33 @@ namespace SyroRio
                     FileInfo excelFile = new FileInfo(ExcelPath);
                     // Worksheets["Layout"] is null when the sheet does not exist, and the next
                     // line then throws into the catch, leaving the result empty.
-                    ExcelPackage package = new ExcelPackage(excelFile, Config.Instance().Password);
-                    ExcelWorksheet worksheet = package.Workbook.Worksheets["Layout"];
-                    // Dimension is null on an empty sheet, which also ends in the catch with no
-                    // entries.
-                    int totalRows = worksheet.Dimension.End.Row;
-                    int totalCols = worksheet.Dimension.End.Column;
-
-                    for (int i = 3; i <= totalRows; i++)
+                    using (ExcelPackage package = new ExcelPackage(excelFile, Config.Instance().Password))
                     {
-                        // A blank cell reads as an empty string: a blank A or B skips the row,
-                        // a blank C, D or E counts as 0.
-                        if (Convert.ToString(worksheet.Cells[i, 1].Value).ToUpper() == LayoutName.ToUpper())
+                        ExcelWorksheet worksheet = package.Workbook.Worksheets["Layout"];
+                        // Dimension is null on an empty sheet, which also ends in the catch with no
+                        // entries.
+                        int totalRows = worksheet.Dimension.End.Row;
+                        int totalCols = worksheet.Dimension.End.Column;
+
+                        for (int i = 3; i <= totalRows; i++)
                         {
-                            if (!string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 2].Value)))
+                            // A blank cell reads as an empty string: a blank A or B skips the row,
+                            // a blank C, D or E counts as 0.
+                            if (Convert.ToString(worksheet.Cells[i, 1].Value).ToUpper() == LayoutName.ToUpper())
                             {
-                                List<double> positions = new List<double>();
-                                // Numbers are parsed with the current culture. Numeric cells
-                                // round-trip through ToString and Parse in that same culture, but
-                                // text cells must use the machine's decimal separator.
-                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 3].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 3].Value)));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 4].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 4].Value)));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 5].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 5].Value)));
-                                // A second row with the same column B for this layout throws in
-                                // Add, and the catch drops every later row.
-                                attributesPosition.Add(Convert.ToString(worksheet.Cells[i, 2].Value), positions);
+                                if (!string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 2].Value)))
+                                {
+                                    List<double> positions = new List<double>();
+                                    // Numbers are parsed with the current culture. Numeric cells
+                                    // round-trip through ToString and Parse in that same culture, but
+                                    // text cells must use the machine's decimal separator.
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 3].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 3].Value)));
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 4].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 4].Value)));
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 5].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 5].Value)));
+                                    // A second row with the same column B for this layout throws in
+                                    // Add, and the catch drops every later row.
+                                    attributesPosition.Add(Convert.ToString(worksheet.Cells[i, 2].Value), positions);
+                                }
                             }
                         }
                     }
@@ -2511,26 +2515,28 @@ namespace SyroRio
                     if (key != "")
                     {
                         //make modification
-                        Transaction trans = doc.TransactionManager.StartTransaction();
-                        DBPoint acPoint = new DBPoint();  //pnt to be placed
-                        acPoint.Position = RevPt;
-                        // The point sits on DrgRevisionHistory, so the sweep in UpdateForKeyPlanA0
-                        // removes it on the next update along with the other text.
-                        acPoint.Layer = "DrgRevisionHistory";
+                        using (Transaction trans = doc.TransactionManager.StartTransaction())
+                        {
+                            DBPoint acPoint = new DBPoint();  //pnt to be placed
+                            acPoint.Position = RevPt;
+                            // The point sits on DrgRevisionHistory, so the sweep in UpdateForKeyPlanA0
+                            // removes it on the next update along with the other text.
+                            acPoint.Layer = "DrgRevisionHistory";
 
-                        BlkTRec.AppendEntity(acPoint);
-                        trans.AddNewlyCreatedDBObject(acPoint, true);
+                            BlkTRec.AppendEntity(acPoint);
+                            trans.AddNewlyCreatedDBObject(acPoint, true);
 
-                        acPoint.LineWeight = LineWeight.ByLayer;
-                        acPoint.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            acPoint.LineWeight = LineWeight.ByLayer;
+                            acPoint.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
 
-                        trans.Commit();
+                            trans.Commit();
 
                         
-                        // Create an entry in the point's Xrecord
-                        List<string> entvals = new List<string>() { "RevisionNo|" + key, "DrawingName|" + txtDwgName.Text };
+                            // Create an entry in the point's Xrecord
+                            List<string> entvals = new List<string>() { "RevisionNo|" + key, "DrawingName|" + txtDwgName.Text };
 
-                        clsXrecordFuncs.AddXRecord(acPoint, "DrgRevisionHistory", entvals, true, DxfCode.Text);
+                            clsXrecordFuncs.AddXRecord(acPoint, "DrgRevisionHistory", entvals, true, DxfCode.Text);
+                        }
                     }
                 }
                 updateDwgName(doc, DwgNamept, BlkTRec, txtht);
@@ -2548,66 +2554,68 @@ namespace SyroRio
             // radius Load reads the drawing number with.
             try
             {
-                Transaction trans = doc.TransactionManager.StartTransaction();
-                Point3dCollection crossPts = FN_Globle.GetCirBuffer(pnt, 1.5);
-                List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                string Mval = string.Empty;
-                if (objId.Count == 1)
+                using (Transaction trans = doc.TransactionManager.StartTransaction())
                 {
-                    DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
-                }
-
-                if (Mval != string.Empty)
-                {
-                    if (Mval != txtDwgName.Text)
+                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(pnt, 1.5);
+                    List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                    string Mval = string.Empty;
+                    if (objId.Count == 1)
                     {
-                        DialogResult result1 = MessageBox.Show("Are You sure that you would like Change Drawing Number", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                        if (result1 == DialogResult.Yes)
+                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
+                    }
+
+                    if (Mval != string.Empty)
+                    {
+                        if (Mval != txtDwgName.Text)
                         {
-                            if (DnameEnt != null)
+                            DialogResult result1 = MessageBox.Show("Are You sure that you would like Change Drawing Number", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                            if (result1 == DialogResult.Yes)
                             {
-                                DBText TxtString = trans.GetObject(DnameEnt.ObjectId, OpenMode.ForWrite) as DBText;
-                                TxtString.SetDatabaseDefaults();
-                                TxtString.TextString = txtDwgName.Text;
-                                TxtString.LineWeight = LineWeight.ByLayer;
-                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                if (DnameEnt != null)
+                                {
+                                    DBText TxtString = trans.GetObject(DnameEnt.ObjectId, OpenMode.ForWrite) as DBText;
+                                    TxtString.SetDatabaseDefaults();
+                                    TxtString.TextString = txtDwgName.Text;
+                                    TxtString.LineWeight = LineWeight.ByLayer;
+                                    TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                }
+                            }
+                            else if (result1 == DialogResult.No)
+                            {
+                                return;
                             }
                         }
-                        else if (result1 == DialogResult.No)
+                    }
+
+                    // By this point the sweep in UpdateForKeyPlanA0 has deleted what it selected on
+                    // this layer, so a new text is created at the configured DRAWING NO point.
+                    if (Mval == string.Empty)
+                    {
+                        DBText txtDwgNAme = new DBText();
+                        txtDwgNAme.SetDatabaseDefaults();
+                        txtDwgNAme.Position = pnt;
+                        txtDwgNAme.Height = txtHt;
+                        txtDwgNAme.Layer = "DrgRevisionHistory";
+                        txtDwgNAme.TextString = txtDwgName.Text;
+                        txtDwgNAme.LineWeight = LineWeight.ByLayer;
+                        txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                        BlkRec.AppendEntity(txtDwgNAme);
+                        trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
+
+                        //Fetching Text Style and setting to Existing txtStyle
+                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                        if (TStyleTbl.Has("ARIAL1"))
                         {
-                            return;
+                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                            TStyleTbl.UpgradeOpen();
+                            TStyle.Name = "ARIAL1";
+                            doc.Database.Textstyle = TStyle.ObjectId;
+                            txtDwgNAme.TextStyleId = TStyle.ObjectId;
                         }
                     }
+                    trans.Commit();
                 }
-
-                // By this point the sweep in UpdateForKeyPlanA0 has deleted what it selected on
-                // this layer, so a new text is created at the configured DRAWING NO point.
-                if (Mval == string.Empty)
-                {
-                    DBText txtDwgNAme = new DBText();
-                    txtDwgNAme.SetDatabaseDefaults();
-                    txtDwgNAme.Position = pnt;
-                    txtDwgNAme.Height = txtHt;
-                    txtDwgNAme.Layer = "DrgRevisionHistory";
-                    txtDwgNAme.TextString = txtDwgName.Text;
-                    txtDwgNAme.LineWeight = LineWeight.ByLayer;
-                    txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                    BlkRec.AppendEntity(txtDwgNAme);
-                    trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
-
-                    //Fetching Text Style and setting to Existing txtStyle
-                    TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                    if (TStyleTbl.Has("ARIAL1"))
-                    {
-                        TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                        TStyleTbl.UpgradeOpen();
-                        TStyle.Name = "ARIAL1";
-                        doc.Database.Textstyle = TStyle.ObjectId;
-                        txtDwgNAme.TextStyleId = TStyle.ObjectId;
-                    }
-                }
-                trans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -2798,6 +2806,7 @@ namespace SyroRio
                     try
                     {
                         dataGridView1.Controls.Remove(_dtp);
+                        _dtp.Dispose();
                         _dtp = null;
                     }
                     catch { }
@@ -2844,11 +2853,6 @@ namespace SyroRio
                     // cell whose text is not a valid date replaces it with the current date.
                     dataGridView1[e.ColumnIndex, e.RowIndex].Value = _dtp.Value.Month.ToString("00") + "/" + _dtp.Value.Day.ToString("00") + "/" + _dtp.Value.Year.ToString("0000");
                     dataGridView1[e.ColumnIndex, e.RowIndex].ErrorText = "";
-                }
-                if (_dtp != null)
-                {
-                    _dtp.CloseUp += new EventHandler(ODateTimePicker_CloseUp);
-                    _dtp.ValueChanged += new EventHandler(dateTimePicker_OnTextChange);
                 }
             }
             catch (System.Exception ex)
