@@ -339,12 +339,14 @@ namespace GlobalFunction.SS
             {
                 if (enty != null)
                 {
-                    Transaction AcTransaction = Adoc.TransactionManager.StartTransaction();
-                    // The entity is reopened by its id for writing, so the passed object only
-                    // supplies the id.
-                    Entity Ent = AcTransaction.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
-                    Ent.LinetypeId = LineStId;
-                    AcTransaction.Commit();
+                    using (Transaction AcTransaction = Adoc.TransactionManager.StartTransaction())
+                    {
+                        // The entity is reopened by its id for writing, so the passed object only
+                        // supplies the id.
+                        Entity Ent = AcTransaction.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
+                        Ent.LinetypeId = LineStId;
+                        AcTransaction.Commit();
+                    }
 
                 }
             }
@@ -394,8 +396,7 @@ namespace GlobalFunction.SS
             DBPoint ExPnt = null;
             try
             {
-                // If a step fails after the point is built, the transaction is not committed and
-                // the returned point is not in the database.
+                // If a step fails, the transaction is not committed and null is returned.
                 using (Transaction AcTrans = Doc.Database.TransactionManager.StartTransaction())
                 {
                     BlockTable AcBlkTbl = (BlockTable)AcTrans.GetObject(Doc.Database.BlockTableId, OpenMode.ForRead);
@@ -414,6 +415,7 @@ namespace GlobalFunction.SS
             }
             catch (System.Exception ex)
             {
+                ExPnt = null;
                 MessageBox.Show(ex.Message, "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             return ExPnt;
@@ -495,19 +497,19 @@ namespace GlobalFunction.SS
             {
                 // The document is locked so the erase can run from a form outside a command. Ids
                 // already erased are skipped.
-                DocumentLock loc = Doc.LockDocument();
-                if (objID.IsErased)
+                using (DocumentLock loc = Doc.LockDocument())
                 {
-                    loc.Dispose();
-                    return;
+                    if (objID.IsErased)
+                    {
+                        return;
+                    }
+                    using (Transaction tx = Doc.TransactionManager.StartTransaction())
+                    {
+                        DBObject obj = tx.GetObject(objID, OpenMode.ForWrite);
+                        obj.Erase();
+                        tx.Commit();
+                    }
                 }
-                using (Transaction tx = Doc.TransactionManager.StartTransaction())
-                {
-                    DBObject obj = tx.GetObject(objID, OpenMode.ForWrite);
-                    obj.Erase();
-                    tx.Commit();
-                }
-                loc.Dispose();
             }
             catch (System.Exception ex)
             {
