@@ -55,9 +55,8 @@ namespace GlobalFunction.SS
             }
         }
         /// <summary>
-        /// Collects objects on Lay that lie inside the polygon or cross its edge. The type filter
-        /// is always added here, with no empty-ShapeType branch as in the other two methods, so an
-        /// empty ShapeType is still sent as a type condition.
+        /// Collects objects on Lay that lie inside the polygon or cross its edge, limited to
+        /// entity type ShapeType unless ShapeType is empty.
         /// </summary>
         public static List<ObjectId> GetDrawingSel_CP(string Lay, string ShapeType,Point3dCollection Pntlist)
         {
@@ -69,9 +68,18 @@ namespace GlobalFunction.SS
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
                 Editor ed = doc.Editor;
                 List<ObjectId> objlist = new List<ObjectId>();                
-                TypedValue[] filterlist = new TypedValue[2];
-                filterlist[0] = new TypedValue((int)DxfCode.LayerName, Lay);
-                filterlist[1] = new TypedValue((int)DxfCode.Start, ShapeType);
+                TypedValue[] filterlist = null;
+                if (ShapeType != "")
+                {
+                    filterlist = new TypedValue[2];
+                    filterlist[0] = new TypedValue((int)DxfCode.LayerName, Lay);
+                    filterlist[1] = new TypedValue((int)DxfCode.Start, ShapeType);
+                }
+                else
+                {
+                    filterlist = new TypedValue[1];
+                    filterlist[0] = new TypedValue((int)DxfCode.LayerName, Lay);
+                }
                 SelectionFilter filter = new SelectionFilter(filterlist);
                 PromptSelectionResult res = ed.SelectCrossingPolygon(Pntlist,filter);
                 if (res.Status == PromptStatus.OK)
