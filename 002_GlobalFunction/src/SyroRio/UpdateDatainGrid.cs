@@ -1102,12 +1102,13 @@ namespace SyroRio
                         List<double> list = new List<double>();
 
                         attributesPosition.TryGetValue("DRAWING NO", out list);
-                        Point3d dwgNamept = new Point3d(list[0], list[1], 0); //illust
+                        // Without an entry, the fallback position that Load reads from.
+                        Point3d dwgNamept = list != null ? new Point3d(list[0], list[1], 0) : new Point3d(1104.3703, 47.9257, 0); //illust
 
                         // TryGetValue returns the list stored in attributesPosition, so Clear
                         // empties the DRAWING NO entry itself. The point above has already copied
                         // its numbers.
-                        list.Clear();
+                        list?.Clear();
                         attributesPosition.TryGetValue("REVGRID", out list);
                         Point3d revPt = new Point3d(list[0], list[1], 0); //illust
 
