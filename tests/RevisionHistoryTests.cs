@@ -91,7 +91,7 @@ namespace Tests
             {
                 var g = Grid(f);
                 g.Rows.Add("C", null, "Hydrants");
-                g.Rows.Add("D", "04/01/2024", "Meters");   // a fourth revision
+                g.Rows.Add("D", "04/01/2024", "Meters fitted on every service line");   // a fourth revision, with a long description
                 g.CurrentCell = g[1, 2];
                 Ui.Invoke(f, "dataGridView1_CellClick", new DataGridViewCellEventArgs(1, 2));
                 clicked = (string)g[1, 2].Value;
@@ -108,14 +108,14 @@ namespace Tests
                 "A@983.8714,343.3158/1.5", "01/15/2024@1004.0237,343.3158/1.5", "First issue@1029.9338,343.3158/1.5",
                 "B@983.8714,351.3158/1.5", "02/20/2024@1004.0237,351.3158/1.5", "Valves added@1029.9338,351.3158/1.5",
                 "C@983.8714,359.3158/1.5", "03/05/2024@1004.0237,359.3158/1.5", "Hydrants@1029.9338,359.3158/1.5",
-                "D@983.8714,367.3158/1.5", "04/01/2024@1004.0237,367.3158/1.5", "Meters@1029.9338,367.3158/1.5",
+                "D@983.8714,367.3158/1.5", "04/01/2024@1004.0237,367.3158/1.5", "Meters fitted on every service line@1029.9338,367.3158/1.5",
                 "point@983.8714,343.3158:RevisionNo|D,DrawingName|DWG-001", "DWG-001@1104.3703,47.9257/1.5",
                 "Water Main 2@985,75/6.5", "CAR-7@985,60/6.5", "S1@1150,47.9257/2.5" }, Sheet());
 
             string[] shown = null;
             Ui.Answer(f => { shown = Shown(f); f.Close(); });
             Host.Run("RetriveData\n");
-            Assert.Equal(new[] { "DWG-001", "Water Main 2", "CAR-7", "S1", "A|01/15/2024|First issue", "B|02/20/2024|Valves added", "C|03/05/2024|Hydrants", "D|04/01/2024|Meters" }, shown);
+            Assert.Equal(new[] { "DWG-001", "Water Main 2", "CAR-7", "S1", "A|01/15/2024|First issue", "B|02/20/2024|Valves added", "C|03/05/2024|Hydrants", "D|04/01/2024|Meters fitted on every service line" }, shown);
             Assert.Empty(Ui.Boxes);
         }
 

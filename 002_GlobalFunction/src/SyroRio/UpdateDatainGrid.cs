@@ -1637,7 +1637,8 @@ namespace SyroRio
                                 Point3dCollection colPoints2 = new Point3dCollection();
 
                                 // This window covers the description column, so its text goes
-                                // to cell 2 rather than cell j.
+                                // to cell 2 rather than cell j. It is a crossing window, so a
+                                // description running past its right edge is still read.
                                 Point3d Q21 = new Point3d(recX3, recY, 0);
                                 Point3d Q22 = new Point3d(recX4, recY, 0);
                                 Point3d Q23 = new Point3d(recX4, txtY, 0);
@@ -1650,7 +1651,7 @@ namespace SyroRio
                                 colPoints2.Add(Q24);
                                 colPoints2.Add(Q21);
 
-                                List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints2);
+                                List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", colPoints2);
 
                                 if (lstObjIdLHM.Count > 0)
                                 {
