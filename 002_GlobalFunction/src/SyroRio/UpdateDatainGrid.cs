@@ -648,24 +648,24 @@ namespace SyroRio
                 // written rows.
                 PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 1.5, 8, layoutName);
 
-                // Project, car and sheet positions are optional. A missing Excel entry ends this
-                // inner block silently, and only those three fields are skipped.
+                // Project, car and sheet positions are optional. A missing Excel entry gives NaN
+                // and setData skips that field only.
                 try
                 {
                     //project no.
                     attributesPosition.TryGetValue("PROJECTNO", out list);
-                    double txtX6 = list[0];
-                    double txtY6 = list[1];
+                    double txtX6 = list?[0] ?? double.NaN;
+                    double txtY6 = list?[1] ?? double.NaN;
 
                     //car no.
                     attributesPosition.TryGetValue("CARNO", out list);
-                    double txtX7 = list[0];
-                    double txtY7 = list[1];
+                    double txtX7 = list?[0] ?? double.NaN;
+                    double txtY7 = list?[1] ?? double.NaN;
 
                     //sheet no.
                     attributesPosition.TryGetValue("SheetNO", out list);
-                    double txtX8 = list[0];
-                    double txtY8 = list[1];
+                    double txtX8 = list?[0] ?? double.NaN;
+                    double txtY8 = list?[1] ?? double.NaN;
 
                     //project title, car no  and sheet no update
                     UpdateProjectandCar(doc, txtX6, txtY6, txtX7, txtY7, txtX8, txtY8);
@@ -722,165 +722,167 @@ namespace SyroRio
         {
             // For each non-empty box, if exactly one text on DrgRevisionHistory crosses the buffer
             // around its point, that text is rewritten. With none or several, a new text is
-            // created at the point. An empty box writes nothing for its field.
+            // created at the point. An empty box, or a point of NaN, writes nothing for its field.
             try
             {
                 // This transaction is nested in the caller's, so its commit only lasts once the
                 // caller commits.
-                Transaction trans = doc.TransactionManager.StartTransaction();
-                //
-                //update project number
-                //
-                if (!string.IsNullOrEmpty(ProjectNoTxt.Text))
+                using (Transaction trans = doc.TransactionManager.StartTransaction())
                 {
-                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
-                    // Only DrgRevisionHistory text counts, so text on other layers near the point
-                    // is never taken over.
-                    List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                    string ProjNoVal = string.Empty;
-
-                    if (objId.Count == 1)
+                    //
+                    //update project number
+                    //
+                    if (!string.IsNullOrEmpty(ProjectNoTxt.Text) && !double.IsNaN(projNOpt.X))
                     {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
-                        if (NameTxt != null)
+                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
+                        // Only DrgRevisionHistory text counts, so text on other layers near the point
+                        // is never taken over.
+                        List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                        string ProjNoVal = string.Empty;
+
+                        if (objId.Count == 1)
                         {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            // SetDatabaseDefaults takes layer, linetype and similar settings from
-                            // the drawing's current values. Lineweight and colour are therefore
-                            // set ByLayer after it, not before.
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = ProjectNoTxt.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                // SetDatabaseDefaults takes layer, linetype and similar settings from
+                                // the drawing's current values. Lineweight and colour are therefore
+                                // set ByLayer after it, not before.
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = ProjectNoTxt.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            }
+                        }
+                        else
+                        {
+                            DBText txtProjNo = new DBText();
+                            txtProjNo.SetDatabaseDefaults();
+                            txtProjNo.Position = projNOpt;
+                            // Height equals the search radius v, which is 6.5 from
+                            // UpdateProjectandCar.
+                            txtProjNo.Height = v;
+                            txtProjNo.Layer = "DrgRevisionHistory";
+                            txtProjNo.TextString = ProjectNoTxt.Text;
+                            txtProjNo.LineWeight = LineWeight.ByLayer;
+                            txtProjNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtProjNo);
+                            trans.AddNewlyCreatedDBObject(txtProjNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            // ARIAL1 is applied only if the drawing already has that style; otherwise
+                            // the text keeps the style from SetDatabaseDefaults. Setting
+                            // Database.Textstyle also leaves ARIAL1 as the drawing's current style
+                            // after the dialog closes.
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtProjNo.TextStyleId = TStyle.ObjectId;
+                            }
                         }
                     }
-                    else
+                    //
+                    //update car number
+                    //
+                    if (!string.IsNullOrEmpty(CartextBox.Text) && !double.IsNaN(carNo.X))
                     {
-                        DBText txtProjNo = new DBText();
-                        txtProjNo.SetDatabaseDefaults();
-                        txtProjNo.Position = projNOpt;
-                        // Height equals the search radius v, which is 6.5 from
-                        // UpdateProjectandCar.
-                        txtProjNo.Height = v;
-                        txtProjNo.Layer = "DrgRevisionHistory";
-                        txtProjNo.TextString = ProjectNoTxt.Text;
-                        txtProjNo.LineWeight = LineWeight.ByLayer;
-                        txtProjNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                        Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
+                        List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
+                        string CarNoVal = string.Empty;
 
-                        acBlkTblRec.AppendEntity(txtProjNo);
-                        trans.AddNewlyCreatedDBObject(txtProjNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        // ARIAL1 is applied only if the drawing already has that style; otherwise
-                        // the text keeps the style from SetDatabaseDefaults. Setting
-                        // Database.Textstyle also leaves ARIAL1 as the drawing's current style
-                        // after the dialog closes.
-                        if (TStyleTbl.Has("ARIAL1"))
+                        if (objIdCar.Count == 1)
                         {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtProjNo.TextStyleId = TStyle.ObjectId;
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdCar[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = CartextBox.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            }
+                        }
+                        else
+                        {
+                            DBText txtCarNo = new DBText();
+                            txtCarNo.SetDatabaseDefaults();
+                            txtCarNo.Position = carNo;
+                            txtCarNo.Height = v;
+                            txtCarNo.Layer = "DrgRevisionHistory";
+                            txtCarNo.TextString = CartextBox.Text;
+                            txtCarNo.LineWeight = LineWeight.ByLayer;
+                            txtCarNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtCarNo);
+                            trans.AddNewlyCreatedDBObject(txtCarNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtCarNo.TextStyleId = TStyle.ObjectId;
+                            }
                         }
                     }
+                    //
+                    // update sheet number
+                    //
+                    if (!string.IsNullOrEmpty(SheetNotextBox.Text) && !double.IsNaN(sheetNo.X))
+                    {
+                        // The sheet number always uses 2.5 for both search and height, whatever v is,
+                        // matching the 2.5 that FillA0OtherAttributes reads with.
+                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(sheetNo, 2.5);
+                        List<ObjectId> objIdsheet = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                        string sheetVal = string.Empty;
+
+                        if (objIdsheet.Count == 1)
+                        {
+                            DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdsheet[0]) as DBText;
+                            if (NameTxt != null)
+                            {
+                                DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
+                                TxtString.SetDatabaseDefaults();
+                                TxtString.TextString = SheetNotextBox.Text;
+                                TxtString.LineWeight = LineWeight.ByLayer;
+                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            }
+                        }
+                        else
+                        {
+                            DBText txtSheetNo = new DBText();
+                            txtSheetNo.SetDatabaseDefaults();
+                            txtSheetNo.Position = sheetNo;
+                            txtSheetNo.Height = 2.5;
+                            txtSheetNo.Layer = "DrgRevisionHistory";
+                            txtSheetNo.TextString = SheetNotextBox.Text;
+                            txtSheetNo.LineWeight = LineWeight.ByLayer;
+                            txtSheetNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                            acBlkTblRec.AppendEntity(txtSheetNo);
+                            trans.AddNewlyCreatedDBObject(txtSheetNo, true);
+
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            if (TStyleTbl.Has("ARIAL1"))
+                            {
+                                TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                                TStyleTbl.UpgradeOpen();
+                                TStyle.Name = "ARIAL1";
+                                doc.Database.Textstyle = TStyle.ObjectId;
+                                txtSheetNo.TextStyleId = TStyle.ObjectId;
+                            }
+                        }
+                    }
+                    trans.Commit();
                 }
-                //
-                //update car number
-                //
-                if (!string.IsNullOrEmpty(CartextBox.Text))
-                {
-                    Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
-                    List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
-                    string CarNoVal = string.Empty;
-
-                    if (objIdCar.Count == 1)
-                    {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdCar[0]) as DBText;
-                        if (NameTxt != null)
-                        {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = CartextBox.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        }
-                    }
-                    else
-                    {
-                        DBText txtCarNo = new DBText();
-                        txtCarNo.SetDatabaseDefaults();
-                        txtCarNo.Position = carNo;
-                        txtCarNo.Height = v;
-                        txtCarNo.Layer = "DrgRevisionHistory";
-                        txtCarNo.TextString = CartextBox.Text;
-                        txtCarNo.LineWeight = LineWeight.ByLayer;
-                        txtCarNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        acBlkTblRec.AppendEntity(txtCarNo);
-                        trans.AddNewlyCreatedDBObject(txtCarNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        if (TStyleTbl.Has("ARIAL1"))
-                        {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtCarNo.TextStyleId = TStyle.ObjectId;
-                        }
-                    }
-                }
-                //
-                // update sheet number
-                //
-                if (!string.IsNullOrEmpty(SheetNotextBox.Text))
-                {
-                    // The sheet number always uses 2.5 for both search and height, whatever v is,
-                    // matching the 2.5 that FillA0OtherAttributes reads with.
-                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(sheetNo, 2.5);
-                    List<ObjectId> objIdsheet = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                    string sheetVal = string.Empty;
-
-                    if (objIdsheet.Count == 1)
-                    {
-                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objIdsheet[0]) as DBText;
-                        if (NameTxt != null)
-                        {
-                            DBText TxtString = trans.GetObject(NameTxt.ObjectId, OpenMode.ForWrite) as DBText;
-                            TxtString.SetDatabaseDefaults();
-                            TxtString.TextString = SheetNotextBox.Text;
-                            TxtString.LineWeight = LineWeight.ByLayer;
-                            TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                        }
-                    }
-                    else
-                    {
-                        DBText txtSheetNo = new DBText();
-                        txtSheetNo.SetDatabaseDefaults();
-                        txtSheetNo.Position = sheetNo;
-                        txtSheetNo.Height = 2.5;
-                        txtSheetNo.Layer = "DrgRevisionHistory";
-                        txtSheetNo.TextString = SheetNotextBox.Text;
-                        txtSheetNo.LineWeight = LineWeight.ByLayer;
-                        txtSheetNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                        acBlkTblRec.AppendEntity(txtSheetNo);
-                        trans.AddNewlyCreatedDBObject(txtSheetNo, true);
-
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                        if (TStyleTbl.Has("ARIAL1"))
-                        {
-                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                            TStyleTbl.UpgradeOpen();
-                            TStyle.Name = "ARIAL1";
-                            doc.Database.Textstyle = TStyle.ObjectId;
-                            txtSheetNo.TextStyleId = TStyle.ObjectId;
-                        }
-                    }
-                }
-                trans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -1084,12 +1086,11 @@ namespace SyroRio
                                 else
                                 {
                                     // After an earlier error the duplicate message is not shown;
-                                    // the rest of this row's handling is skipped.
-                                    if (!isChk)
+                                    // the row still takes its line.
+                                    if (isChk)
                                     {
-                                        continue;
+                                        MessageBox.Show("Revision Number already existed", "VALVANIX Toolbar");
                                     }
-                                    MessageBox.Show("Revision Number already existed", "VALVANIX Toolbar");
                                     isChk = false;
                                 }
                             }
@@ -1101,12 +1102,13 @@ namespace SyroRio
                         List<double> list = new List<double>();
 
                         attributesPosition.TryGetValue("DRAWING NO", out list);
-                        Point3d dwgNamept = new Point3d(list[0], list[1], 0); //illust
+                        // Without an entry, the fallback position that Load reads from.
+                        Point3d dwgNamept = list != null ? new Point3d(list[0], list[1], 0) : new Point3d(1104.3703, 47.9257, 0); //illust
 
                         // TryGetValue returns the list stored in attributesPosition, so Clear
                         // empties the DRAWING NO entry itself. The point above has already copied
                         // its numbers.
-                        list.Clear();
+                        list?.Clear();
                         attributesPosition.TryGetValue("REVGRID", out list);
                         Point3d revPt = new Point3d(list[0], list[1], 0); //illust
 
@@ -1171,11 +1173,11 @@ namespace SyroRio
                         Dictionary<string, List<double>> attributesPosition = GetAttributesPosition(layoutName);
                         List<double> list = new List<double>();
                         attributesPosition.TryGetValue("DRAWING NO", out list);
-                        // Fallback position, used when the Excel entry gives fewer than two
-                        // numbers.
+                        // Fallback position, used when the Excel sheet has no entry or it gives
+                        // fewer than two numbers.
                         Point3d Dwgpt = new Point3d(1104.3703, 47.9257, 0); //Attribute point
 
-                        if (list.Count >= 2)
+                        if (list != null && list.Count >= 2)
                         {
                             Dwgpt = new Point3d(list[0], list[1], 0); //Attribute point
                         }
@@ -1210,9 +1212,8 @@ namespace SyroRio
         private void FillA0OtherAttributes(Dictionary<string, List<double>> attributesPosition, Document Ndoc)
         {
             // Fills the project, car and sheet boxes from text near their Excel positions, using
-            // radii 6.5, 6.5 and 2.5 as in setData. A position with fewer than two numbers makes
-            // the search run around the origin. A key absent from Excel leaves list null, and the
-            // empty catch then ends the method with the later boxes unchanged.
+            // radii 6.5, 6.5 and 2.5 as in setData. A position absent from Excel or with fewer
+            // than two numbers makes the search run around the origin.
             try
             {
                 //attributes position
@@ -1221,7 +1222,7 @@ namespace SyroRio
                 //project no.
                 attributesPosition.TryGetValue("PROJECTNO", out list);
                 Point3d Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -1242,7 +1243,7 @@ namespace SyroRio
                 //car no.
                 attributesPosition.TryGetValue("CARNO", out list);
                 Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -1263,7 +1264,7 @@ namespace SyroRio
                 //sheet no.
                 attributesPosition.TryGetValue("SheetNO", out list);
                 Pnopt = new Point3d();
-                if (list.Count >= 2)
+                if (list != null && list.Count >= 2)
                 {
                     Pnopt = new Point3d(list[0], list[1], 0);
                 }
@@ -1587,136 +1588,129 @@ namespace SyroRio
                     //Create new rows to add existing information
                     for (int i = 0; i < lstObjId.Count; i++)
                     {
-                        // Rows are created only when three or fewer texts were found. With four or
-                        // more the grid stays empty and the read loop below does nothing.
-                        if (lstObjId.Count <= 3)
-                        {
-                            dataGridView1.Rows.Add();
-                        }
+                        dataGridView1.Rows.Add();
                     }
 
                     // Row i is read from the i-th band counted upward from the first one.
                     for (int i = 0; i < lstObjId.Count; i++)
                     {
-                        if (lstObjId.Count <= 3)
+                        for (int j = 0; j < 3; j++)
                         {
-                            for (int j = 0; j < 3; j++)
+                            if (j == 0)
                             {
-                                if (j == 0)
+                                string Val = "";
+                                Point3dCollection colPoints1 = new Point3dCollection();
+
+                                Point3d Q11 = new Point3d(recX1, recY, 0);
+                                Point3d Q12 = new Point3d(recX2, recY, 0);
+                                Point3d Q13 = new Point3d(recX2, txtY, 0);
+                                Point3d Q14 = new Point3d(recX1, txtY, 0);
+
+
+                                colPoints1.Add(Q11);
+                                colPoints1.Add(Q12);
+                                colPoints1.Add(Q13);
+                                colPoints1.Add(Q14);
+                                colPoints1.Add(Q11);
+
+                                List<ObjectId> lstObjIdRev = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints1);
+
+                                if (lstObjIdRev.Count > 0)
                                 {
-                                    string Val = "";
-                                    Point3dCollection colPoints1 = new Point3dCollection();
-
-                                    Point3d Q11 = new Point3d(recX1, recY, 0);
-                                    Point3d Q12 = new Point3d(recX2, recY, 0);
-                                    Point3d Q13 = new Point3d(recX2, txtY, 0);
-                                    Point3d Q14 = new Point3d(recX1, txtY, 0);
-
-
-                                    colPoints1.Add(Q11);
-                                    colPoints1.Add(Q12);
-                                    colPoints1.Add(Q13);
-                                    colPoints1.Add(Q14);
-                                    colPoints1.Add(Q11);
-
-                                    List<ObjectId> lstObjIdRev = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints1);
-
-                                    if (lstObjIdRev.Count > 0)
+                                    Entity ent = trans.GetObject(lstObjIdRev[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
                                     {
-                                        Entity ent = trans.GetObject(lstObjIdRev[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
+                                        DBText acText = ent as DBText;
 
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j].Value = Val;
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j].Value = Val;
 
-                                            //this is for revision number
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
-                                    }
-                                }
-                                if (j == 1)
-                                {
-                                    string Val = "";
-                                    Point3dCollection colPoints2 = new Point3dCollection();
-
-                                    // This window covers the description column, so its text goes
-                                    // to cell 2 rather than cell j.
-                                    Point3d Q21 = new Point3d(recX3, recY, 0);
-                                    Point3d Q22 = new Point3d(recX4, recY, 0);
-                                    Point3d Q23 = new Point3d(recX4, txtY, 0);
-                                    Point3d Q24 = new Point3d(recX3, txtY, 0);
-
-
-                                    colPoints2.Add(Q21);
-                                    colPoints2.Add(Q22);
-                                    colPoints2.Add(Q23);
-                                    colPoints2.Add(Q24);
-                                    colPoints2.Add(Q21);
-
-                                    List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints2);
-
-                                    if (lstObjIdLHM.Count > 0)
-                                    {
-                                        Entity ent = trans.GetObject(lstObjIdLHM[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
-
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j + 1].Value = Val;
-
-                                            //this is for description
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
-                                    }
-                                }
-                                if (j == 2)
-                                {
-                                    string Val = "";
-
-                                    Point3dCollection colPoints3 = new Point3dCollection();
-
-                                    // This window covers the date column and fills cell 1.
-                                    Point3d Q31 = new Point3d(recX2, recY, 0);
-                                    Point3d Q32 = new Point3d(recX3, recY, 0);
-                                    Point3d Q33 = new Point3d(recX3, txtY, 0);
-                                    Point3d Q34 = new Point3d(recX2, txtY, 0);
-
-
-                                    colPoints3.Add(Q31);
-                                    colPoints3.Add(Q32);
-                                    colPoints3.Add(Q33);
-                                    colPoints3.Add(Q34);
-                                    colPoints3.Add(Q31);
-
-                                    List<ObjectId> lstObjIdDE = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints3);
-
-                                    if (lstObjIdDE.Count > 0)
-                                    {
-                                        Entity ent = trans.GetObject(lstObjIdDE[0], OpenMode.ForWrite) as Entity;
-                                        if (ent is DBText)
-                                        {
-                                            DBText acText = ent as DBText;
-
-                                            Val = acText.TextString;
-                                            dataGridView1.Rows[i].Cells[j - 1].Value = Val;
-                                            //this is for date
-                                            dataGridView1.Update();
-                                            dataGridView1.Refresh();
-                                        }
+                                        //this is for revision number
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
                                     }
                                 }
                             }
-                            //move to next line.
-                            recY = txtY;
-                            // Step to the next band. The pitch of 8 matches the Offval that
-                            // UpdateForKeyPlanA0 passes when writing.
-                            txtY = txtY + 8;
+                            if (j == 1)
+                            {
+                                string Val = "";
+                                Point3dCollection colPoints2 = new Point3dCollection();
+
+                                // This window covers the description column, so its text goes
+                                // to cell 2 rather than cell j. It is a crossing window, so a
+                                // description running past its right edge is still read.
+                                Point3d Q21 = new Point3d(recX3, recY, 0);
+                                Point3d Q22 = new Point3d(recX4, recY, 0);
+                                Point3d Q23 = new Point3d(recX4, txtY, 0);
+                                Point3d Q24 = new Point3d(recX3, txtY, 0);
+
+
+                                colPoints2.Add(Q21);
+                                colPoints2.Add(Q22);
+                                colPoints2.Add(Q23);
+                                colPoints2.Add(Q24);
+                                colPoints2.Add(Q21);
+
+                                List<ObjectId> lstObjIdLHM = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", colPoints2);
+
+                                if (lstObjIdLHM.Count > 0)
+                                {
+                                    Entity ent = trans.GetObject(lstObjIdLHM[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
+                                    {
+                                        DBText acText = ent as DBText;
+
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j + 1].Value = Val;
+
+                                        //this is for description
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
+                                    }
+                                }
+                            }
+                            if (j == 2)
+                            {
+                                string Val = "";
+
+                                Point3dCollection colPoints3 = new Point3dCollection();
+
+                                // This window covers the date column and fills cell 1.
+                                Point3d Q31 = new Point3d(recX2, recY, 0);
+                                Point3d Q32 = new Point3d(recX3, recY, 0);
+                                Point3d Q33 = new Point3d(recX3, txtY, 0);
+                                Point3d Q34 = new Point3d(recX2, txtY, 0);
+
+
+                                colPoints3.Add(Q31);
+                                colPoints3.Add(Q32);
+                                colPoints3.Add(Q33);
+                                colPoints3.Add(Q34);
+                                colPoints3.Add(Q31);
+
+                                List<ObjectId> lstObjIdDE = ClsSelection.GetDrawingSel_WP("DrgRevisionHistory", "Text", colPoints3);
+
+                                if (lstObjIdDE.Count > 0)
+                                {
+                                    Entity ent = trans.GetObject(lstObjIdDE[0], OpenMode.ForWrite) as Entity;
+                                    if (ent is DBText)
+                                    {
+                                        DBText acText = ent as DBText;
+
+                                        Val = acText.TextString;
+                                        dataGridView1.Rows[i].Cells[j - 1].Value = Val;
+                                        //this is for date
+                                        dataGridView1.Update();
+                                        dataGridView1.Refresh();
+                                    }
+                                }
+                            }
                         }
+                        //move to next line.
+                        recY = txtY;
+                        // Step to the next band. The pitch of 8 matches the Offval that
+                        // UpdateForKeyPlanA0 passes when writing.
+                        txtY = txtY + 8;
                     }
                 }
             }
@@ -2431,32 +2425,33 @@ namespace SyroRio
                     FileInfo excelFile = new FileInfo(ExcelPath);
                     // Worksheets["Layout"] is null when the sheet does not exist, and the next
                     // line then throws into the catch, leaving the result empty.
-                    ExcelPackage package = new ExcelPackage(excelFile, Config.Instance().Password);
-                    ExcelWorksheet worksheet = package.Workbook.Worksheets["Layout"];
-                    // Dimension is null on an empty sheet, which also ends in the catch with no
-                    // entries.
-                    int totalRows = worksheet.Dimension.End.Row;
-                    int totalCols = worksheet.Dimension.End.Column;
-
-                    for (int i = 3; i <= totalRows; i++)
+                    using (ExcelPackage package = new ExcelPackage(excelFile, Config.Instance().Password))
                     {
-                        // A blank cell has a null Value and ToString on it throws. The catch then
-                        // returns the entries read so far, so a blank cell in columns A to E cuts
-                        // the result short at that row.
-                        if (worksheet.Cells[i, 1].Value.ToString().ToUpper() == LayoutName.ToUpper())
+                        ExcelWorksheet worksheet = package.Workbook.Worksheets["Layout"];
+                        // Dimension is null on an empty sheet, which also ends in the catch with no
+                        // entries.
+                        int totalRows = worksheet.Dimension.End.Row;
+                        int totalCols = worksheet.Dimension.End.Column;
+
+                        for (int i = 3; i <= totalRows; i++)
                         {
-                            if (!string.IsNullOrEmpty(worksheet.Cells[i, 2].Value.ToString()))
+                            // A blank cell reads as an empty string: a blank A or B skips the row,
+                            // a blank C, D or E counts as 0.
+                            if (Convert.ToString(worksheet.Cells[i, 1].Value).ToUpper() == LayoutName.ToUpper())
                             {
-                                List<double> positions = new List<double>();
-                                // Numbers are parsed with the current culture. Numeric cells
-                                // round-trip through ToString and Parse in that same culture, but
-                                // text cells must use the machine's decimal separator.
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 3].Value.ToString()) ? "0" : worksheet.Cells[i, 3].Value.ToString()));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 4].Value.ToString()) ? "0" : worksheet.Cells[i, 4].Value.ToString()));
-                                positions.Add(double.Parse(string.IsNullOrEmpty(worksheet.Cells[i, 5].Value.ToString()) ? "0" : worksheet.Cells[i, 5].Value.ToString()));
-                                // A second row with the same column B for this layout throws in
-                                // Add, and the catch drops every later row.
-                                attributesPosition.Add(worksheet.Cells[i, 2].Value.ToString(), positions);
+                                if (!string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 2].Value)))
+                                {
+                                    List<double> positions = new List<double>();
+                                    // Numbers are parsed with the current culture. Numeric cells
+                                    // round-trip through ToString and Parse in that same culture, but
+                                    // text cells must use the machine's decimal separator.
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 3].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 3].Value)));
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 4].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 4].Value)));
+                                    positions.Add(double.Parse(string.IsNullOrEmpty(Convert.ToString(worksheet.Cells[i, 5].Value)) ? "0" : Convert.ToString(worksheet.Cells[i, 5].Value)));
+                                    // A second row with the same column B for this layout throws in
+                                    // Add, and the catch drops every later row.
+                                    attributesPosition.Add(Convert.ToString(worksheet.Cells[i, 2].Value), positions);
+                                }
                             }
                         }
                     }
@@ -2522,26 +2517,28 @@ namespace SyroRio
                     if (key != "")
                     {
                         //make modification
-                        Transaction trans = doc.TransactionManager.StartTransaction();
-                        DBPoint acPoint = new DBPoint();  //pnt to be placed
-                        acPoint.Position = RevPt;
-                        // The point sits on DrgRevisionHistory, so the sweep in UpdateForKeyPlanA0
-                        // removes it on the next update along with the other text.
-                        acPoint.Layer = "DrgRevisionHistory";
+                        using (Transaction trans = doc.TransactionManager.StartTransaction())
+                        {
+                            DBPoint acPoint = new DBPoint();  //pnt to be placed
+                            acPoint.Position = RevPt;
+                            // The point sits on DrgRevisionHistory, so the sweep in UpdateForKeyPlanA0
+                            // removes it on the next update along with the other text.
+                            acPoint.Layer = "DrgRevisionHistory";
 
-                        BlkTRec.AppendEntity(acPoint);
-                        trans.AddNewlyCreatedDBObject(acPoint, true);
+                            BlkTRec.AppendEntity(acPoint);
+                            trans.AddNewlyCreatedDBObject(acPoint, true);
 
-                        acPoint.LineWeight = LineWeight.ByLayer;
-                        acPoint.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                            acPoint.LineWeight = LineWeight.ByLayer;
+                            acPoint.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
 
-                        trans.Commit();
+                            trans.Commit();
 
                         
-                        // Create an entry in the point's Xrecord
-                        List<string> entvals = new List<string>() { "RevisionNo|" + key, "DrawingName|" + txtDwgName.Text };
+                            // Create an entry in the point's Xrecord
+                            List<string> entvals = new List<string>() { "RevisionNo|" + key, "DrawingName|" + txtDwgName.Text };
 
-                        clsXrecordFuncs.AddXRecord(acPoint, "DrgRevisionHistory", entvals, true, DxfCode.Text);
+                            clsXrecordFuncs.AddXRecord(acPoint, "DrgRevisionHistory", entvals, true, DxfCode.Text);
+                        }
                     }
                 }
                 updateDwgName(doc, DwgNamept, BlkTRec, txtht);
@@ -2559,66 +2556,68 @@ namespace SyroRio
             // radius Load reads the drawing number with.
             try
             {
-                Transaction trans = doc.TransactionManager.StartTransaction();
-                Point3dCollection crossPts = FN_Globle.GetCirBuffer(pnt, 1.5);
-                List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
-                string Mval = string.Empty;
-                if (objId.Count == 1)
+                using (Transaction trans = doc.TransactionManager.StartTransaction())
                 {
-                    DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
-                }
-
-                if (Mval != string.Empty)
-                {
-                    if (Mval != txtDwgName.Text)
+                    Point3dCollection crossPts = FN_Globle.GetCirBuffer(pnt, 1.5);
+                    List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
+                    string Mval = string.Empty;
+                    if (objId.Count == 1)
                     {
-                        DialogResult result1 = MessageBox.Show("Are You sure that you would like Change Drawing Number", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                        if (result1 == DialogResult.Yes)
+                        DBText NameTxt = FN_Globle.ObjectIdToDbObject(doc, objId[0]) as DBText;
+                    }
+
+                    if (Mval != string.Empty)
+                    {
+                        if (Mval != txtDwgName.Text)
                         {
-                            if (DnameEnt != null)
+                            DialogResult result1 = MessageBox.Show("Are You sure that you would like Change Drawing Number", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                            if (result1 == DialogResult.Yes)
                             {
-                                DBText TxtString = trans.GetObject(DnameEnt.ObjectId, OpenMode.ForWrite) as DBText;
-                                TxtString.SetDatabaseDefaults();
-                                TxtString.TextString = txtDwgName.Text;
-                                TxtString.LineWeight = LineWeight.ByLayer;
-                                TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                if (DnameEnt != null)
+                                {
+                                    DBText TxtString = trans.GetObject(DnameEnt.ObjectId, OpenMode.ForWrite) as DBText;
+                                    TxtString.SetDatabaseDefaults();
+                                    TxtString.TextString = txtDwgName.Text;
+                                    TxtString.LineWeight = LineWeight.ByLayer;
+                                    TxtString.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                }
+                            }
+                            else if (result1 == DialogResult.No)
+                            {
+                                return;
                             }
                         }
-                        else if (result1 == DialogResult.No)
+                    }
+
+                    // By this point the sweep in UpdateForKeyPlanA0 has deleted what it selected on
+                    // this layer, so a new text is created at the configured DRAWING NO point.
+                    if (Mval == string.Empty)
+                    {
+                        DBText txtDwgNAme = new DBText();
+                        txtDwgNAme.SetDatabaseDefaults();
+                        txtDwgNAme.Position = pnt;
+                        txtDwgNAme.Height = txtHt;
+                        txtDwgNAme.Layer = "DrgRevisionHistory";
+                        txtDwgNAme.TextString = txtDwgName.Text;
+                        txtDwgNAme.LineWeight = LineWeight.ByLayer;
+                        txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+
+                        BlkRec.AppendEntity(txtDwgNAme);
+                        trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
+
+                        //Fetching Text Style and setting to Existing txtStyle
+                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                        if (TStyleTbl.Has("ARIAL1"))
                         {
-                            return;
+                            TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
+                            TStyleTbl.UpgradeOpen();
+                            TStyle.Name = "ARIAL1";
+                            doc.Database.Textstyle = TStyle.ObjectId;
+                            txtDwgNAme.TextStyleId = TStyle.ObjectId;
                         }
                     }
+                    trans.Commit();
                 }
-
-                // By this point the sweep in UpdateForKeyPlanA0 has deleted what it selected on
-                // this layer, so a new text is created at the configured DRAWING NO point.
-                if (Mval == string.Empty)
-                {
-                    DBText txtDwgNAme = new DBText();
-                    txtDwgNAme.SetDatabaseDefaults();
-                    txtDwgNAme.Position = pnt;
-                    txtDwgNAme.Height = txtHt;
-                    txtDwgNAme.Layer = "DrgRevisionHistory";
-                    txtDwgNAme.TextString = txtDwgName.Text;
-                    txtDwgNAme.LineWeight = LineWeight.ByLayer;
-                    txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
-
-                    BlkRec.AppendEntity(txtDwgNAme);
-                    trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
-
-                    //Fetching Text Style and setting to Existing txtStyle
-                    TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
-                    if (TStyleTbl.Has("ARIAL1"))
-                    {
-                        TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
-                        TStyleTbl.UpgradeOpen();
-                        TStyle.Name = "ARIAL1";
-                        doc.Database.Textstyle = TStyle.ObjectId;
-                        txtDwgNAme.TextStyleId = TStyle.ObjectId;
-                    }
-                }
-                trans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -2809,6 +2808,7 @@ namespace SyroRio
                     try
                     {
                         dataGridView1.Controls.Remove(_dtp);
+                        _dtp.Dispose();
                         _dtp = null;
                     }
                     catch { }
@@ -2855,11 +2855,6 @@ namespace SyroRio
                     // cell whose text is not a valid date replaces it with the current date.
                     dataGridView1[e.ColumnIndex, e.RowIndex].Value = _dtp.Value.Month.ToString("00") + "/" + _dtp.Value.Day.ToString("00") + "/" + _dtp.Value.Year.ToString("0000");
                     dataGridView1[e.ColumnIndex, e.RowIndex].ErrorText = "";
-                }
-                if (_dtp != null)
-                {
-                    _dtp.CloseUp += new EventHandler(ODateTimePicker_CloseUp);
-                    _dtp.ValueChanged += new EventHandler(dateTimePicker_OnTextChange);
                 }
             }
             catch (System.Exception ex)
