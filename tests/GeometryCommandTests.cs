@@ -7,6 +7,7 @@ using Autodesk.AutoCAD.Geometry;
 using AutoCADHost;
 using LANLEFEN;
 using Xunit;
+using AcApp = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Tests
 {
@@ -25,7 +26,14 @@ namespace Tests
             var arc = Draw.Add(Draw.Polyline(new double[] { 0, 0, 2, 0 }, new double[] { 1, 0 }), "0");
             var straight = Draw.Pline("0", 0, 5, 3, 5);
             var line = Draw.Add(new Line(new Point3d(0, 9, 0), new Point3d(1, 9, 0)), "0");
+            var closed = Draw.Polyline(new double[] { 0, 100, 10, 100, 10, 110, 0, 110 }, new double[] { 0, 0, 0, 1 });
+            closed.Closed = true;   // its closing segment, (0,110) back to (0,100), is a half circle round (0,105)
+            var closedId = Draw.Add(closed, "0");
+            var settings = new[] { "OSMODE", "CMDECHO", "CMDDIA", "FILEDIA" };
+            var before = new object[] { 35, 1, 0, 0 };
+            for (int i = 0; i < settings.Length; i++) AcApp.SetSystemVariable(settings[i], before[i]);
             string output = Host.Run("Arc2PL\n" + arc.Handle + " " + straight.Handle + " " + line.Handle + "\n");
+            Assert.Equal(before, settings.Select(AcApp.GetSystemVariable));
 
             var v = Vertices(arc);
             Assert.Equal(31, v.Length);
@@ -36,6 +44,13 @@ namespace Tests
             Assert.Contains("1 filtered out", output);
             Assert.Contains("Gathering Polyline Information: 2/2", output);
             Assert.EndsWith("Total [1] Polyline Arcsegments are Converted to linesegments", output);
+
+            Host.Run("Arc2PL\n" + closedId.Handle + "\n");
+            v = Vertices(closedId);
+            Assert.Equal(4 + 155, v.Length);
+            Assert.False(Draw.Get<Polyline>(closedId).HasBulges);
+            Assert.All(v.Skip(4), p => Assert.True(p.X < 0 && Math.Abs(p.GetDistanceTo(new Point2d(0, 105)) - 5) < 1e-9));
+            Assert.True(v.Skip(3).Zip(v.Skip(4), (p, n) => n.Y < p.Y).All(x => x));   // in order from (0,110) down to (0,100)
         }
 
         [Fact]

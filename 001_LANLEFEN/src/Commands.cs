@@ -507,71 +507,78 @@ namespace LANLEFEN
             
             Document Doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Database db = Doc.Database;
-            DocumentLock acLckDocCur = Doc.LockDocument();
-            Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
-            ed.UpdateScreen();
-
-            using (Transaction tr = db.TransactionManager.StartTransaction())
+            // The settings the run changes are noted here and put back at the end.
+            object osmode = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("osmode");
+            object cmdecho = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("cmdecho");
+            object cmddia = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("cmddia");
+            object filedia = Autodesk.AutoCAD.ApplicationServices.Core.Application.GetSystemVariable("filedia");
+            using (DocumentLock acLckDocCur = Doc.LockDocument())
             {
-                // CMDECHO and OSMODE are set to 0 for the run. On exit OSMODE is left at 0, and
-                // CMDDIA and FILEDIA are set to 1 whatever they were before.
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("cmdecho", 0);
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("osmode", 0);
-                TypedValue[] acTypValAr = new TypedValue[1];
-                // The filter admits both LWPOLYLINE and old-style POLYLINE, but only lightweight
-                // Polyline objects are converted. The other kind is still counted in the progress
-                // line.
-                acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "lwpolyline,polyline"), 0);
-                SelectionFilter acSelFtr = new SelectionFilter(acTypValAr);
+                Editor ed = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+                ed.UpdateScreen();
 
-                //Get the selection set of line features having bulge
-                PromptSelectionResult psr = ed.GetSelection(acSelFtr);
-                int CountExPoly = 0;
-                int CountConPoly = 0;
-                if (psr.Status == PromptStatus.OK)
+                using (Transaction tr = db.TransactionManager.StartTransaction())
                 {
-                    SelectionSet PolyCollection = psr.Value;
-                    if (PolyCollection.Count > 0)
+                    // CMDECHO and OSMODE are set to 0 for the run. On exit they, CMDDIA and FILEDIA
+                    // get back the values they had before.
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("cmdecho", 0);
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("osmode", 0);
+                    TypedValue[] acTypValAr = new TypedValue[1];
+                    // The filter admits both LWPOLYLINE and old-style POLYLINE, but only lightweight
+                    // Polyline objects are converted. The other kind is still counted in the progress
+                    // line.
+                    acTypValAr.SetValue(new TypedValue((int)DxfCode.Start, "lwpolyline,polyline"), 0);
+                    SelectionFilter acSelFtr = new SelectionFilter(acTypValAr);
+
+                    //Get the selection set of line features having bulge
+                    PromptSelectionResult psr = ed.GetSelection(acSelFtr);
+                    int CountExPoly = 0;
+                    int CountConPoly = 0;
+                    if (psr.Status == PromptStatus.OK)
                     {
-                        // m stays 0, and Arc2LineSegments computes its own vertex count anyway.
-                        int m = 0;
-                        foreach (ObjectId objId in PolyCollection.GetObjectIds())
+                        SelectionSet PolyCollection = psr.Value;
+                        if (PolyCollection.Count > 0)
                         {
-                            DBObject PolyObj = tr.GetObject(objId, OpenMode.ForRead);
-                            if (PolyObj is Polyline)
+                            // m stays 0, and Arc2LineSegments computes its own vertex count anyway.
+                            int m = 0;
+                            foreach (ObjectId objId in PolyCollection.GetObjectIds())
                             {
-                                PolyObj.UpgradeOpen();
-                                Polyline Poly = PolyObj as Polyline;
-                                if (Poly.HasBulges)
+                                DBObject PolyObj = tr.GetObject(objId, OpenMode.ForRead);
+                                if (PolyObj is Polyline)
                                 {
-                                    Arc2LineSegments(Poly, m);
-                                    CountConPoly = CountConPoly + 1;
+                                    PolyObj.UpgradeOpen();
+                                    Polyline Poly = PolyObj as Polyline;
+                                    if (Poly.HasBulges)
+                                    {
+                                        Arc2LineSegments(Poly, m);
+                                        CountConPoly = CountConPoly + 1;
+                                    }
                                 }
+                                CountExPoly = CountExPoly + 1;
+                                // "\r" returns to the start of the line, so the progress count
+                                // overwrites itself.
+                                ed.WriteMessage("\rGathering Polyline Information: " + CountExPoly + "/" + PolyCollection.Count);
                             }
-                            CountExPoly = CountExPoly + 1;
-                            // "\r" returns to the start of the line, so the progress count
-                            // overwrites itself.
-                            ed.WriteMessage("\rGathering Polyline Information: " + CountExPoly + "/" + PolyCollection.Count);
+                        }
+                        else
+                        {
+                            ed.WriteMessage("\nNo Polyline Features Found in the drawing");
                         }
                     }
-                    else
-                    {
-                        ed.WriteMessage("\nNo Polyline Features Found in the drawing");
-                    }
-                }
                
-                if (CountConPoly > 0)
-                {
-                    ed.WriteMessage("\n");
-                    ed.WriteMessage("\nTotal [" + CountConPoly.ToString() + "] Polyline Arcsegments are Converted to linesegments");
+                    if (CountConPoly > 0)
+                    {
+                        ed.WriteMessage("\n");
+                        ed.WriteMessage("\nTotal [" + CountConPoly.ToString() + "] Polyline Arcsegments are Converted to linesegments");
+                    }
+                    tr.Commit();
                 }
-                tr.Commit();
             }
-            acLckDocCur.Dispose();
 
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("osmode", 0);
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("cmddia", 1);
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("filedia", 1);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("osmode", osmode);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("cmdecho", cmdecho);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("cmddia", cmddia);
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("filedia", filedia);
         }
             catch (System.Exception ex)
             {
@@ -594,10 +601,10 @@ namespace LANLEFEN
             {
                 Point3dCollection ps = GetCurveVertices(pPolyline);
                 int ct = ps.Count;
-                // Segments are walked from the last one, index NumberOfVertices-2, down to 0, so
-                // vertices inserted after vertex i never shift the indexes of segments still to be
-                // visited.
-                for (int i = pPolyline.NumberOfVertices - 2; i >= 0; i--)
+                // Segments are walked from the last one, index NumberOfVertices-2 (or the closing
+                // segment, NumberOfVertices-1, of a closed polyline), down to 0, so vertices
+                // inserted after vertex i never shift the indexes of segments still to be visited.
+                for (int i = pPolyline.Closed ? pPolyline.NumberOfVertices - 1 : pPolyline.NumberOfVertices - 2; i >= 0; i--)
                 {
                     if (pPolyline.GetBulgeAt(i) != 0)
                     {
