@@ -122,7 +122,7 @@ namespace Tests
             var a = Draw.Pline("0", 0, 0, 10, 5);
             var b = Draw.Pline("0", 20, -3, 25, 8);
             var c = Draw.Pline("0", 50, 50, 60, 60);
-            string output = Zoom(a.Handle + "|" + b.Handle + "|ZZ");
+            string output = Zoom(a.Handle + "| " + b.Handle + "|ZZ");
             Assert.Contains("View: centre (12.5,2.5), width 25, height 11", output);
             Assert.Contains("No entity is found with handle [ZZ]", output);
             Assert.True(Highlighted(a) && Highlighted(b) && !Highlighted(c));
@@ -135,7 +135,7 @@ namespace Tests
             Draw.New();
             var a = Draw.Pline("0", 0, 0, 10, 4);
             var b = Draw.Pline("0", 20, 0, 22, 6);
-            string output = Zoom(a.Handle + "," + b.Handle, "Next\nPrevious\n");   // then Esc twice
+            string output = Zoom(a.Handle + ", " + b.Handle, "Next\nPrevious\n");   // then Esc twice
             string viewA = "View: centre (5,2), width 10, height 4", viewB = "View: centre (21,3), width 2, height 6";
             var views = output.Split('\n').Where(l => l.StartsWith("View")).ToArray();
             Assert.Equal(new[] { viewA, viewB, viewA, viewB }, views);

@@ -98,7 +98,7 @@ namespace LANLEFEN
                         // Handles are hexadecimal, so "2F" becomes 47. Bad text, unknown handles
                         // and entities without extents all land in the catch, which only writes to
                         // the command line.
-                        Handle hn = new Handle(Convert.ToInt64(FR, 16));
+                        Handle hn = new Handle(Convert.ToInt64(FR.Trim(), 16));
                         // false means a missing handle is not created; the lookup fails instead.
                         ObjectId outputId = Db.GetObjectId(false, hn, 0);
                         
@@ -223,7 +223,7 @@ namespace LANLEFEN
         public static Entity GetEntityFrHandle(Autodesk.AutoCAD.DatabaseServices.Database db, Autodesk.AutoCAD.DatabaseServices.Transaction tr, string handle)
         {
             Entity rEnt = null;
-            Handle hn = new Handle(Convert.ToInt64(handle, 16));
+            Handle hn = new Handle(Convert.ToInt64(handle.Trim(), 16));
             ObjectId outputId = db.GetObjectId(false, hn, 0);
             DBObject obj = tr.GetObject(outputId, OpenMode.ForRead);
             // Throws InvalidCastException when the handle belongs to a non-entity object. Callers
