@@ -148,6 +148,7 @@ namespace Tests
             Draw.Pline("WATER_PIPE", 0, 30, 10, 30);
             Draw.SaveAs(Path.Combine(Path.GetTempPath(), "attrib-" + Guid.NewGuid().ToString("N"), "rotate.dwg"));
             b = Draw.Db.GetObjectId(false, b.Handle, 0);
+            Assert.EndsWith("Select objects: ", Host.Run("ROTATE\n\n"));   // nothing picked, nothing rotated: no error
             Host.Run("ROTATE\n" + b.Handle + "\n20,0\n90\n");
             Assert.Equal(new[] { "SUBTYPECD|1", "SUBMISSIONTYPE|1", "ANGLE|90", "SIZE_MM|-9999", "INSTALLDATE|" }, Draw.Values(b, "VALVE"));
             Assert.Equal(90.0, Draw.Attributes(b)["ANGLE"]);

@@ -66,14 +66,18 @@ namespace LANLEFEN
         }
 
 
-        private void MdiActiveDocumentCommandEndedRotate(object sender, CommandEventArgs e)
+        private static void MdiActiveDocumentCommandEndedRotate(object sender, CommandEventArgs e)
         {
             Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             // The command name is upper-cased so the match does not depend on case.
             if (e.GlobalCommandName.ToUpper() == "ROTATE" || e.GlobalCommandName.ToUpper() == "PROPERTIES")
             {
-                // SelectPrevious returns the objects the command worked on. Only the first is used.
-                Entity acEnt = commandFunctions.ObjectIdToDbObject(doc, doc.Editor.SelectPrevious().Value[0].ObjectId) as Entity;
+                // SelectPrevious returns the objects the command worked on. Only the first is used;
+                // when the command worked on none, nothing is done.
+                PromptSelectionResult previous = doc.Editor.SelectPrevious();
+                if (previous.Status != PromptStatus.OK)
+                    return;
+                Entity acEnt = commandFunctions.ObjectIdToDbObject(doc, previous.Value[0].ObjectId) as Entity;
                 Dictionary<string, List<string>> DicLayers = commandFunctions.DicLayerInfo(User_SyroRios.ExcelPath);
                 if (DicLayers.ContainsKey(acEnt.Layer))
                 {
