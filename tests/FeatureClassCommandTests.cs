@@ -58,10 +58,10 @@ namespace Tests
         }
 
         [Fact]
-        public void AddAppEventMakesADrawingOpenedLaterRunLoadToolOnceMore()
+        public void AddAppEventAfterStartUpStillRunsLoadToolOnceForADrawingOpenedLater()
         {
             Draw.New();
-            // The added run stays for the rest of the run: the other tests get the host's handlers back.
+            // The other tests get the host's handlers back, whatever the command leaves.
             var docs = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager;
             var created = typeof(DocumentCollection).GetField("DocumentCreated", BindingFlags.NonPublic | BindingFlags.Instance);
             var handlers = created.GetValue(docs);
@@ -72,9 +72,9 @@ namespace Tests
                 Host.Run("OPEN " + dwg + "\n");
 
                 Assert.Equal(dwg, Draw.Db.Filename);
-                // Each LoadTool run hooks its rotate handler to the drawing's CommandEnded.
+                // Each LoadTool run hooks its rotate handler to the drawing's CommandEnded; start-up has already added LoadTool.
                 var ended = (Delegate)typeof(Document).GetField("CommandEnded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Draw.Doc);
-                Assert.Equal(2, ended.GetInvocationList().Count(d => d.Method.Name == "MdiActiveDocumentCommandEndedRotate"));
+                Assert.Equal(1, ended.GetInvocationList().Count(d => d.Method.Name == "MdiActiveDocumentCommandEndedRotate"));
             }
             finally { created.SetValue(docs, handlers); }
         }

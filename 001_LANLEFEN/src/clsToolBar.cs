@@ -121,14 +121,15 @@ namespace LANLEFEN
         [CommandMethod("AddAppEvent")]
         public void AddAppEvent()
         {
-            // Each call adds another handler, so after N calls LoadTool runs N times for every new
-            // drawing and the toolbar is rebuilt that many times.
+            // The handler is taken off first, so LoadTool runs once for every new drawing however
+            // often this is called, and also after Initialize has added it.
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentCreated -= LoadTool;
             Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.DocumentCreated += LoadTool;
         }
 
 
 
-        private void LoadTool(object sender, EventArgs e)
+        private static void LoadTool(object sender, EventArgs e)
         {
             try
             {
