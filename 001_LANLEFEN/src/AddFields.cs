@@ -23,52 +23,54 @@ namespace LANLEFEN
 
             // The document is looked up from the database so it can be locked for the write.
             Document activeDoc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.GetDocument(acDB);
-            DocumentLock docLock = activeDoc.LockDocument();
-            using (Transaction tr = acDB.TransactionManager.StartTransaction())
+            // Released after the commit, so the lock covers the whole transaction, and also when
+            // a step throws.
+            using (DocumentLock docLock = activeDoc.LockDocument())
             {
-                // ForWrite creates any missing level of the path, so the result is never null
-                // here.
-                DBDictionary FCClassDic = OpenFeatureClassAttributeDictionary(acDB, LayName, tr, OpenMode.ForWrite);
-
-                foreach (string fieldName in DicFieldsInfo.Keys)
+                using (Transaction tr = acDB.TransactionManager.StartTransaction())
                 {
-                    List<string> attrDefFields = DicFieldsInfo[fieldName]; // [0] -> Type
-                    Xrecord Attrecord = new Xrecord();
+                    // ForWrite creates any missing level of the path, so the result is never null
+                    // here.
+                    DBDictionary FCClassDic = OpenFeatureClassAttributeDictionary(acDB, LayName, tr, OpenMode.ForWrite);
 
-                    // Type names are compared upper-cased, so "Date" and "date" match too. Dates
-                    // are kept as empty text.
-                    if (attrDefFields[0].ToUpper() == "STRING" || attrDefFields[0].ToUpper() == "DATE")
+                    foreach (string fieldName in DicFieldsInfo.Keys)
                     {
-                        Attrecord = new Xrecord();
-                        Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, ""));
-                        FCClassDic.SetAt(fieldName, Attrecord);
+                        List<string> attrDefFields = DicFieldsInfo[fieldName]; // [0] -> Type
+                        Xrecord Attrecord = new Xrecord();
 
-                        tr.AddNewlyCreatedDBObject(Attrecord, true);
-                    }
-                    else if (attrDefFields[0].ToUpper() == "INTEGER")
-                    {
-                        Attrecord = new Xrecord();
-                        // INTEGER uses Int32 with default 0. DOUBLE below uses Real with default
-                        // 0.0.
-                        Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
-                        FCClassDic.SetAt(fieldName, Attrecord);
+                        // Type names are compared upper-cased, so "Date" and "date" match too. Dates
+                        // are kept as empty text.
+                        if (attrDefFields[0].ToUpper() == "STRING" || attrDefFields[0].ToUpper() == "DATE")
+                        {
+                            Attrecord = new Xrecord();
+                            Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, ""));
+                            FCClassDic.SetAt(fieldName, Attrecord);
 
-                        tr.AddNewlyCreatedDBObject(Attrecord, true);
-                    }
-                    else if (attrDefFields[0].ToUpper() == "DOUBLE")
-                    {
-                        Attrecord = new Xrecord();
-                        Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0.0));
-                        FCClassDic.SetAt(fieldName, Attrecord);
+                            tr.AddNewlyCreatedDBObject(Attrecord, true);
+                        }
+                        else if (attrDefFields[0].ToUpper() == "INTEGER")
+                        {
+                            Attrecord = new Xrecord();
+                            // INTEGER uses Int32 with default 0. DOUBLE below uses Real with default
+                            // 0.0.
+                            Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
+                            FCClassDic.SetAt(fieldName, Attrecord);
 
-                        tr.AddNewlyCreatedDBObject(Attrecord, true);
+                            tr.AddNewlyCreatedDBObject(Attrecord, true);
+                        }
+                        else if (attrDefFields[0].ToUpper() == "DOUBLE")
+                        {
+                            Attrecord = new Xrecord();
+                            Attrecord.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0.0));
+                            FCClassDic.SetAt(fieldName, Attrecord);
+
+                            tr.AddNewlyCreatedDBObject(Attrecord, true);
+                        }
                     }
+
+                    tr.Commit();
                 }
-
-                tr.Commit();
             }
-            // Released only after the commit, so the lock covers the whole transaction.
-            docLock.Dispose();
         }
 
 

@@ -435,55 +435,58 @@ namespace LANLEFEN
                         // The value read from TopTransaction is discarded, and a new transaction
                         // is always started.
                         tr = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction();
-                        Dictionary<string, List<string>> LayerInfostrip = DicFieldInfo.DicFieldValues(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
-                        if (tr != null)
+                        using (tr)
                         {
-
-                            // Records are written under the entities' own layer, the one they are
-                            // read from. If that layer is not a key of the field table, AddXRecord
-                            // is skipped but SetOldXrecord still runs.
-                            string currentlayer = layer1;
-
-                            foreach (ObjectId id in AllEntity)
+                            Dictionary<string, List<string>> LayerInfostrip = DicFieldInfo.DicFieldValues(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
+                            if (tr != null)
                             {
 
-                                // The document is locked per entity because the command runs in
-                                // session context.
-                                using (doc.LockDocument())
-                                {
-                                    Dictionary<string, string> newDic = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
-                                    DBObject obj = tr.GetObject(id, OpenMode.ForRead);
-                                    if (obj != null)
-                                    {
-                                        List<string> equal_Annotation_Values = new List<string>();
+                                // Records are written under the entities' own layer, the one they are
+                                // read from. If that layer is not a key of the field table, AddXRecord
+                                // is skipped but SetOldXrecord still runs.
+                                string currentlayer = layer1;
 
-                                        IList<string> Annotations = commandFunctions.GetXrecord(obj, layer1);
-                                        if (Annotations.Count > 0)
-                                        {
-                                            foreach (string strrec in Annotations)
-                                            {
-                                                // Every entry, ANGLE included, is kept whole as "FIELD|value",
-                                                // the form SetOldXrecord reads.
-                                                string strcommit = strrec;
-                                                equal_Annotation_Values.Add(strcommit);
-                                            }
-                                        }
+                                foreach (ObjectId id in AllEntity)
+                                {
+
+                                    // The document is locked per entity because the command runs in
+                                    // session context.
+                                    using (doc.LockDocument())
+                                    {
+                                        Dictionary<string, string> newDic = new Dictionary<string, string>(StringComparer.InvariantCultureIgnoreCase);
+                                        DBObject obj = tr.GetObject(id, OpenMode.ForRead);
                                         if (obj != null)
                                         {
+                                            List<string> equal_Annotation_Values = new List<string>();
 
-                                            ObjectId extDic = obj.ExtensionDictionary;
-                                            Autodesk.AutoCAD.DatabaseServices.Entity chgentity = (Autodesk.AutoCAD.DatabaseServices.Entity)obj;
-
-                                            if (LayerInfostrip.ContainsKey(currentlayer))
+                                            IList<string> Annotations = commandFunctions.GetXrecord(obj, layer1);
+                                            if (Annotations.Count > 0)
                                             {
-                                                commandFunctions.AddXRecord(chgentity, currentlayer, equal_Annotation_Values, true, DxfCode.Text);
+                                                foreach (string strrec in Annotations)
+                                                {
+                                                    // Every entry, ANGLE included, is kept whole as "FIELD|value",
+                                                    // the form SetOldXrecord reads.
+                                                    string strcommit = strrec;
+                                                    equal_Annotation_Values.Add(strcommit);
+                                                }
                                             }
-                                            commandFunctions.SetOldXrecord(chgentity, doc, currentlayer, LayerInfo7);
+                                            if (obj != null)
+                                            {
+
+                                                ObjectId extDic = obj.ExtensionDictionary;
+                                                Autodesk.AutoCAD.DatabaseServices.Entity chgentity = (Autodesk.AutoCAD.DatabaseServices.Entity)obj;
+
+                                                if (LayerInfostrip.ContainsKey(currentlayer))
+                                                {
+                                                    commandFunctions.AddXRecord(chgentity, currentlayer, equal_Annotation_Values, true, DxfCode.Text);
+                                                }
+                                                commandFunctions.SetOldXrecord(chgentity, doc, currentlayer, LayerInfo7);
+                                            }
                                         }
                                     }
                                 }
+                                tr.Commit();
                             }
-                            tr.Commit();
                         }
                     }
                 }
@@ -1095,13 +1098,15 @@ namespace LANLEFEN
                             commandFunctions.SetOldXrecord(Entity1, Doc, Entity1.Layer, LayerInfo_7);
                             if (Entity1 is Polyline)
                             {
-                                Transaction Tr = Doc.TransactionManager.StartTransaction();
-                                // Entity1 was opened outside this transaction, so it is fetched
-                                // again for write before its linetype and lineweight change.
-                                Entity1 = Tr.GetObject(Entity1.ObjectId, OpenMode.ForWrite) as Entity;
-                                commandFunctions.ChangeLineStyle((BDObj as Entity).LinetypeId, Entity1, Doc);
-                                Entity1.LineWeight = (BDObj as Entity).LineWeight;
-                                Tr.Commit();
+                                using (Transaction Tr = Doc.TransactionManager.StartTransaction())
+                                {
+                                    // Entity1 was opened outside this transaction, so it is fetched
+                                    // again for write before its linetype and lineweight change.
+                                    Entity1 = Tr.GetObject(Entity1.ObjectId, OpenMode.ForWrite) as Entity;
+                                    commandFunctions.ChangeLineStyle((BDObj as Entity).LinetypeId, Entity1, Doc);
+                                    Entity1.LineWeight = (BDObj as Entity).LineWeight;
+                                    Tr.Commit();
+                                }
                             }
                         }
                     }

@@ -77,54 +77,55 @@ namespace LANLEFEN
                 {
                     Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.GetDocument(db);
                     // A single lock covers the transactions for every key and is released after
-                    // the loop.
-                    DocumentLock docLock = doc.LockDocument();
-                    foreach (string Key in DicLayInfo.Keys)
+                    // the loop, or when a key fails.
+                    using (DocumentLock docLock = doc.LockDocument())
                     {
-                        if (Key == "" || Key == null)
-                            continue;
-                        System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> AddInfo = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
-                        using (Transaction t = db.TransactionManager.StartTransaction())
+                        foreach (string Key in DicLayInfo.Keys)
                         {
-                            // Keys with no field info keep an empty, case-insensitive field map.
-                            // AddAttributeDefinitions still runs for them, with no fields.
-                            if (DicFieldsInfo.ContainsKey(Key))
+                            if (Key == "" || Key == null)
+                                continue;
+                            System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<string>> AddInfo = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
+                            using (Transaction t = db.TransactionManager.StartTransaction())
                             {
-                                AddInfo = DicFieldsInfo[Key];
+                                // Keys with no field info keep an empty, case-insensitive field map.
+                                // AddAttributeDefinitions still runs for them, with no fields.
+                                if (DicFieldsInfo.ContainsKey(Key))
+                                {
+                                    AddInfo = DicFieldsInfo[Key];
+                                }
+                                // LayInfo needs at least one item, and item 0 is the feature type. An
+                                // empty list throws, the message box shows it, and the remaining keys
+                                // are not processed.
+                                List<string> LayInfo = DicLayInfo[Key];
+
+
+
+                                outPutDict = OpenFeatureClassDictionary(db, Key, t, OpenMode.ForWrite);
+                                Xrecord xRec = new Xrecord();
+                                xRec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, LayInfo[0]));
+                                // SetAt replaces an entry of the same name, so running again
+                                // overwrites FeatureType instead of adding a second one.
+                                outPutDict.SetAt(FC_Type, xRec);
+                                t.AddNewlyCreatedDBObject(xRec, true);
+
+
+                                Xrecord xRec2 = new Xrecord();
+                                // The query record holds the layer name itself, stored under the
+                                // layer-name DXF code.
+                                xRec2.Data = new ResultBuffer(new TypedValue((int)DxfCode.LayerName, Key));
+                                outPutDict.SetAt(FC_Query, xRec2);
+                                t.AddNewlyCreatedDBObject(xRec2, true);
+
+                                t.Commit();
                             }
-                            // LayInfo needs at least one item, and item 0 is the feature type. An
-                            // empty list throws, the message box shows it, and the remaining keys
-                            // are not processed.
-                            List<string> LayInfo = DicLayInfo[Key];
 
-
-
-                            outPutDict = OpenFeatureClassDictionary(db, Key, t, OpenMode.ForWrite);
-                            Xrecord xRec = new Xrecord();
-                            xRec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, LayInfo[0]));
-                            // SetAt replaces an entry of the same name, so running again
-                            // overwrites FeatureType instead of adding a second one.
-                            outPutDict.SetAt(FC_Type, xRec);
-                            t.AddNewlyCreatedDBObject(xRec, true);
-
-
-                            Xrecord xRec2 = new Xrecord();
-                            // The query record holds the layer name itself, stored under the
-                            // layer-name DXF code.
-                            xRec2.Data = new ResultBuffer(new TypedValue((int)DxfCode.LayerName, Key));
-                            outPutDict.SetAt(FC_Query, xRec2);
-                            t.AddNewlyCreatedDBObject(xRec2, true);
-
-                            t.Commit();
-                        }
-
-                        // This runs after the commit, so the feature-class records are already
-                        // saved. A failure here does not undo them.
-                        AddFields.AddAttributeDefinitions(Key, AddInfo);
+                            // This runs after the commit, so the feature-class records are already
+                            // saved. A failure here does not undo them.
+                            AddFields.AddAttributeDefinitions(Key, AddInfo);
                         
+                        }
+                        return outPutDict;
                     }
-                    docLock.Dispose();
-                    return outPutDict;
                 }
             }
             catch (System.Exception ex)
