@@ -203,8 +203,8 @@ namespace LANLEFEN
         }
         /// <summary>
         /// Flips the GIS layers button between Bulb_On and Bulb_Off and updates its help text. The
-        /// bitmaps are loaded by file name from the user's temp folder. Any error inside the inner
-        /// try is swallowed by its empty catch.
+        /// bitmaps are loaded by file name from the user's temp folder. Any error is shown in a
+        /// message box.
         /// </summary>
         public void SetImageForButton()
         {
@@ -291,8 +291,9 @@ namespace LANLEFEN
                         }
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "VALVANIX Toolbar");
                 }
             }
             catch (System.Exception ex)
@@ -852,8 +853,9 @@ namespace LANLEFEN
                         }
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "VALVANIX Toolbar");
                 }
             }
             catch (System.Exception ex)
@@ -1254,8 +1256,9 @@ namespace LANLEFEN
 
                     }
                 }
-                catch
+                catch (System.Exception ex)
                 {
+                    System.Windows.Forms.MessageBox.Show(ex.Message, "VALVANIX Toolbar");
                 }
             }
             catch (System.Exception ex)
