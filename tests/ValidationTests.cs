@@ -120,6 +120,25 @@ namespace Tests
         }
 
         [Fact]
+        public void InvalidFeaturesOfACheckWithoutMessageGetTheDefaultMessage()
+        {
+            string xlsx = Path.Combine(Plugin.Dir001, "Configuration", "VALVANIX_CADTemplate_Configuration.xlsx");
+            File.Copy(xlsx, xlsx + ".bak", true);
+            try
+            {
+                using (var book = new OfficeOpenXml.ExcelPackage(new FileInfo(xlsx), Configuration.Instance().Password))
+                {
+                    book.Workbook.Worksheets["Validations"].Cells[2, 3].Value = null;
+                    book.Save(Configuration.Instance().Password);
+                }
+                var thin = Draw.Pline(Pipe, 0, 0, 50, 0);
+                Draw.Record(thin, Pipe, "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|40");
+                Assert.Equal(new[] { thin.Handle + " -------> WATER_PIPE Invalid features" }, Errors(Validate("Invalid Features")));
+            }
+            finally { File.Copy(xlsx + ".bak", xlsx, true); File.Delete(xlsx + ".bak"); }
+        }
+
+        [Fact]
         public void DuplicateFeatures()
         {
             var a = Draw.Pline(Pipe, 0, 0, 30, 0, 30, 20);

@@ -396,10 +396,10 @@ namespace LANLEFEN
                             // Layer names are compared without regard to case.
                             if (Name_Ld.ToUpper() == layName.ToUpper())
                             {
-                                string value_Check = (xlWorksheet.Cells[i, 2].Value).ToString();
+                                string value_Check = Convert.ToString(xlWorksheet.Cells[i, 2].Value);
                                 if (!string.IsNullOrEmpty(value_Check))
                                 {
-                                    string value_Msg = (xlWorksheet.Cells[i, 3].Value).ToString();
+                                    string value_Msg = Convert.ToString(xlWorksheet.Cells[i, 3].Value);
                                     // A repeated check text for the same layer throws here and
                                     // ends the read; checks already added are returned. An empty
                                     // message falls back to "Invalid features".
