@@ -652,91 +652,92 @@ namespace LANLEFEN
             {
                 Database db = acApp.DocumentManager.MdiActiveDocument.Database;
                 Document doc = acApp.DocumentManager.GetDocument(db);
-                DocumentLock docloc = doc.LockDocument();
-
-                using (Transaction tr = db.TransactionManager.StartTransaction())
+                using (DocumentLock docloc = doc.LockDocument())
                 {
-                    ObjectId dicid = Dobj.ExtensionDictionary;
-                    DBDictionary DbDic = tr.GetObject(dicid, OpenMode.ForWrite) as DBDictionary;
-                    try
-                    {
-                        // All typed fields are kept in the "ESRI_Attributes" sub-dictionary of the
-                        // object's extension dictionary, which is made on first use.
-                        if (!DbDic.Contains("ESRI_Attributes"))
-                        {
-                            DbDic.SetAt("ESRI_Attributes", xlist);
-                            tr.AddNewlyCreatedDBObject(xlist, true);
-                        }
-                        else
-                        {
-                            ObjectId xlistId = DbDic.GetAt("ESRI_Attributes");
-                            xlist = tr.GetObject(xlistId, OpenMode.ForWrite) as DBDictionary;
-                        }
-                    }
-                    catch (System.Exception)
-                    {
-                    }
 
-                    // Each entry is expected as "field|value". Fields not found in the mapping, or
-                    // with a type other than STRING, DATE, INTEGER or DOUBLE, are skipped.
-                    foreach (string fldInfo in Lstoldrec)
+                    using (Transaction tr = db.TransactionManager.StartTransaction())
                     {
-                        string[] FldArr = fldInfo.Split(new char[] { '|' });
-                        List<string> strLis = new List<string>();
-                        if (DicDtypInfo.ContainsKey(FldArr[0]))
+                        ObjectId dicid = Dobj.ExtensionDictionary;
+                        DBDictionary DbDic = tr.GetObject(dicid, OpenMode.ForWrite) as DBDictionary;
+                        try
                         {
-                            strLis = DicDtypInfo[FldArr[0]];
+                            // All typed fields are kept in the "ESRI_Attributes" sub-dictionary of the
+                            // object's extension dictionary, which is made on first use.
+                            if (!DbDic.Contains("ESRI_Attributes"))
+                            {
+                                DbDic.SetAt("ESRI_Attributes", xlist);
+                                tr.AddNewlyCreatedDBObject(xlist, true);
+                            }
+                            else
+                            {
+                                ObjectId xlistId = DbDic.GetAt("ESRI_Attributes");
+                                xlist = tr.GetObject(xlistId, OpenMode.ForWrite) as DBDictionary;
+                            }
                         }
-                        if (strLis.Count > 0)
+                        catch (System.Exception)
                         {
-                            Xrecord xrec = new Xrecord();
-                            // DATE values are kept as text, just as they were read.
-                            if (strLis[0].ToUpper() == "STRING" || strLis[0].ToUpper() == "DATE")
-                            {
-                                xrec = new Xrecord();
-                                xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, FldArr[1]));
-                                // SetAt replaces any record already stored under the same field
-                                // name.
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
-                            }
-                            else if (strLis[0].ToUpper() == "INTEGER")
-                            {
-                                xrec = new Xrecord();
-                                // An empty value is written as 0. A value that does not parse as a
-                                // number throws, the transaction is dropped without commit, and
-                                // nothing from this call is written.
-                                if (FldArr[1] == "")
-                                {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
-                                }
-                                else
-                                {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, Convert.ToInt32(FldArr[1])));
-                                }
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
-                            }
-                            else if (strLis[0].ToUpper() == "DOUBLE")
-                            {
-                                xrec = new Xrecord();
+                        }
 
-                                if (FldArr[1] == "")
+                        // Each entry is expected as "field|value". Fields not found in the mapping, or
+                        // with a type other than STRING, DATE, INTEGER or DOUBLE, are skipped.
+                        foreach (string fldInfo in Lstoldrec)
+                        {
+                            string[] FldArr = fldInfo.Split(new char[] { '|' });
+                            List<string> strLis = new List<string>();
+                            if (DicDtypInfo.ContainsKey(FldArr[0]))
+                            {
+                                strLis = DicDtypInfo[FldArr[0]];
+                            }
+                            if (strLis.Count > 0)
+                            {
+                                Xrecord xrec = new Xrecord();
+                                // DATE values are kept as text, just as they were read.
+                                if (strLis[0].ToUpper() == "STRING" || strLis[0].ToUpper() == "DATE")
                                 {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0));
+                                    xrec = new Xrecord();
+                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, FldArr[1]));
+                                    // SetAt replaces any record already stored under the same field
+                                    // name.
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
                                 }
-                                else
+                                else if (strLis[0].ToUpper() == "INTEGER")
                                 {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, Convert.ToDouble(FldArr[1])));
+                                    xrec = new Xrecord();
+                                    // An empty value is written as 0. A value that does not parse as a
+                                    // number throws, the transaction is dropped without commit, and
+                                    // nothing from this call is written.
+                                    if (FldArr[1] == "")
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
+                                    }
+                                    else
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, Convert.ToInt32(FldArr[1])));
+                                    }
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
                                 }
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
+                                else if (strLis[0].ToUpper() == "DOUBLE")
+                                {
+                                    xrec = new Xrecord();
+
+                                    if (FldArr[1] == "")
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0));
+                                    }
+                                    else
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, Convert.ToDouble(FldArr[1])));
+                                    }
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
+                                }
                             }
                         }
+                        tr.Commit();
                     }
-                    tr.Commit();
                 }
-                docloc.Dispose();
             }
             catch (System.Exception ex)
             {
@@ -756,12 +757,14 @@ namespace LANLEFEN
             {
                 if (enty != null)
                 {
-                    Transaction tStatus = Adoc.TransactionManager.StartTransaction();
-                    // The entity is reopened for write in its own transaction. The caller is
-                    // expected to hold the document lock when one is needed.
-                    Entity entity = tStatus.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
-                    entity.LinetypeId = LineStId;
-                    tStatus.Commit();
+                    using (Transaction tStatus = Adoc.TransactionManager.StartTransaction())
+                    {
+                        // The entity is reopened for write in its own transaction. The caller is
+                        // expected to hold the document lock when one is needed.
+                        Entity entity = tStatus.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
+                        entity.LinetypeId = LineStId;
+                        tStatus.Commit();
+                    }
                 }
             }
             catch (System.Exception ex)
@@ -1443,68 +1446,71 @@ namespace LANLEFEN
             {
                 Transaction acTrans = HostApplicationServices.WorkingDatabase.TransactionManager.TopTransaction;
                 acTrans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction();
-                ObjectId extensionDictionary = cDBObject.ExtensionDictionary;
-                cDBObject = acTrans.GetObject(cDBObject.ObjectId, OpenMode.ForRead);
-                // If the object has no extension dictionary yet, one is created, which needs the
-                // object open for write.
-                if (extensionDictionary.IsNull)
+                using (acTrans)
                 {
-                    cDBObject.UpgradeOpen();
-                    cDBObject.CreateExtensionDictionary();
-                    extensionDictionary = cDBObject.ExtensionDictionary;
-                }
-                using (DBDictionary dictionary = (DBDictionary)acTrans.GetObject(extensionDictionary, OpenMode.ForWrite, false))
-                {
-                    ResultBuffer datalist = new ResultBuffer();
-                    string strline = "";
-                    // For every key except "ADCS_Childs", each value becomes its own entry with
-                    // the given DXF code.
-                    if (KeyName != null && KeyName != "ADCS_Childs")
+                    ObjectId extensionDictionary = cDBObject.ExtensionDictionary;
+                    cDBObject = acTrans.GetObject(cDBObject.ObjectId, OpenMode.ForRead);
+                    // If the object has no extension dictionary yet, one is created, which needs the
+                    // object open for write.
+                    if (extensionDictionary.IsNull)
                     {
-                        foreach (string item in Values)
+                        cDBObject.UpgradeOpen();
+                        cDBObject.CreateExtensionDictionary();
+                        extensionDictionary = cDBObject.ExtensionDictionary;
+                    }
+                    using (DBDictionary dictionary = (DBDictionary)acTrans.GetObject(extensionDictionary, OpenMode.ForWrite, false))
+                    {
+                        ResultBuffer datalist = new ResultBuffer();
+                        string strline = "";
+                        // For every key except "ADCS_Childs", each value becomes its own entry with
+                        // the given DXF code.
+                        if (KeyName != null && KeyName != "ADCS_Childs")
                         {
-                            TypedValue val2otck = new TypedValue((int)cDoce, item);
+                            foreach (string item in Values)
+                            {
+                                TypedValue val2otck = new TypedValue((int)cDoce, item);
+                                datalist.Add(val2otck);
+                            }
+                        }
+                        else if (KeyName != null && KeyName == "ADCS_Childs")
+                        {
+
+                            // "ADCS_Childs" values are joined into one comma-separated entry. For
+                            // example, A, B and C are stored as "A,B,C".
+                            foreach (string item in Values)
+                            {
+                                if (strline != null && strline.Length == 0)
+                                    strline = item;
+                                else
+                                    strline = strline + "," + item;
+                            }
+                            TypedValue val2otck = new TypedValue((int)cDoce, strline);
                             datalist.Add(val2otck);
                         }
-                    }
-                    else if (KeyName != null && KeyName == "ADCS_Childs")
-                    {
-
-                        // "ADCS_Childs" values are joined into one comma-separated entry. For
-                        // example, A, B and C are stored as "A,B,C".
-                        foreach (string item in Values)
+                        Xrecord xrecord = new Xrecord();
+                        // If the key already exists and OverWrite is false, the stored record is left
+                        // unchanged.
+                        if (dictionary.Contains(KeyName))
                         {
-                            if (strline != null && strline.Length == 0)
-                                strline = item;
-                            else
-                                strline = strline + "," + item;
+                            if (OverWrite)
+                            {
+                                xrecord = (Xrecord)acTrans.GetObject(dictionary.GetAt(KeyName), OpenMode.ForWrite);
+                                xrecord.Data = datalist;
+                                xrecord.Close();
+                                datalist.Dispose();
+                            }
                         }
-                        TypedValue val2otck = new TypedValue((int)cDoce, strline);
-                        datalist.Add(val2otck);
-                    }
-                    Xrecord xrecord = new Xrecord();
-                    // If the key already exists and OverWrite is false, the stored record is left
-                    // unchanged.
-                    if (dictionary.Contains(KeyName))
-                    {
-                        if (OverWrite)
+                        else
                         {
-                            xrecord = (Xrecord)acTrans.GetObject(dictionary.GetAt(KeyName), OpenMode.ForWrite);
+                            xrecord = new Xrecord();
                             xrecord.Data = datalist;
-                            xrecord.Close();
+                            dictionary.SetAt(KeyName, xrecord);
+                            acTrans.AddNewlyCreatedDBObject(xrecord, true);
                             datalist.Dispose();
                         }
                     }
-                    else
-                    {
-                        xrecord = new Xrecord();
-                        xrecord.Data = datalist;
-                        dictionary.SetAt(KeyName, xrecord);
-                        acTrans.AddNewlyCreatedDBObject(xrecord, true);
-                        datalist.Dispose();
-                    }
+                    acTrans.Commit();
                 }
-                acTrans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -1553,20 +1559,20 @@ namespace LANLEFEN
         {
             try
             {
-                DocumentLock DocLo = Doc.LockDocument();
-                // An erased id returns at once, after the lock is released.
-                if (objID.IsErased)
+                using (DocumentLock DocLo = Doc.LockDocument())
                 {
-                    DocLo.Dispose();
-                    return;
+                    // An erased id returns at once, after the lock is released.
+                    if (objID.IsErased)
+                    {
+                        return;
+                    }
+                    using (Transaction tr = Doc.TransactionManager.StartTransaction())
+                    {
+                        DBObject DObj = tr.GetObject(objID, OpenMode.ForWrite);
+                        DObj.Erase();
+                        tr.Commit();
+                    }
                 }
-                using (Transaction tr = Doc.TransactionManager.StartTransaction())
-                {
-                    DBObject DObj = tr.GetObject(objID, OpenMode.ForWrite);
-                    DObj.Erase();
-                    tr.Commit();
-                }
-                DocLo.Dispose();
             }
             catch (System.Exception ex)
             {
@@ -2110,12 +2116,13 @@ namespace LANLEFEN
                 Handle han = new Handle(num);
                 ObjectId id = doc.Database.GetObjectId(false, han, 0);
                 Transaction trans = HostApplicationServices.WorkingDatabase.TransactionManager.TopTransaction;
+                Transaction started = null;
                 if (trans == null)
                 {
-                    trans = doc.Database.TransactionManager.StartTransaction();
+                    trans = started = doc.Database.TransactionManager.StartTransaction();
                 }
                 DBObject dbObject = null;
-                using (trans)
+                using (started)
                 {
                     // Passing true allows erased objects to be returned as well.
                     dbObject = trans.GetObject(id, OpenMode.ForRead, true);
@@ -2473,24 +2480,25 @@ namespace LANLEFEN
             try
             {
                 Document DDoc = acApp.DocumentManager.MdiActiveDocument;
-                DocumentLock docLc = DDoc.LockDocument();
-                using (Transaction tr = DDoc.TransactionManager.StartTransaction())
+                using (DocumentLock docLc = DDoc.LockDocument())
                 {
-                    // This builds a two-vertex polyline in model space. The Z values of both
-                    // points are dropped.
-                    pl = new Polyline(2);
-                    pl.AddVertexAt(0, new Point2d(Stpt.X, Stpt.Y), 0, 0, 0);
-                    pl.AddVertexAt(1, new Point2d(Enpt.X, Enpt.Y), 0, 0, 0);
-                    BlockTable bT = tr.GetObject(DDoc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
-                    if (bT != null)
+                    using (Transaction tr = DDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTableRecord bTR = tr.GetObject(bT[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
-                        bTR.AppendEntity(pl);
-                        tr.AddNewlyCreatedDBObject(pl, true);
+                        // This builds a two-vertex polyline in model space. The Z values of both
+                        // points are dropped.
+                        pl = new Polyline(2);
+                        pl.AddVertexAt(0, new Point2d(Stpt.X, Stpt.Y), 0, 0, 0);
+                        pl.AddVertexAt(1, new Point2d(Enpt.X, Enpt.Y), 0, 0, 0);
+                        BlockTable bT = tr.GetObject(DDoc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
+                        if (bT != null)
+                        {
+                            BlockTableRecord bTR = tr.GetObject(bT[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+                            bTR.AppendEntity(pl);
+                            tr.AddNewlyCreatedDBObject(pl, true);
+                        }
+                        tr.Commit();
                     }
-                    tr.Commit();
                 }
-                docLc.Dispose();
             }
             catch (System.Exception ex)
             {
