@@ -1802,7 +1802,7 @@ namespace LANLEFEN
                         while (enumerator.MoveNext())
                         {
                             ObjectId layerid = enumerator.Current;
-                            LayerTableRecord ltr = tr.GetObject(layerid, OpenMode.ForWrite) as LayerTableRecord;
+                            LayerTableRecord ltr = tr.GetObject(layerid, OpenMode.ForRead) as LayerTableRecord;
                             // Layer names match without regard to case, and only the first match
                             // is changed.
                             if (ltr.Name.ToUpper() == layerName.ToUpper())
