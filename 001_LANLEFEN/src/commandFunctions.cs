@@ -1196,9 +1196,9 @@ namespace LANLEFEN
                             PseudoNodePnts.Add(PlLine.GetPoint3dAt(i));
                         }
                         // A closed polyline gets its first vertex added again to close the ring,
-                        // but only when the ends are more than 0.01 apart, so an already closed
-                        // ring is not doubled.
-                        if (PlLine.Closed && PlLine.EndPoint.DistanceTo(PlLine.StartPoint) > 0.01d)
+                        // but only when its last vertex is more than 0.01 from the first, so a
+                        // ring that already repeats its first vertex is not doubled.
+                        if (PlLine.Closed && PlLine.GetPoint3dAt(PlLine.NumberOfVertices - 1).DistanceTo(PlLine.StartPoint) > 0.01d)
                         {
                             PseudoNodePnts.Add(PseudoNodePnts[0]);
                         }
