@@ -193,7 +193,7 @@ namespace LANLEFEN
             try
             {
                 DBDictionary au =
-                  (DBDictionary)t.GetObject(fc.GetAt(name), mode, false);
+                  (DBDictionary)t.GetObject(fc.GetAt(FC_Attr), mode, false);
                 return au;
             }
             catch

@@ -235,7 +235,7 @@ namespace LANLEFEN
             DBDictionary fcl = OpenFeatureClassDictionary(db, name, t, mode);
             try
             {
-                DBDictionary fclattr = (DBDictionary)t.GetObject(fcl.GetAt(name), mode, false);
+                DBDictionary fclattr = (DBDictionary)t.GetObject(fcl.GetAt(FC_Attr), mode, false);
                 return fclattr;
             }
             catch
