@@ -113,9 +113,8 @@ namespace LANLEFEN
                         myT.AddNewlyCreatedDBObject(sr, true);
                     }
 
+                    myT.Commit();
                 }
-
-                myT.Commit();
             }
 
         }

@@ -29,34 +29,35 @@ namespace LANLEFEN
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.GetDocument(db);
-                // The document stays locked until docLock.Dispose below.
-                DocumentLock docLock = doc.LockDocument();
-
-                // Opened for read, so a drawing without ESRI_FEATURES gives null and nothing is
-                // listed.
-                DBDictionary fcDict = OpenFeatureDatasetDictionary(db, tr, OpenMode.ForRead);
-                if (fcDict != null)
+                // The document stays locked until the block below ends.
+                using (DocumentLock docLock = doc.LockDocument())
                 {
-                    foreach (DBDictionaryEntry entry in fcDict)
+
+                    // Opened for read, so a drawing without ESRI_FEATURES gives null and nothing is
+                    // listed.
+                    DBDictionary fcDict = OpenFeatureDatasetDictionary(db, tr, OpenMode.ForRead);
+                    if (fcDict != null)
                     {
-                        ed.WriteMessage("Name: " + entry.Key + System.Environment.NewLine);
-                        // Retrieve the FeatureType
-                        DBDictionary fc = OpenFeatureClassDictionary(db, entry.Key, tr, OpenMode.ForRead);
-                        // Each class dictionary must hold FeatureType and FeatureQuery entries;
-                        // GetAt throws on a missing key and ends the command.
-                        Xrecord oXRFeatureType = (Xrecord)tr.GetObject(fc.GetAt("FeatureType"), OpenMode.ForRead, false);
-                        foreach (TypedValue tv in oXRFeatureType.Data.AsArray())
-                        ed.WriteMessage(string.Format("FeatureType = {1}", tv.TypeCode, tv.Value) + System.Environment.NewLine);
+                        foreach (DBDictionaryEntry entry in fcDict)
+                        {
+                            ed.WriteMessage("Name: " + entry.Key + System.Environment.NewLine);
+                            // Retrieve the FeatureType
+                            DBDictionary fc = OpenFeatureClassDictionary(db, entry.Key, tr, OpenMode.ForRead);
+                            // Each class dictionary must hold FeatureType and FeatureQuery entries;
+                            // GetAt throws on a missing key and ends the command.
+                            Xrecord oXRFeatureType = (Xrecord)tr.GetObject(fc.GetAt("FeatureType"), OpenMode.ForRead, false);
+                            foreach (TypedValue tv in oXRFeatureType.Data.AsArray())
+                            ed.WriteMessage(string.Format("FeatureType = {1}", tv.TypeCode, tv.Value) + System.Environment.NewLine);
 
-                        // Retrieve the FeatureQuery
-                        Xrecord oXRFeatureQuery = (Xrecord)tr.GetObject(fc.GetAt("FeatureQuery"), OpenMode.ForRead, false);
-                        ResultBuffer oRBFeatureQuery = oXRFeatureQuery.Data;
-                        foreach (TypedValue tv1 in oXRFeatureQuery.Data.AsArray())
-                        ed.WriteMessage(string.Format("TypeCode={0}, Value={1}", tv1.TypeCode, tv1.Value) + System.Environment.NewLine);
+                            // Retrieve the FeatureQuery
+                            Xrecord oXRFeatureQuery = (Xrecord)tr.GetObject(fc.GetAt("FeatureQuery"), OpenMode.ForRead, false);
+                            ResultBuffer oRBFeatureQuery = oXRFeatureQuery.Data;
+                            foreach (TypedValue tv1 in oXRFeatureQuery.Data.AsArray())
+                            ed.WriteMessage(string.Format("TypeCode={0}, Value={1}", tv1.TypeCode, tv1.Value) + System.Environment.NewLine);
 
+                        }
                     }
                 }
-                docLock.Dispose();
             }
         }
 

@@ -98,75 +98,76 @@ namespace LANLEFEN
             using (Transaction tr = db.TransactionManager.StartTransaction())
             {
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.GetDocument(db);
-                DocumentLock docLock = doc.LockDocument();
-
-                // Only the class stored under this key is selected; if it is absent the command
-                // does nothing.
-                string featureClassName = "MyFeatureClass";
-
-                DBDictionary fc = OpenFeatureClassDictionary(db, featureClassName, tr, OpenMode.ForRead);
-                // Null when ESRI_FEATURES or the class is missing, since a ForRead open never
-                // creates them.
-                if (fc != null)
+                using (DocumentLock docLock = doc.LockDocument())
                 {
-                    // Retrieve the FeatureType
-                    string featureType = "";
-                    Xrecord oXRFeatureType = (Xrecord)tr.GetObject(fc.GetAt("FeatureType"), OpenMode.ForRead, false);
-                    // If FeatureType holds several values, the last one wins.
-                    foreach (TypedValue tv in oXRFeatureType.Data.AsArray()) featureType = ((object)tv.Value).ToString();
 
-                    // Retrieve the FeatureQuery
-                    Xrecord oXRFeatureQuery = (Xrecord)tr.GetObject(fc.GetAt("FeatureQuery"), OpenMode.ForRead, false);
-                    // The final filter is "<and", the type group, the stored query, then "and>".
-                    // E.g. Point with a query of layer "Poles" gives (-4 "<and")(-4 "<or")(0
-                    // "POINT")...(-4 "or>")(8 "Poles")(-4 "and>").
-                    ResultBuffer buf = new ResultBuffer(new TypedValue(-4, "<and"));
-                    // Matching is case sensitive; an unknown type adds no type group, so only the
-                    // stored query limits the selection.
-                    if (featureType == "Polyline")
+                    // Only the class stored under this key is selected; if it is absent the command
+                    // does nothing.
+                    string featureClassName = "MyFeatureClass";
+
+                    DBDictionary fc = OpenFeatureClassDictionary(db, featureClassName, tr, OpenMode.ForRead);
+                    // Null when ESRI_FEATURES or the class is missing, since a ForRead open never
+                    // creates them.
+                    if (fc != null)
                     {
-                        for (int i = 0; i < tvPolyline.Length; i++)
-                            buf.Add(tvPolyline[i]);
-                    }
-                    else if (featureType == "Point")
-                    {
-                        for (int i = 0; i < tvPoint.Length; i++)
-                            buf.Add(tvPoint[i]);
-                    }
-                    else if (featureType == "Polygon")
-                    {
-                        for (int i = 0; i < tvPolygon.Length; i++)
-                            buf.Add(tvPolygon[i]);
-                    }
-                    else if (featureType == "Annotation")
-                    {
-                        for (int i = 0; i < tvAnnotation.Length; i++)
-                            buf.Add(tvAnnotation[i]);
-                    }
-                    else if (featureType == "MultiPatch")
-                    {
-                        for (int i = 0; i < tvMultiPatch.Length; i++)
-                            buf.Add(tvMultiPatch[i]);
-                    }
-                    // Query values are appended unchanged, so they must already form valid filter
-                    // clauses.
-                    var tvQ = oXRFeatureQuery.Data.AsArray();
-                    for (int i = 0; i < tvQ.Length; i++)
-                        buf.Add(tvQ[i]);
-                    buf.Add(new TypedValue(-4, "and>"));
-                    SelectionFilter filter = new SelectionFilter(buf.AsArray());
-                    Editor ed1 = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
-                    // SelectAll scans the whole drawing without prompting the user.
-                    PromptSelectionResult psr = ed1.SelectAll(filter);
-                    // When nothing matches the status is not OK and nothing is highlighted.
-                    if (psr.Status == PromptStatus.OK && psr.Value.Count > 0)
-                    {
-                        ObjectId[] oid = psr.Value.GetObjectIds();
-                        // Display the entities using a highlight
-                        Utils.SelectObjects(oid);
+                        // Retrieve the FeatureType
+                        string featureType = "";
+                        Xrecord oXRFeatureType = (Xrecord)tr.GetObject(fc.GetAt("FeatureType"), OpenMode.ForRead, false);
+                        // If FeatureType holds several values, the last one wins.
+                        foreach (TypedValue tv in oXRFeatureType.Data.AsArray()) featureType = ((object)tv.Value).ToString();
+
+                        // Retrieve the FeatureQuery
+                        Xrecord oXRFeatureQuery = (Xrecord)tr.GetObject(fc.GetAt("FeatureQuery"), OpenMode.ForRead, false);
+                        // The final filter is "<and", the type group, the stored query, then "and>".
+                        // E.g. Point with a query of layer "Poles" gives (-4 "<and")(-4 "<or")(0
+                        // "POINT")...(-4 "or>")(8 "Poles")(-4 "and>").
+                        ResultBuffer buf = new ResultBuffer(new TypedValue(-4, "<and"));
+                        // Matching is case sensitive; an unknown type adds no type group, so only the
+                        // stored query limits the selection.
+                        if (featureType == "Polyline")
+                        {
+                            for (int i = 0; i < tvPolyline.Length; i++)
+                                buf.Add(tvPolyline[i]);
+                        }
+                        else if (featureType == "Point")
+                        {
+                            for (int i = 0; i < tvPoint.Length; i++)
+                                buf.Add(tvPoint[i]);
+                        }
+                        else if (featureType == "Polygon")
+                        {
+                            for (int i = 0; i < tvPolygon.Length; i++)
+                                buf.Add(tvPolygon[i]);
+                        }
+                        else if (featureType == "Annotation")
+                        {
+                            for (int i = 0; i < tvAnnotation.Length; i++)
+                                buf.Add(tvAnnotation[i]);
+                        }
+                        else if (featureType == "MultiPatch")
+                        {
+                            for (int i = 0; i < tvMultiPatch.Length; i++)
+                                buf.Add(tvMultiPatch[i]);
+                        }
+                        // Query values are appended unchanged, so they must already form valid filter
+                        // clauses.
+                        var tvQ = oXRFeatureQuery.Data.AsArray();
+                        for (int i = 0; i < tvQ.Length; i++)
+                            buf.Add(tvQ[i]);
+                        buf.Add(new TypedValue(-4, "and>"));
+                        SelectionFilter filter = new SelectionFilter(buf.AsArray());
+                        Editor ed1 = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
+                        // SelectAll scans the whole drawing without prompting the user.
+                        PromptSelectionResult psr = ed1.SelectAll(filter);
+                        // When nothing matches the status is not OK and nothing is highlighted.
+                        if (psr.Status == PromptStatus.OK && psr.Value.Count > 0)
+                        {
+                            ObjectId[] oid = psr.Value.GetObjectIds();
+                            // Display the entities using a highlight
+                            Utils.SelectObjects(oid);
+                        }
                     }
                 }
-                docLock.Dispose();
             }
         }
         /// <summary>
