@@ -106,65 +106,67 @@ namespace LANLEFEN
                 FileInfo fl = new FileInfo(ExcelPath);
                 // The workbook is opened with the password from Configuration; all the sheet
                 // readers here do the same.
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Coded_Domains"];
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-
-                // Row 1 is the header row, and only columns 1 to 3 are used.
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string DomName = "";
-                    string Domakey = string.Empty;
-                    string Domvalue = string.Empty;
-                    List<string> DomList = new List<string>();
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Coded_Domains"];
 
-                    for (int j = 1; j <= colCount; j++)
-                    {
-                        if (j == 1)
-                        {
-                            DomName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                        else if (j == 2)
-                        {
-                            Domakey = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                        else if (j == 3)
-                        {
-                            Domvalue = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                    }
-                    if (Domakey != string.Empty && Domvalue != string.Empty)
-                    {
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
 
-                        // Codes and descriptions are lists separated by '|' and paired by
-                        // position.
-                        string[] domaKeyList = Domakey.Split(new char[] { '|' });
-                        string[] domaValueList = Domvalue.Split(new char[] { '|' });
-                        if (domaKeyList.Length == domaValueList.Length)
+                    // Row 1 is the header row, and only columns 1 to 3 are used.
+                    for (int i = 2; i <= rowCount; i++)
+                    {
+                        string DomName = "";
+                        string Domakey = string.Empty;
+                        string Domvalue = string.Empty;
+                        List<string> DomList = new List<string>();
+
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            for (int j = 0; j < domaKeyList.Length; j++)
+                            if (j == 1)
                             {
-                                // Each entry is "code@description". For codes "1|2" and
-                                // descriptions "A|B" the entries are "1@A" and "2@B".
-                                string strVal1 = domaKeyList[j] + "@" + domaValueList[j];
-                                DomList.Add(strVal1);
+                                DomName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                Domakey = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                Domvalue = Convert.ToString(xlWorksheet.Cells[i, j].Value);
                             }
                         }
-                        else
+                        if (Domakey != string.Empty && Domvalue != string.Empty)
                         {
-                            // When the counts differ, the row is reported and skipped completely,
-                            // so that domain name is never added.
-                            MessageBox.Show(DomName + "   Domain Values not match with Domain Description", "VALVANIX Toolbar");
-                            continue;
+
+                            // Codes and descriptions are lists separated by '|' and paired by
+                            // position.
+                            string[] domaKeyList = Domakey.Split(new char[] { '|' });
+                            string[] domaValueList = Domvalue.Split(new char[] { '|' });
+                            if (domaKeyList.Length == domaValueList.Length)
+                            {
+                                for (int j = 0; j < domaKeyList.Length; j++)
+                                {
+                                    // Each entry is "code@description". For codes "1|2" and
+                                    // descriptions "A|B" the entries are "1@A" and "2@B".
+                                    string strVal1 = domaKeyList[j] + "@" + domaValueList[j];
+                                    DomList.Add(strVal1);
+                                }
+                            }
+                            else
+                            {
+                                // When the counts differ, the row is reported and skipped completely,
+                                // so that domain name is never added.
+                                MessageBox.Show(DomName + "   Domain Values not match with Domain Description", "VALVANIX Toolbar");
+                                continue;
+                            }
                         }
+                        // Domain names are stored in upper case. If a name is repeated, the first row
+                        // wins. A row with an empty code or description still adds the name with an
+                        // empty list.
+                        if (!DicDomnInfo.ContainsKey(DomName.ToUpper()) && DomName != "" && DomName != string.Empty && DomName != null)
+                            DicDomnInfo.Add(DomName.ToUpper(), DomList);
                     }
-                    // Domain names are stored in upper case. If a name is repeated, the first row
-                    // wins. A row with an empty code or description still adds the name with an
-                    // empty list.
-                    if (!DicDomnInfo.ContainsKey(DomName.ToUpper()) && DomName != "" && DomName != string.Empty && DomName != null)
-                        DicDomnInfo.Add(DomName.ToUpper(), DomList);
                 }
             }
             catch (System.Exception ex)
@@ -187,69 +189,71 @@ namespace LANLEFEN
                 if (InputPath != string.Empty)
                 {
                     FileInfo fl = new FileInfo(InputPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-
-                    Dictionary<string, List<string>> DicDoms = DicDomins(InputPath);
-                    int AsBltColCnt = DicDoms["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
-                    // The mapping rows are read up to column 7 + n, where n is the number of
-                    // entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain. With 4 stage entries,
-                    // columns 1 to 11 are read, so each field gets up to 9 values from columns 3
-                    // to 11. If that domain is missing, the lookup throws, the message is shown,
-                    // and an empty result is returned.
-                    int No = 7 + AsBltColCnt;
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        List<string> alDefltVal = new List<string>();
-                        string layerName = "";
-                        string FeildName = "";
-                        string DfltValues = "";
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
 
-                        // Columns past the sheet's last used column are skipped, so a narrow sheet
-                        // yields a shorter list. Index 0 of the list is the data type that
-                        // SetNetXrecord uses, and index 2 (column 5) is the domain name that
-                        // DicForDomians uses.
-                        for (int j = 1; j <= No; j++)
-                        {
-                            if (j == 1)
-                            {
-                                layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            }
-                            else if (j == 2)
-                            {
-                                FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            }
-                            else if (j <= colCount)
-                            {
-                                DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                                alDefltVal.Add(DfltValues);
-                            }
-                        }
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
 
-                        if (!DicDataType.ContainsKey(layerName))
+                        Dictionary<string, List<string>> DicDoms = DicDomins(InputPath);
+                        int AsBltColCnt = DicDoms["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
+                        // The mapping rows are read up to column 7 + n, where n is the number of
+                        // entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain. With 4 stage entries,
+                        // columns 1 to 11 are read, so each field gets up to 9 values from columns 3
+                        // to 11. If that domain is missing, the lookup throws, the message is shown,
+                        // and an empty result is returned.
+                        int No = 7 + AsBltColCnt;
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
-                            DicData.Add(FeildName, alDefltVal);
-                            DicDataType.Add(layerName, DicData);
-                        }
-                        else
-                        {
-                            Dictionary<string, List<string>> DicData = DicDataType[layerName];
-                            if (!DicData.ContainsKey(FeildName))
+                            List<string> alDefltVal = new List<string>();
+                            string layerName = "";
+                            string FeildName = "";
+                            string DfltValues = "";
+
+                            // Columns past the sheet's last used column are skipped, so a narrow sheet
+                            // yields a shorter list. Index 0 of the list is the data type that
+                            // SetNetXrecord uses, and index 2 (column 5) is the domain name that
+                            // DicForDomians uses.
+                            for (int j = 1; j <= No; j++)
                             {
+                                if (j == 1)
+                                {
+                                    layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                }
+                                else if (j == 2)
+                                {
+                                    FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                }
+                                else if (j <= colCount)
+                                {
+                                    DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                    alDefltVal.Add(DfltValues);
+                                }
+                            }
+
+                            if (!DicDataType.ContainsKey(layerName))
+                            {
+                                Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
                                 DicData.Add(FeildName, alDefltVal);
+                                DicDataType.Add(layerName, DicData);
                             }
                             else
                             {
-                                // When a layer and field pair is repeated, no new list is made.
-                                // Only the last value read from the repeated row is appended to
-                                // the first row's list.
-                                DicData[FeildName].Add(DfltValues);
+                                Dictionary<string, List<string>> DicData = DicDataType[layerName];
+                                if (!DicData.ContainsKey(FeildName))
+                                {
+                                    DicData.Add(FeildName, alDefltVal);
+                                }
+                                else
+                                {
+                                    // When a layer and field pair is repeated, no new list is made.
+                                    // Only the last value read from the repeated row is appended to
+                                    // the first row's list.
+                                    DicData[FeildName].Add(DfltValues);
+                                }
+                                DicDataType[layerName] = DicData;
                             }
-                            DicDataType[layerName] = DicData;
                         }
                     }
                 }
@@ -384,26 +388,28 @@ namespace LANLEFEN
                 if (!string.IsNullOrEmpty(ExcelPath))
                 {
                     FileInfo fl = new FileInfo(ExcelPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Validations"];
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        if (xlWorksheet.Cells[i, 1].Value != null)
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Validations"];
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            string Name_Ld = (xlWorksheet.Cells[i, 1].Value).ToString();
-                            // Layer names are compared without regard to case.
-                            if (Name_Ld.ToUpper() == layName.ToUpper())
+                            if (xlWorksheet.Cells[i, 1].Value != null)
                             {
-                                string value_Check = Convert.ToString(xlWorksheet.Cells[i, 2].Value);
-                                if (!string.IsNullOrEmpty(value_Check))
+                                string Name_Ld = (xlWorksheet.Cells[i, 1].Value).ToString();
+                                // Layer names are compared without regard to case.
+                                if (Name_Ld.ToUpper() == layName.ToUpper())
                                 {
-                                    string value_Msg = Convert.ToString(xlWorksheet.Cells[i, 3].Value);
-                                    // A repeated check text for the same layer throws here and
-                                    // ends the read; checks already added are returned. An empty
-                                    // message falls back to "Invalid features".
-                                    dicCheck.Add(value_Check, string.IsNullOrEmpty(value_Msg) ? "Invalid features" : value_Msg);
+                                    string value_Check = Convert.ToString(xlWorksheet.Cells[i, 2].Value);
+                                    if (!string.IsNullOrEmpty(value_Check))
+                                    {
+                                        string value_Msg = Convert.ToString(xlWorksheet.Cells[i, 3].Value);
+                                        // A repeated check text for the same layer throws here and
+                                        // ends the read; checks already added are returned. An empty
+                                        // message falls back to "Invalid features".
+                                        dicCheck.Add(value_Check, string.IsNullOrEmpty(value_Msg) ? "Invalid features" : value_Msg);
+                                    }
                                 }
                             }
                         }
@@ -428,31 +434,33 @@ namespace LANLEFEN
             try
             {
                 FileInfo fl = new FileInfo(ExcelPath);
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["DWG_Layers"];
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-                // Column 1 is the layer name and columns 2 onward form its value list. Blank names
-                // are skipped and the first row for a name wins.
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string strLayerName = "";
-                    List<string> alValues = new List<string>();
-                    for (int j = 1; j <= colCount; j++)
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["DWG_Layers"];
+
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
+                    // Column 1 is the layer name and columns 2 onward form its value list. Blank names
+                    // are skipped and the first row for a name wins.
+                    for (int i = 2; i <= rowCount; i++)
                     {
-                        if (j == 1)
+                        string strLayerName = "";
+                        List<string> alValues = new List<string>();
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            strLayerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                strLayerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else
+                            {
+                                string strVal = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                alValues.Add(strVal);
+                            }
                         }
-                        else
-                        {
-                            string strVal = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            alValues.Add(strVal);
-                        }
+                        if (!DicLayer.ContainsKey(strLayerName) && strLayerName != "" && strLayerName != string.Empty && strLayerName != null)
+                            DicLayer.Add(strLayerName, alValues);
                     }
-                    if (!DicLayer.ContainsKey(strLayerName) && strLayerName != "" && strLayerName != string.Empty && strLayerName != null)
-                        DicLayer.Add(strLayerName, alValues);
                 }
             }
             catch (System.Exception ex)
@@ -475,62 +483,64 @@ namespace LANLEFEN
                 if (InputPath != string.Empty)
                 {
                     FileInfo fl = new FileInfo(InputPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        List<string> alDefltVal = new List<string>();
-                        string layerName = "";
-                        string FeildName = "";
-                        string DfltValues = "";
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
 
-                        // The column count is fixed at 9, so each field gets exactly 7 values,
-                        // from columns 3 to 9, whatever the sheet width.
-                        for (int j = 1; j <= 9; j++)
-                        {
-                            if (j == 1)
-                            {
-                                // Names are upper-cased here, but the dictionaries compare without
-                                // case anyway.
-                                layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
-                            }
-                            else if (j == 2)
-                            {
-                                FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
-                            }
-                            else if (j > 9)
-                            {
-                                break;
-                            }
-                            else
-                            {
-                                DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                                alDefltVal.Add(DfltValues);
-                            }
-                        }
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
 
-                        if (!DicDataType.ContainsKey(layerName))
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
-                            DicData.Add(FeildName, alDefltVal);
-                            DicDataType.Add(layerName, DicData);
-                        }
-                        else
-                        {
-                            Dictionary<string, List<string>> DicData = DicDataType[layerName];
-                            if (!DicData.ContainsKey(FeildName))
+                            List<string> alDefltVal = new List<string>();
+                            string layerName = "";
+                            string FeildName = "";
+                            string DfltValues = "";
+
+                            // The column count is fixed at 9, so each field gets exactly 7 values,
+                            // from columns 3 to 9, whatever the sheet width.
+                            for (int j = 1; j <= 9; j++)
                             {
+                                if (j == 1)
+                                {
+                                    // Names are upper-cased here, but the dictionaries compare without
+                                    // case anyway.
+                                    layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
+                                }
+                                else if (j == 2)
+                                {
+                                    FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
+                                }
+                                else if (j > 9)
+                                {
+                                    break;
+                                }
+                                else
+                                {
+                                    DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                    alDefltVal.Add(DfltValues);
+                                }
+                            }
+
+                            if (!DicDataType.ContainsKey(layerName))
+                            {
+                                Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
                                 DicData.Add(FeildName, alDefltVal);
+                                DicDataType.Add(layerName, DicData);
                             }
                             else
                             {
-                                DicData[FeildName].Add(DfltValues);
+                                Dictionary<string, List<string>> DicData = DicDataType[layerName];
+                                if (!DicData.ContainsKey(FeildName))
+                                {
+                                    DicData.Add(FeildName, alDefltVal);
+                                }
+                                else
+                                {
+                                    DicData[FeildName].Add(DfltValues);
+                                }
+                                DicDataType[layerName] = DicData;
                             }
-                            DicDataType[layerName] = DicData;
                         }
                     }
                 }
@@ -901,20 +911,22 @@ namespace LANLEFEN
                 if (sTemp != string.Empty)
                 {
                     FileInfo fl = new FileInfo(sTemp);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-                    // n is the number of entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain.
-                    // Headers come from row 1, columns 6 to 5 + n, so with n = 3 they are columns
-                    // 6, 7 and 8.
-                    int AsBltColCnt = DicDominInfo["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
-                    for (int j = 1; j <= colCount; j++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        if (j > 5 && j <= 5 + AsBltColCnt)
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
+
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
+                        // n is the number of entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain.
+                        // Headers come from row 1, columns 6 to 5 + n, so with n = 3 they are columns
+                        // 6, 7 and 8.
+                        int AsBltColCnt = DicDominInfo["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            lsHdr.Add(Convert.ToString(xlWorksheet.Cells[1, j].Value));
+                            if (j > 5 && j <= 5 + AsBltColCnt)
+                            {
+                                lsHdr.Add(Convert.ToString(xlWorksheet.Cells[1, j].Value));
+                            }
                         }
                     }
                 }
@@ -990,52 +1002,54 @@ namespace LANLEFEN
             try
             {
                 FileInfo fl = new FileInfo(ExcelPath);
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["SplitRule"];
-
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string LayName = "";
-                    string ConLay1 = string.Empty;
-                    string ConFld1 = string.Empty;
-                    string ConValu1 = string.Empty;
-                    List<string> alStrVal = new List<string>();
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["SplitRule"];
 
-                    for (int j = 1; j <= colCount; j++)
+
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
+
+                    for (int i = 2; i <= rowCount; i++)
                     {
-                        if (j == 1)
+                        string LayName = "";
+                        string ConLay1 = string.Empty;
+                        string ConFld1 = string.Empty;
+                        string ConValu1 = string.Empty;
+                        List<string> alStrVal = new List<string>();
+
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            LayName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                LayName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                ConLay1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                ConFld1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 4)
+                            {
+                                ConValu1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
                         }
-                        else if (j == 2)
+                        // Each rule is stored as "layer|field|value" from columns 2 to 4. Empty cells
+                        // leave empty parts, such as "||".
+                        string str = ConLay1 + "|" + ConFld1 + "|" + ConValu1;
+                        // Rows are grouped by the layer in column 1, repeats are kept in sheet order,
+                        // and a blank layer name is kept as its own key.
+                        if (!DicConneRules.ContainsKey(LayName))
                         {
-                            ConLay1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            DicConneRules.Add(LayName, new List<string>() { str });
                         }
-                        else if (j == 3)
+                        else
                         {
-                            ConFld1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            DicConneRules[LayName].Add(str);
                         }
-                        else if (j == 4)
-                        {
-                            ConValu1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                    }
-                    // Each rule is stored as "layer|field|value" from columns 2 to 4. Empty cells
-                    // leave empty parts, such as "||".
-                    string str = ConLay1 + "|" + ConFld1 + "|" + ConValu1;
-                    // Rows are grouped by the layer in column 1, repeats are kept in sheet order,
-                    // and a blank layer name is kept as its own key.
-                    if (!DicConneRules.ContainsKey(LayName))
-                    {
-                        DicConneRules.Add(LayName, new List<string>() { str });
-                    }
-                    else
-                    {
-                        DicConneRules[LayName].Add(str);
                     }
                 }
             }
