@@ -113,9 +113,8 @@ namespace LANLEFEN
                         myT.AddNewlyCreatedDBObject(sr, true);
                     }
 
+                    myT.Commit();
                 }
-
-                myT.Commit();
             }
 
         }
@@ -193,7 +192,7 @@ namespace LANLEFEN
             try
             {
                 DBDictionary au =
-                  (DBDictionary)t.GetObject(fc.GetAt(name), mode, false);
+                  (DBDictionary)t.GetObject(fc.GetAt(FC_Attr), mode, false);
                 return au;
             }
             catch

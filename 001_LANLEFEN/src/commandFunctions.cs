@@ -106,65 +106,67 @@ namespace LANLEFEN
                 FileInfo fl = new FileInfo(ExcelPath);
                 // The workbook is opened with the password from Configuration; all the sheet
                 // readers here do the same.
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Coded_Domains"];
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-
-                // Row 1 is the header row, and only columns 1 to 3 are used.
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string DomName = "";
-                    string Domakey = string.Empty;
-                    string Domvalue = string.Empty;
-                    List<string> DomList = new List<string>();
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Coded_Domains"];
 
-                    for (int j = 1; j <= colCount; j++)
-                    {
-                        if (j == 1)
-                        {
-                            DomName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                        else if (j == 2)
-                        {
-                            Domakey = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                        else if (j == 3)
-                        {
-                            Domvalue = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                    }
-                    if (Domakey != string.Empty && Domvalue != string.Empty)
-                    {
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
 
-                        // Codes and descriptions are lists separated by '|' and paired by
-                        // position.
-                        string[] domaKeyList = Domakey.Split(new char[] { '|' });
-                        string[] domaValueList = Domvalue.Split(new char[] { '|' });
-                        if (domaKeyList.Length == domaValueList.Length)
+                    // Row 1 is the header row, and only columns 1 to 3 are used.
+                    for (int i = 2; i <= rowCount; i++)
+                    {
+                        string DomName = "";
+                        string Domakey = string.Empty;
+                        string Domvalue = string.Empty;
+                        List<string> DomList = new List<string>();
+
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            for (int j = 0; j < domaKeyList.Length; j++)
+                            if (j == 1)
                             {
-                                // Each entry is "code@description". For codes "1|2" and
-                                // descriptions "A|B" the entries are "1@A" and "2@B".
-                                string strVal1 = domaKeyList[j] + "@" + domaValueList[j];
-                                DomList.Add(strVal1);
+                                DomName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                Domakey = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                Domvalue = Convert.ToString(xlWorksheet.Cells[i, j].Value);
                             }
                         }
-                        else
+                        if (Domakey != string.Empty && Domvalue != string.Empty)
                         {
-                            // When the counts differ, the row is reported and skipped completely,
-                            // so that domain name is never added.
-                            MessageBox.Show(DomName + "   Domain Values not match with Domain Description", "VALVANIX Toolbar");
-                            continue;
+
+                            // Codes and descriptions are lists separated by '|' and paired by
+                            // position.
+                            string[] domaKeyList = Domakey.Split(new char[] { '|' });
+                            string[] domaValueList = Domvalue.Split(new char[] { '|' });
+                            if (domaKeyList.Length == domaValueList.Length)
+                            {
+                                for (int j = 0; j < domaKeyList.Length; j++)
+                                {
+                                    // Each entry is "code@description". For codes "1|2" and
+                                    // descriptions "A|B" the entries are "1@A" and "2@B".
+                                    string strVal1 = domaKeyList[j] + "@" + domaValueList[j];
+                                    DomList.Add(strVal1);
+                                }
+                            }
+                            else
+                            {
+                                // When the counts differ, the row is reported and skipped completely,
+                                // so that domain name is never added.
+                                MessageBox.Show(DomName + "   Domain Values not match with Domain Description", "VALVANIX Toolbar");
+                                continue;
+                            }
                         }
+                        // Domain names are stored in upper case. If a name is repeated, the first row
+                        // wins. A row with an empty code or description still adds the name with an
+                        // empty list.
+                        if (!DicDomnInfo.ContainsKey(DomName.ToUpper()) && DomName != "" && DomName != string.Empty && DomName != null)
+                            DicDomnInfo.Add(DomName.ToUpper(), DomList);
                     }
-                    // Domain names are stored in upper case. If a name is repeated, the first row
-                    // wins. A row with an empty code or description still adds the name with an
-                    // empty list.
-                    if (!DicDomnInfo.ContainsKey(DomName.ToUpper()) && DomName != "" && DomName != string.Empty && DomName != null)
-                        DicDomnInfo.Add(DomName.ToUpper(), DomList);
                 }
             }
             catch (System.Exception ex)
@@ -187,69 +189,71 @@ namespace LANLEFEN
                 if (InputPath != string.Empty)
                 {
                     FileInfo fl = new FileInfo(InputPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-
-                    Dictionary<string, List<string>> DicDoms = DicDomins(InputPath);
-                    int AsBltColCnt = DicDoms["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
-                    // The mapping rows are read up to column 7 + n, where n is the number of
-                    // entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain. With 4 stage entries,
-                    // columns 1 to 11 are read, so each field gets up to 9 values from columns 3
-                    // to 11. If that domain is missing, the lookup throws, the message is shown,
-                    // and an empty result is returned.
-                    int No = 7 + AsBltColCnt;
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        List<string> alDefltVal = new List<string>();
-                        string layerName = "";
-                        string FeildName = "";
-                        string DfltValues = "";
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
 
-                        // Columns past the sheet's last used column are skipped, so a narrow sheet
-                        // yields a shorter list. Index 0 of the list is the data type that
-                        // SetNetXrecord uses, and index 2 (column 5) is the domain name that
-                        // DicForDomians uses.
-                        for (int j = 1; j <= No; j++)
-                        {
-                            if (j == 1)
-                            {
-                                layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            }
-                            else if (j == 2)
-                            {
-                                FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            }
-                            else if (j <= colCount)
-                            {
-                                DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                                alDefltVal.Add(DfltValues);
-                            }
-                        }
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
 
-                        if (!DicDataType.ContainsKey(layerName))
+                        Dictionary<string, List<string>> DicDoms = DicDomins(InputPath);
+                        int AsBltColCnt = DicDoms["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
+                        // The mapping rows are read up to column 7 + n, where n is the number of
+                        // entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain. With 4 stage entries,
+                        // columns 1 to 11 are read, so each field gets up to 9 values from columns 3
+                        // to 11. If that domain is missing, the lookup throws, the message is shown,
+                        // and an empty result is returned.
+                        int No = 7 + AsBltColCnt;
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
-                            DicData.Add(FeildName, alDefltVal);
-                            DicDataType.Add(layerName, DicData);
-                        }
-                        else
-                        {
-                            Dictionary<string, List<string>> DicData = DicDataType[layerName];
-                            if (!DicData.ContainsKey(FeildName))
+                            List<string> alDefltVal = new List<string>();
+                            string layerName = "";
+                            string FeildName = "";
+                            string DfltValues = "";
+
+                            // Columns past the sheet's last used column are skipped, so a narrow sheet
+                            // yields a shorter list. Index 0 of the list is the data type that
+                            // SetNetXrecord uses, and index 2 (column 5) is the domain name that
+                            // DicForDomians uses.
+                            for (int j = 1; j <= No; j++)
                             {
+                                if (j == 1)
+                                {
+                                    layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                }
+                                else if (j == 2)
+                                {
+                                    FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                }
+                                else if (j <= colCount)
+                                {
+                                    DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                    alDefltVal.Add(DfltValues);
+                                }
+                            }
+
+                            if (!DicDataType.ContainsKey(layerName))
+                            {
+                                Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
                                 DicData.Add(FeildName, alDefltVal);
+                                DicDataType.Add(layerName, DicData);
                             }
                             else
                             {
-                                // When a layer and field pair is repeated, no new list is made.
-                                // Only the last value read from the repeated row is appended to
-                                // the first row's list.
-                                DicData[FeildName].Add(DfltValues);
+                                Dictionary<string, List<string>> DicData = DicDataType[layerName];
+                                if (!DicData.ContainsKey(FeildName))
+                                {
+                                    DicData.Add(FeildName, alDefltVal);
+                                }
+                                else
+                                {
+                                    // When a layer and field pair is repeated, no new list is made.
+                                    // Only the last value read from the repeated row is appended to
+                                    // the first row's list.
+                                    DicData[FeildName].Add(DfltValues);
+                                }
+                                DicDataType[layerName] = DicData;
                             }
-                            DicDataType[layerName] = DicData;
                         }
                     }
                 }
@@ -384,26 +388,28 @@ namespace LANLEFEN
                 if (!string.IsNullOrEmpty(ExcelPath))
                 {
                     FileInfo fl = new FileInfo(ExcelPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Validations"];
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        if (xlWorksheet.Cells[i, 1].Value != null)
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Validations"];
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            string Name_Ld = (xlWorksheet.Cells[i, 1].Value).ToString();
-                            // Layer names are compared without regard to case.
-                            if (Name_Ld.ToUpper() == layName.ToUpper())
+                            if (xlWorksheet.Cells[i, 1].Value != null)
                             {
-                                string value_Check = (xlWorksheet.Cells[i, 2].Value).ToString();
-                                if (!string.IsNullOrEmpty(value_Check))
+                                string Name_Ld = (xlWorksheet.Cells[i, 1].Value).ToString();
+                                // Layer names are compared without regard to case.
+                                if (Name_Ld.ToUpper() == layName.ToUpper())
                                 {
-                                    string value_Msg = (xlWorksheet.Cells[i, 3].Value).ToString();
-                                    // A repeated check text for the same layer throws here and
-                                    // ends the read; checks already added are returned. An empty
-                                    // message falls back to "Invalid features".
-                                    dicCheck.Add(value_Check, string.IsNullOrEmpty(value_Msg) ? "Invalid features" : value_Msg);
+                                    string value_Check = Convert.ToString(xlWorksheet.Cells[i, 2].Value);
+                                    if (!string.IsNullOrEmpty(value_Check))
+                                    {
+                                        string value_Msg = Convert.ToString(xlWorksheet.Cells[i, 3].Value);
+                                        // A repeated check text for the same layer throws here and
+                                        // ends the read; checks already added are returned. An empty
+                                        // message falls back to "Invalid features".
+                                        dicCheck.Add(value_Check, string.IsNullOrEmpty(value_Msg) ? "Invalid features" : value_Msg);
+                                    }
                                 }
                             }
                         }
@@ -428,31 +434,33 @@ namespace LANLEFEN
             try
             {
                 FileInfo fl = new FileInfo(ExcelPath);
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["DWG_Layers"];
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-                // Column 1 is the layer name and columns 2 onward form its value list. Blank names
-                // are skipped and the first row for a name wins.
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string strLayerName = "";
-                    List<string> alValues = new List<string>();
-                    for (int j = 1; j <= colCount; j++)
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["DWG_Layers"];
+
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
+                    // Column 1 is the layer name and columns 2 onward form its value list. Blank names
+                    // are skipped and the first row for a name wins.
+                    for (int i = 2; i <= rowCount; i++)
                     {
-                        if (j == 1)
+                        string strLayerName = "";
+                        List<string> alValues = new List<string>();
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            strLayerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                strLayerName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else
+                            {
+                                string strVal = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                alValues.Add(strVal);
+                            }
                         }
-                        else
-                        {
-                            string strVal = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                            alValues.Add(strVal);
-                        }
+                        if (!DicLayer.ContainsKey(strLayerName) && strLayerName != "" && strLayerName != string.Empty && strLayerName != null)
+                            DicLayer.Add(strLayerName, alValues);
                     }
-                    if (!DicLayer.ContainsKey(strLayerName) && strLayerName != "" && strLayerName != string.Empty && strLayerName != null)
-                        DicLayer.Add(strLayerName, alValues);
                 }
             }
             catch (System.Exception ex)
@@ -475,62 +483,64 @@ namespace LANLEFEN
                 if (InputPath != string.Empty)
                 {
                     FileInfo fl = new FileInfo(InputPath);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-
-                    for (int i = 2; i <= rowCount; i++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        List<string> alDefltVal = new List<string>();
-                        string layerName = "";
-                        string FeildName = "";
-                        string DfltValues = "";
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
 
-                        // The column count is fixed at 9, so each field gets exactly 7 values,
-                        // from columns 3 to 9, whatever the sheet width.
-                        for (int j = 1; j <= 9; j++)
-                        {
-                            if (j == 1)
-                            {
-                                // Names are upper-cased here, but the dictionaries compare without
-                                // case anyway.
-                                layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
-                            }
-                            else if (j == 2)
-                            {
-                                FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
-                            }
-                            else if (j > 9)
-                            {
-                                break;
-                            }
-                            else
-                            {
-                                DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                                alDefltVal.Add(DfltValues);
-                            }
-                        }
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
 
-                        if (!DicDataType.ContainsKey(layerName))
+                        for (int i = 2; i <= rowCount; i++)
                         {
-                            Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
-                            DicData.Add(FeildName, alDefltVal);
-                            DicDataType.Add(layerName, DicData);
-                        }
-                        else
-                        {
-                            Dictionary<string, List<string>> DicData = DicDataType[layerName];
-                            if (!DicData.ContainsKey(FeildName))
+                            List<string> alDefltVal = new List<string>();
+                            string layerName = "";
+                            string FeildName = "";
+                            string DfltValues = "";
+
+                            // The column count is fixed at 9, so each field gets exactly 7 values,
+                            // from columns 3 to 9, whatever the sheet width.
+                            for (int j = 1; j <= 9; j++)
                             {
+                                if (j == 1)
+                                {
+                                    // Names are upper-cased here, but the dictionaries compare without
+                                    // case anyway.
+                                    layerName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
+                                }
+                                else if (j == 2)
+                                {
+                                    FeildName = Convert.ToString(xlWorksheet.Cells[i, j].Value).ToUpper();
+                                }
+                                else if (j > 9)
+                                {
+                                    break;
+                                }
+                                else
+                                {
+                                    DfltValues = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                                    alDefltVal.Add(DfltValues);
+                                }
+                            }
+
+                            if (!DicDataType.ContainsKey(layerName))
+                            {
+                                Dictionary<string, List<string>> DicData = new Dictionary<string, List<string>>(StringComparer.InvariantCultureIgnoreCase);
                                 DicData.Add(FeildName, alDefltVal);
+                                DicDataType.Add(layerName, DicData);
                             }
                             else
                             {
-                                DicData[FeildName].Add(DfltValues);
+                                Dictionary<string, List<string>> DicData = DicDataType[layerName];
+                                if (!DicData.ContainsKey(FeildName))
+                                {
+                                    DicData.Add(FeildName, alDefltVal);
+                                }
+                                else
+                                {
+                                    DicData[FeildName].Add(DfltValues);
+                                }
+                                DicDataType[layerName] = DicData;
                             }
-                            DicDataType[layerName] = DicData;
                         }
                     }
                 }
@@ -652,91 +662,92 @@ namespace LANLEFEN
             {
                 Database db = acApp.DocumentManager.MdiActiveDocument.Database;
                 Document doc = acApp.DocumentManager.GetDocument(db);
-                DocumentLock docloc = doc.LockDocument();
-
-                using (Transaction tr = db.TransactionManager.StartTransaction())
+                using (DocumentLock docloc = doc.LockDocument())
                 {
-                    ObjectId dicid = Dobj.ExtensionDictionary;
-                    DBDictionary DbDic = tr.GetObject(dicid, OpenMode.ForWrite) as DBDictionary;
-                    try
-                    {
-                        // All typed fields are kept in the "ESRI_Attributes" sub-dictionary of the
-                        // object's extension dictionary, which is made on first use.
-                        if (!DbDic.Contains("ESRI_Attributes"))
-                        {
-                            DbDic.SetAt("ESRI_Attributes", xlist);
-                            tr.AddNewlyCreatedDBObject(xlist, true);
-                        }
-                        else
-                        {
-                            ObjectId xlistId = DbDic.GetAt("ESRI_Attributes");
-                            xlist = tr.GetObject(xlistId, OpenMode.ForWrite) as DBDictionary;
-                        }
-                    }
-                    catch (System.Exception)
-                    {
-                    }
 
-                    // Each entry is expected as "field|value". Fields not found in the mapping, or
-                    // with a type other than STRING, DATE, INTEGER or DOUBLE, are skipped.
-                    foreach (string fldInfo in Lstoldrec)
+                    using (Transaction tr = db.TransactionManager.StartTransaction())
                     {
-                        string[] FldArr = fldInfo.Split(new char[] { '|' });
-                        List<string> strLis = new List<string>();
-                        if (DicDtypInfo.ContainsKey(FldArr[0]))
+                        ObjectId dicid = Dobj.ExtensionDictionary;
+                        DBDictionary DbDic = tr.GetObject(dicid, OpenMode.ForWrite) as DBDictionary;
+                        try
                         {
-                            strLis = DicDtypInfo[FldArr[0]];
+                            // All typed fields are kept in the "ESRI_Attributes" sub-dictionary of the
+                            // object's extension dictionary, which is made on first use.
+                            if (!DbDic.Contains("ESRI_Attributes"))
+                            {
+                                DbDic.SetAt("ESRI_Attributes", xlist);
+                                tr.AddNewlyCreatedDBObject(xlist, true);
+                            }
+                            else
+                            {
+                                ObjectId xlistId = DbDic.GetAt("ESRI_Attributes");
+                                xlist = tr.GetObject(xlistId, OpenMode.ForWrite) as DBDictionary;
+                            }
                         }
-                        if (strLis.Count > 0)
+                        catch (System.Exception)
                         {
-                            Xrecord xrec = new Xrecord();
-                            // DATE values are kept as text, just as they were read.
-                            if (strLis[0].ToUpper() == "STRING" || strLis[0].ToUpper() == "DATE")
-                            {
-                                xrec = new Xrecord();
-                                xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, FldArr[1]));
-                                // SetAt replaces any record already stored under the same field
-                                // name.
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
-                            }
-                            else if (strLis[0].ToUpper() == "INTEGER")
-                            {
-                                xrec = new Xrecord();
-                                // An empty value is written as 0. A value that does not parse as a
-                                // number throws, the transaction is dropped without commit, and
-                                // nothing from this call is written.
-                                if (FldArr[1] == "")
-                                {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
-                                }
-                                else
-                                {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, Convert.ToInt32(FldArr[1])));
-                                }
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
-                            }
-                            else if (strLis[0].ToUpper() == "DOUBLE")
-                            {
-                                xrec = new Xrecord();
+                        }
 
-                                if (FldArr[1] == "")
+                        // Each entry is expected as "field|value". Fields not found in the mapping, or
+                        // with a type other than STRING, DATE, INTEGER or DOUBLE, are skipped.
+                        foreach (string fldInfo in Lstoldrec)
+                        {
+                            string[] FldArr = fldInfo.Split(new char[] { '|' });
+                            List<string> strLis = new List<string>();
+                            if (DicDtypInfo.ContainsKey(FldArr[0]))
+                            {
+                                strLis = DicDtypInfo[FldArr[0]];
+                            }
+                            if (strLis.Count > 0)
+                            {
+                                Xrecord xrec = new Xrecord();
+                                // DATE values are kept as text, just as they were read.
+                                if (strLis[0].ToUpper() == "STRING" || strLis[0].ToUpper() == "DATE")
                                 {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0));
+                                    xrec = new Xrecord();
+                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Text, FldArr[1]));
+                                    // SetAt replaces any record already stored under the same field
+                                    // name.
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
                                 }
-                                else
+                                else if (strLis[0].ToUpper() == "INTEGER")
                                 {
-                                    xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, Convert.ToDouble(FldArr[1])));
+                                    xrec = new Xrecord();
+                                    // An empty value is written as 0. A value that does not parse as a
+                                    // number throws, the transaction is dropped without commit, and
+                                    // nothing from this call is written.
+                                    if (FldArr[1] == "")
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, 0));
+                                    }
+                                    else
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Int32, Convert.ToInt32(FldArr[1])));
+                                    }
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
                                 }
-                                xlist.SetAt(FldArr[0], xrec);
-                                tr.AddNewlyCreatedDBObject(xrec, true);
+                                else if (strLis[0].ToUpper() == "DOUBLE")
+                                {
+                                    xrec = new Xrecord();
+
+                                    if (FldArr[1] == "")
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, 0));
+                                    }
+                                    else
+                                    {
+                                        xrec.Data = new ResultBuffer(new TypedValue((int)DxfCode.Real, Convert.ToDouble(FldArr[1])));
+                                    }
+                                    xlist.SetAt(FldArr[0], xrec);
+                                    tr.AddNewlyCreatedDBObject(xrec, true);
+                                }
                             }
                         }
+                        tr.Commit();
                     }
-                    tr.Commit();
                 }
-                docloc.Dispose();
             }
             catch (System.Exception ex)
             {
@@ -756,12 +767,14 @@ namespace LANLEFEN
             {
                 if (enty != null)
                 {
-                    Transaction tStatus = Adoc.TransactionManager.StartTransaction();
-                    // The entity is reopened for write in its own transaction. The caller is
-                    // expected to hold the document lock when one is needed.
-                    Entity entity = tStatus.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
-                    entity.LinetypeId = LineStId;
-                    tStatus.Commit();
+                    using (Transaction tStatus = Adoc.TransactionManager.StartTransaction())
+                    {
+                        // The entity is reopened for write in its own transaction. The caller is
+                        // expected to hold the document lock when one is needed.
+                        Entity entity = tStatus.GetObject(enty.ObjectId, OpenMode.ForWrite) as Entity;
+                        entity.LinetypeId = LineStId;
+                        tStatus.Commit();
+                    }
                 }
             }
             catch (System.Exception ex)
@@ -898,20 +911,22 @@ namespace LANLEFEN
                 if (sTemp != string.Empty)
                 {
                     FileInfo fl = new FileInfo(sTemp);
-                    ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
-
-                    int rowCount = xlWorksheet.Dimension.End.Row;
-                    int colCount = xlWorksheet.Dimension.End.Column;
-                    // n is the number of entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain.
-                    // Headers come from row 1, columns 6 to 5 + n, so with n = 3 they are columns
-                    // 6, 7 and 8.
-                    int AsBltColCnt = DicDominInfo["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
-                    for (int j = 1; j <= colCount; j++)
+                    using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                     {
-                        if (j > 5 && j <= 5 + AsBltColCnt)
+                        ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["Mapping"];
+
+                        int rowCount = xlWorksheet.Dimension.End.Row;
+                        int colCount = xlWorksheet.Dimension.End.Column;
+                        // n is the number of entries in the ASBUILTSUBMISSIONSTAGEDOMAIN domain.
+                        // Headers come from row 1, columns 6 to 5 + n, so with n = 3 they are columns
+                        // 6, 7 and 8.
+                        int AsBltColCnt = DicDominInfo["ASBUILTSUBMISSIONSTAGEDOMAIN"].Count;
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            lsHdr.Add(Convert.ToString(xlWorksheet.Cells[1, j].Value));
+                            if (j > 5 && j <= 5 + AsBltColCnt)
+                            {
+                                lsHdr.Add(Convert.ToString(xlWorksheet.Cells[1, j].Value));
+                            }
                         }
                     }
                 }
@@ -987,52 +1002,54 @@ namespace LANLEFEN
             try
             {
                 FileInfo fl = new FileInfo(ExcelPath);
-                ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password);
-                ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["SplitRule"];
-
-
-                int rowCount = xlWorksheet.Dimension.End.Row;
-                int colCount = xlWorksheet.Dimension.End.Column;
-
-                for (int i = 2; i <= rowCount; i++)
+                using (ExcelPackage xlPackage = new ExcelPackage(fl, Configuration.Instance().Password))
                 {
-                    string LayName = "";
-                    string ConLay1 = string.Empty;
-                    string ConFld1 = string.Empty;
-                    string ConValu1 = string.Empty;
-                    List<string> alStrVal = new List<string>();
+                    ExcelWorksheet xlWorksheet = xlPackage.Workbook.Worksheets["SplitRule"];
 
-                    for (int j = 1; j <= colCount; j++)
+
+                    int rowCount = xlWorksheet.Dimension.End.Row;
+                    int colCount = xlWorksheet.Dimension.End.Column;
+
+                    for (int i = 2; i <= rowCount; i++)
                     {
-                        if (j == 1)
+                        string LayName = "";
+                        string ConLay1 = string.Empty;
+                        string ConFld1 = string.Empty;
+                        string ConValu1 = string.Empty;
+                        List<string> alStrVal = new List<string>();
+
+                        for (int j = 1; j <= colCount; j++)
                         {
-                            LayName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                LayName = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                ConLay1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                ConFld1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
+                            else if (j == 4)
+                            {
+                                ConValu1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            }
                         }
-                        else if (j == 2)
+                        // Each rule is stored as "layer|field|value" from columns 2 to 4. Empty cells
+                        // leave empty parts, such as "||".
+                        string str = ConLay1 + "|" + ConFld1 + "|" + ConValu1;
+                        // Rows are grouped by the layer in column 1, repeats are kept in sheet order,
+                        // and a blank layer name is kept as its own key.
+                        if (!DicConneRules.ContainsKey(LayName))
                         {
-                            ConLay1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            DicConneRules.Add(LayName, new List<string>() { str });
                         }
-                        else if (j == 3)
+                        else
                         {
-                            ConFld1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
+                            DicConneRules[LayName].Add(str);
                         }
-                        else if (j == 4)
-                        {
-                            ConValu1 = Convert.ToString(xlWorksheet.Cells[i, j].Value);
-                        }
-                    }
-                    // Each rule is stored as "layer|field|value" from columns 2 to 4. Empty cells
-                    // leave empty parts, such as "||".
-                    string str = ConLay1 + "|" + ConFld1 + "|" + ConValu1;
-                    // Rows are grouped by the layer in column 1, repeats are kept in sheet order,
-                    // and a blank layer name is kept as its own key.
-                    if (!DicConneRules.ContainsKey(LayName))
-                    {
-                        DicConneRules.Add(LayName, new List<string>() { str });
-                    }
-                    else
-                    {
-                        DicConneRules[LayName].Add(str);
                     }
                 }
             }
@@ -1193,9 +1210,9 @@ namespace LANLEFEN
                             PseudoNodePnts.Add(PlLine.GetPoint3dAt(i));
                         }
                         // A closed polyline gets its first vertex added again to close the ring,
-                        // but only when the ends are more than 0.01 apart, so an already closed
-                        // ring is not doubled.
-                        if (PlLine.Closed && PlLine.EndPoint.DistanceTo(PlLine.StartPoint) > 0.01d)
+                        // but only when its last vertex is more than 0.01 from the first, so a
+                        // ring that already repeats its first vertex is not doubled.
+                        if (PlLine.Closed && PlLine.GetPoint3dAt(PlLine.NumberOfVertices - 1).DistanceTo(PlLine.StartPoint) > 0.01d)
                         {
                             PseudoNodePnts.Add(PseudoNodePnts[0]);
                         }
@@ -1443,68 +1460,71 @@ namespace LANLEFEN
             {
                 Transaction acTrans = HostApplicationServices.WorkingDatabase.TransactionManager.TopTransaction;
                 acTrans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction();
-                ObjectId extensionDictionary = cDBObject.ExtensionDictionary;
-                cDBObject = acTrans.GetObject(cDBObject.ObjectId, OpenMode.ForRead);
-                // If the object has no extension dictionary yet, one is created, which needs the
-                // object open for write.
-                if (extensionDictionary.IsNull)
+                using (acTrans)
                 {
-                    cDBObject.UpgradeOpen();
-                    cDBObject.CreateExtensionDictionary();
-                    extensionDictionary = cDBObject.ExtensionDictionary;
-                }
-                using (DBDictionary dictionary = (DBDictionary)acTrans.GetObject(extensionDictionary, OpenMode.ForWrite, false))
-                {
-                    ResultBuffer datalist = new ResultBuffer();
-                    string strline = "";
-                    // For every key except "ADCS_Childs", each value becomes its own entry with
-                    // the given DXF code.
-                    if (KeyName != null && KeyName != "ADCS_Childs")
+                    ObjectId extensionDictionary = cDBObject.ExtensionDictionary;
+                    cDBObject = acTrans.GetObject(cDBObject.ObjectId, OpenMode.ForRead);
+                    // If the object has no extension dictionary yet, one is created, which needs the
+                    // object open for write.
+                    if (extensionDictionary.IsNull)
                     {
-                        foreach (string item in Values)
+                        cDBObject.UpgradeOpen();
+                        cDBObject.CreateExtensionDictionary();
+                        extensionDictionary = cDBObject.ExtensionDictionary;
+                    }
+                    using (DBDictionary dictionary = (DBDictionary)acTrans.GetObject(extensionDictionary, OpenMode.ForWrite, false))
+                    {
+                        ResultBuffer datalist = new ResultBuffer();
+                        string strline = "";
+                        // For every key except "ADCS_Childs", each value becomes its own entry with
+                        // the given DXF code.
+                        if (KeyName != null && KeyName != "ADCS_Childs")
                         {
-                            TypedValue val2otck = new TypedValue((int)cDoce, item);
+                            foreach (string item in Values)
+                            {
+                                TypedValue val2otck = new TypedValue((int)cDoce, item);
+                                datalist.Add(val2otck);
+                            }
+                        }
+                        else if (KeyName != null && KeyName == "ADCS_Childs")
+                        {
+
+                            // "ADCS_Childs" values are joined into one comma-separated entry. For
+                            // example, A, B and C are stored as "A,B,C".
+                            foreach (string item in Values)
+                            {
+                                if (strline != null && strline.Length == 0)
+                                    strline = item;
+                                else
+                                    strline = strline + "," + item;
+                            }
+                            TypedValue val2otck = new TypedValue((int)cDoce, strline);
                             datalist.Add(val2otck);
                         }
-                    }
-                    else if (KeyName != null && KeyName == "ADCS_Childs")
-                    {
-
-                        // "ADCS_Childs" values are joined into one comma-separated entry. For
-                        // example, A, B and C are stored as "A,B,C".
-                        foreach (string item in Values)
+                        Xrecord xrecord = new Xrecord();
+                        // If the key already exists and OverWrite is false, the stored record is left
+                        // unchanged.
+                        if (dictionary.Contains(KeyName))
                         {
-                            if (strline != null && strline.Length == 0)
-                                strline = item;
-                            else
-                                strline = strline + "," + item;
+                            if (OverWrite)
+                            {
+                                xrecord = (Xrecord)acTrans.GetObject(dictionary.GetAt(KeyName), OpenMode.ForWrite);
+                                xrecord.Data = datalist;
+                                xrecord.Close();
+                                datalist.Dispose();
+                            }
                         }
-                        TypedValue val2otck = new TypedValue((int)cDoce, strline);
-                        datalist.Add(val2otck);
-                    }
-                    Xrecord xrecord = new Xrecord();
-                    // If the key already exists and OverWrite is false, the stored record is left
-                    // unchanged.
-                    if (dictionary.Contains(KeyName))
-                    {
-                        if (OverWrite)
+                        else
                         {
-                            xrecord = (Xrecord)acTrans.GetObject(dictionary.GetAt(KeyName), OpenMode.ForWrite);
+                            xrecord = new Xrecord();
                             xrecord.Data = datalist;
-                            xrecord.Close();
+                            dictionary.SetAt(KeyName, xrecord);
+                            acTrans.AddNewlyCreatedDBObject(xrecord, true);
                             datalist.Dispose();
                         }
                     }
-                    else
-                    {
-                        xrecord = new Xrecord();
-                        xrecord.Data = datalist;
-                        dictionary.SetAt(KeyName, xrecord);
-                        acTrans.AddNewlyCreatedDBObject(xrecord, true);
-                        datalist.Dispose();
-                    }
+                    acTrans.Commit();
                 }
-                acTrans.Commit();
             }
             catch (System.Exception ex)
             {
@@ -1553,20 +1573,20 @@ namespace LANLEFEN
         {
             try
             {
-                DocumentLock DocLo = Doc.LockDocument();
-                // An erased id returns at once, after the lock is released.
-                if (objID.IsErased)
+                using (DocumentLock DocLo = Doc.LockDocument())
                 {
-                    DocLo.Dispose();
-                    return;
+                    // An erased id returns at once, after the lock is released.
+                    if (objID.IsErased)
+                    {
+                        return;
+                    }
+                    using (Transaction tr = Doc.TransactionManager.StartTransaction())
+                    {
+                        DBObject DObj = tr.GetObject(objID, OpenMode.ForWrite);
+                        DObj.Erase();
+                        tr.Commit();
+                    }
                 }
-                using (Transaction tr = Doc.TransactionManager.StartTransaction())
-                {
-                    DBObject DObj = tr.GetObject(objID, OpenMode.ForWrite);
-                    DObj.Erase();
-                    tr.Commit();
-                }
-                DocLo.Dispose();
             }
             catch (System.Exception ex)
             {
@@ -1796,7 +1816,7 @@ namespace LANLEFEN
                         while (enumerator.MoveNext())
                         {
                             ObjectId layerid = enumerator.Current;
-                            LayerTableRecord ltr = tr.GetObject(layerid, OpenMode.ForWrite) as LayerTableRecord;
+                            LayerTableRecord ltr = tr.GetObject(layerid, OpenMode.ForRead) as LayerTableRecord;
                             // Layer names match without regard to case, and only the first match
                             // is changed.
                             if (ltr.Name.ToUpper() == layerName.ToUpper())
@@ -2110,12 +2130,13 @@ namespace LANLEFEN
                 Handle han = new Handle(num);
                 ObjectId id = doc.Database.GetObjectId(false, han, 0);
                 Transaction trans = HostApplicationServices.WorkingDatabase.TransactionManager.TopTransaction;
+                Transaction started = null;
                 if (trans == null)
                 {
-                    trans = doc.Database.TransactionManager.StartTransaction();
+                    trans = started = doc.Database.TransactionManager.StartTransaction();
                 }
                 DBObject dbObject = null;
-                using (trans)
+                using (started)
                 {
                     // Passing true allows erased objects to be returned as well.
                     dbObject = trans.GetObject(id, OpenMode.ForRead, true);
@@ -2473,24 +2494,25 @@ namespace LANLEFEN
             try
             {
                 Document DDoc = acApp.DocumentManager.MdiActiveDocument;
-                DocumentLock docLc = DDoc.LockDocument();
-                using (Transaction tr = DDoc.TransactionManager.StartTransaction())
+                using (DocumentLock docLc = DDoc.LockDocument())
                 {
-                    // This builds a two-vertex polyline in model space. The Z values of both
-                    // points are dropped.
-                    pl = new Polyline(2);
-                    pl.AddVertexAt(0, new Point2d(Stpt.X, Stpt.Y), 0, 0, 0);
-                    pl.AddVertexAt(1, new Point2d(Enpt.X, Enpt.Y), 0, 0, 0);
-                    BlockTable bT = tr.GetObject(DDoc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
-                    if (bT != null)
+                    using (Transaction tr = DDoc.TransactionManager.StartTransaction())
                     {
-                        BlockTableRecord bTR = tr.GetObject(bT[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
-                        bTR.AppendEntity(pl);
-                        tr.AddNewlyCreatedDBObject(pl, true);
+                        // This builds a two-vertex polyline in model space. The Z values of both
+                        // points are dropped.
+                        pl = new Polyline(2);
+                        pl.AddVertexAt(0, new Point2d(Stpt.X, Stpt.Y), 0, 0, 0);
+                        pl.AddVertexAt(1, new Point2d(Enpt.X, Enpt.Y), 0, 0, 0);
+                        BlockTable bT = tr.GetObject(DDoc.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
+                        if (bT != null)
+                        {
+                            BlockTableRecord bTR = tr.GetObject(bT[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+                            bTR.AppendEntity(pl);
+                            tr.AddNewlyCreatedDBObject(pl, true);
+                        }
+                        tr.Commit();
                     }
-                    tr.Commit();
                 }
-                docLc.Dispose();
             }
             catch (System.Exception ex)
             {
