@@ -105,6 +105,21 @@ namespace Tests
         }
 
         [Fact]
+        public void FormRefusesToSubmitWhatItCannotCheck()
+        {
+            var material = FrmXrecord.DicDataType["WATER_PIPE"]["MATERIAL"];
+            material[1] = "";   // as read from a workbook whose MATERIAL length cell is blank
+            try
+            {
+                Ui.Answer(f => { AttributeForm.Set(f, "MATERIAL", "Steel"); AttributeForm.Submit(f); AttributeForm.Cancel(f); });
+                Host.Run("EditXrec\n" + p.Handle + "\n");
+            }
+            finally { material[1] = "20"; }
+            Assert.Equal("Fill mandatory attributes and then submit", Ui.Boxes.Last());
+            Assert.Equal(PipeRecord, Draw.Values(p, "WATER_PIPE"));
+        }
+
+        [Fact]
         public void CommitRebuildsEachFeatureUnderItsOwnLayerWhateverTheCurrentLayer()
         {
             Draw.Record(b, "VALVE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "ANGLE|45", "SIZE_MM|-9999", "INSTALLDATE|");

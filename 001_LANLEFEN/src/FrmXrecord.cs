@@ -1336,6 +1336,7 @@ namespace LANLEFEN
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                boolReturnValue = false;
             }
 
             return boolReturnValue;
