@@ -62,6 +62,14 @@ namespace Tests
             Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));
             Assert.Empty(Ui.Boxes);
 
+            // A stored code that the domain does not list is shown and submitted as it is.
+            Draw.Record(q, "WATER_PIPE", "SUBTYPECD|3", "SUBMISSIONTYPE|1", "DIAMETER_MM|150");
+            Ui.Answer(f => { form = f; AttributeForm.Submit(f); });
+            Host.Run("EditXrec\n" + q.Handle + "\n");
+            Assert.Equal("3", AttributeForm.Value(form, "SUBTYPECD"));
+            Assert.Equal(new[] { "SUBTYPECD|3", "SUBMISSIONTYPE|1", "DIAMETER_MM|150" }, Draw.Values(q, "WATER_PIPE"));
+            Assert.Empty(Ui.Boxes);
+
             Host.Run("EditXrec\n" + t.Handle + "\n");
             Assert.Equal(new[] { "Selected entity layer is not standard VALVANIX GIS layer." }, Ui.Boxes);
             Assert.True(Draw.Get<DBText>(t).ExtensionDictionary.IsNull);

@@ -342,10 +342,9 @@ namespace LANLEFEN
 
 
                         DataGridViewComboBoxCell cell = new DataGridViewComboBoxCell();
-                        // Index 0 is the fallback. With "1@Main" and "2@Service", a stored "2"
-                        // shows "Service" and a stored "7" shows "Main". If two entries share a
-                        // code, the last one wins.
-                        int fiedlval = 0;
+                        // With "1@Main" and "2@Service", a stored "2" shows "Service". If two
+                        // entries share a code, the last one wins.
+                        int fiedlval = -1;
                         for (int i = 0; i < vals.Count; i++)
                         {
                             // A split count of 2 keeps any later '@' in the text, so "3@A@B" gives
@@ -365,10 +364,13 @@ namespace LANLEFEN
 
 
                         // Only a real stored code is turned into a text; blank and "-9999" show an
-                        // empty choice.
+                        // empty choice. A code missing from the domain, such as "7", is listed and
+                        // shown as stored, so a submit keeps it.
                         if (xrItem.Split('|')[1] != string.Empty && xrItem.Split('|')[1] != "-9999")
                         {
-                            DGVEditAttributes[1, n].Value = vals[fiedlval].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
+                            if (fiedlval < 0)
+                                cell.Items.Add(xrItem.Split('|')[1]);
+                            DGVEditAttributes[1, n].Value = fiedlval < 0 ? xrItem.Split('|')[1] : vals[fiedlval].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
                         }
                         else {
                             DGVEditAttributes[1, n].Value = "";
