@@ -110,6 +110,9 @@ namespace Tests
             Assert.Equal("Enter Date value(MM/DD/YYYY)", errors["INSTALLDATE"]);
             Assert.Equal("Field Value Length is exceed", errors["MATERIAL"]);
             Assert.Equal("", errors["DEPTH_M"]);
+
+            Ui.Boxes.Clear();
+            Assert.Equal("Enter Date value(MM/DD/YYYY)", SubmitRejected("INSTALLDATE", "13/25/2024")["INSTALLDATE"]);   // no 13th month
         }
 
         [Fact]

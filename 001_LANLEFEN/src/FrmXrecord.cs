@@ -1218,9 +1218,9 @@ namespace LANLEFEN
                                     {
                                         // Typed dates are checked by pattern alone;
                                         // DateTime.TryParse is used only for domain codes. The
-                                        // pattern is anchored only at the end and needs a final
-                                        // "/" followed by a year from 1900 to 2099.
-                                        string strRegex = @"(((0[1-9]|1[0-2])\/(0|1)[0-9]|2[0-9]|3[0-1])\/((19|20)\d\d))$";
+                                        // whole text must be MM/DD/YYYY with a year from 1900 to
+                                        // 2099.
+                                        string strRegex = @"^((0[1-9]|1[0-2])\/((0|1)[0-9]|2[0-9]|3[0-1])\/((19|20)\d\d))$";
 
                                         bool mtchval = Regex.IsMatch(fieldval, strRegex);
 
