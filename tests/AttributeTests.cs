@@ -75,6 +75,26 @@ namespace Tests
             Assert.True(Draw.Get<DBText>(t).ExtensionDictionary.IsNull);
         }
 
+        [Fact]
+        public void EditXrecOpensAFeatureOnALayerThatOnlyTheMappingSheetLists()
+        {
+            FrmXrecord.DicDataType["HYDRANT"] = FrmXrecord.DicDataType["WATER_PIPE"];   // as read from a workbook whose
+            FrmXrecord.DicDoms["HYDRANT"] = FrmXrecord.DicDoms["WATER_PIPE"];           // DWG_Layers sheet lacks HYDRANT
+            Draw.Layer("HYDRANT");
+            var h = Draw.Pline("HYDRANT", 0, 20, 10, 20);
+            Draw.Record(h, "HYDRANT", PipeRecord);
+            Form form = null;
+            try
+            {
+                Ui.Answer(f => { form = f; AttributeForm.Cancel(f); });
+                Host.Run("EditXrec\n" + h.Handle + "\n");
+            }
+            finally { FrmXrecord.DicDataType.Remove("HYDRANT"); FrmXrecord.DicDoms.Remove("HYDRANT"); }
+            Assert.Equal("Main", AttributeForm.Value(form, "SUBTYPECD"));
+            Assert.True(AttributeForm.Row(form, "SUBTYPECD").ReadOnly);   // no key field configured
+            Assert.Empty(Ui.Boxes);
+        }
+
         // Fills the form of P, submits, notes each field's error, then cancels; nothing is written.
         Dictionary<string, string> SubmitRejected(params string[] pairs)
         {

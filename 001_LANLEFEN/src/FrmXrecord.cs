@@ -305,8 +305,7 @@ namespace LANLEFEN
 
                 // These layer settings come from User_SyroRios.ExcelPath, not from the
                 // workbook behind the static tables. Entry [2] names the layer's key field. lf
-                // stays empty when the layer is not listed, and lf[2] then throws; it is reached
-                // only for fields that have a domain.
+                // stays empty when the layer is not listed, which reads as no key field.
                 Dictionary<string, List<string>> DicLayConfigInfo = commandFunctions.DicLayerInfo(User_SyroRios.ExcelPath);
 
                 List<string> lf = new List<string>();
@@ -380,7 +379,7 @@ namespace LANLEFEN
 
                         // With no key field configured, SUBTYPECD is locked; otherwise the
                         // configured key field is locked.
-                        if (string.IsNullOrEmpty(lf[2]))
+                        if (string.IsNullOrEmpty(lf.ElementAtOrDefault(2)))
                         {
                             if (Fieldname.ToUpper() == "SUBTYPECD")
                             {
@@ -517,7 +516,7 @@ namespace LANLEFEN
 
                             DGVEditAttributes[1, n] = cell;
 
-                            if (string.IsNullOrEmpty(lf[2]))
+                            if (string.IsNullOrEmpty(lf.ElementAtOrDefault(2)))
                             {
                                 if (Fieldname.ToUpper() == "SUBTYPECD")
                                 {
