@@ -1669,147 +1669,149 @@ namespace LANLEFEN
 
                 if (DicLayInfo.ContainsKey(laye))
                 {
-                    Transaction tr = mydoc.TransactionManager.StartTransaction();
-
-                    Entity _Ent = tr.GetObject(ChEnt.ObjectId, OpenMode.ForWrite) as Entity;
-
-
-                    var val = DicLayInfo[laye];
-                    string selectval = User_SyroRios.NodeInfo;
-                    //color
-                    if (val[3] != "" && val[4] != "")
+                    using (Transaction tr = mydoc.TransactionManager.StartTransaction())
                     {
-                        // With [3] "A|B" and [4] "1|5", a NodeInfo of "b" in any case gives colour
-                        // 5, and a single colour applies to every value. The entity colour becomes
-                        // ByLayer and the index is passed to ChangeEntityLayerColor.
-                        string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                        string[] colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None);
-                        if (domvals.Length == colvals.Length)
+
+                        Entity _Ent = tr.GetObject(ChEnt.ObjectId, OpenMode.ForWrite) as Entity;
+
+
+                        var val = DicLayInfo[laye];
+                        string selectval = User_SyroRios.NodeInfo;
+                        //color
+                        if (val[3] != "" && val[4] != "")
                         {
-                            for (int i = 0; i < domvals.Length; i++)
+                            // With [3] "A|B" and [4] "1|5", a NodeInfo of "b" in any case gives colour
+                            // 5, and a single colour applies to every value. The entity colour becomes
+                            // ByLayer and the index is passed to ChangeEntityLayerColor.
+                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                            string[] colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None);
+                            if (domvals.Length == colvals.Length)
                             {
-                                if (selectval.ToUpper() == domvals[i].ToUpper())
+                                for (int i = 0; i < domvals.Length; i++)
                                 {
-                                    ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                                    commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[i]));
+                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+                                    {
+                                        ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                        commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[i]));
+                                    }
                                 }
                             }
+                            else if (colvals.Length == 1)
+                            {
+                                ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[0]));
+                            }
+                            else if (domvals.Length != colvals.Length && colvals.Length != 1)
+                            {
+                                // Mismatched counts return here before Commit, so no linetype or
+                                // lineweight is applied.
+                                MessageBox.Show("Colors count not match please check in configuration", "VALVANIX Toolbar");
+                                return;
+                            }
                         }
-                        else if (colvals.Length == 1)
+                        else if (val[3] == "")
                         {
+                            // With no value list, the first colour, linetype and lineweight apply to
+                            // every entity on the layer.
                             ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                            commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[0]));
+                            string colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals));
+
+
+                            string ltypenam = val[6].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                            ObjectId linetypeId;
+                            bool chk = false;
+                            linetypeId = mydoc.Database.ByLayerLinetype;
+                            _Ent.LinetypeId = linetypeId;
+
+                            _Ent.LinetypeId = ltypeobj; 
+
+                            var lwhitval = val[7].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            ChEnt.LineWeight = LineWeight.ByLayer;
+
+                          commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(lwhitval));
                         }
-                        else if (domvals.Length != colvals.Length && colvals.Length != 1)
+
+
+                        // Per-value linetypes and lineweights are applied only to polylines.
+                        if (ChEnt is Polyline)
                         {
-                            // Mismatched counts return here before Commit, so no linetype or
-                            // lineweight is applied.
-                            MessageBox.Show("Colors count not match please check in configuration", "VALVANIX Toolbar");
-                            return;
-                        }
-                    }
-                    else if (val[3] == "")
-                    {
-                        // With no value list, the first colour, linetype and lineweight apply to
-                        // every entity on the layer.
-                        ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                        string colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals));
-
-
-                        string ltypenam = val[6].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                        ObjectId linetypeId;
-                        bool chk = false;
-                        linetypeId = doc.Database.ByLayerLinetype;
-                        _Ent.LinetypeId = linetypeId;
-
-                        _Ent.LinetypeId = ltypeobj; 
-
-                        var lwhitval = val[7].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        ChEnt.LineWeight = LineWeight.ByLayer;
-
-                      commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(lwhitval));
-                    }
-
-
-                    // Per-value linetypes and lineweights are applied only to polylines.
-                    if (ChEnt is Polyline)
-                    {
-                        if (val[3] != "" && val[6] != "")
-                        {
-                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                            string[] domltval = val[6].Split(new string[] { "|" }, StringSplitOptions.None);
-
-                            if (domvals.Length == domltval.Length)
+                            if (val[3] != "" && val[6] != "")
                             {
-                                for (int i = 0; i < domvals.Length; i++)
+                                string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                                string[] domltval = val[6].Split(new string[] { "|" }, StringSplitOptions.None);
+
+                                if (domvals.Length == domltval.Length)
                                 {
-                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+                                    for (int i = 0; i < domvals.Length; i++)
                                     {
-                                        var ltypenam = domltval[i];
-                                        var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                                        ObjectId linetypeId;
-                                        bool chk = false;
-                                        linetypeId = doc.Database.ByLayerLinetype;
-                                        _Ent.LinetypeId = linetypeId;
+                                        if (selectval.ToUpper() == domvals[i].ToUpper())
+                                        {
+                                            var ltypenam = domltval[i];
+                                            var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                                            ObjectId linetypeId;
+                                            bool chk = false;
+                                            linetypeId = mydoc.Database.ByLayerLinetype;
+                                            _Ent.LinetypeId = linetypeId;
 
-                                        _Ent.LinetypeId = ltypeobj;
+                                            _Ent.LinetypeId = ltypeobj;
 
 
+                                        }
                                     }
                                 }
-                            }
-                            else if (domltval.Length == 1)
-                            {
-
-                                var ltypenam = domltval[0];
-                                var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                                ObjectId linetypeId;
-                                bool chk = false;
-                                linetypeId = mydoc.Database.ByLayerLinetype;
-                                _Ent.LinetypeId = linetypeId;
-
-                                _Ent.LinetypeId = ltypeobj;
-
-                            }
-
-                        }
-
-
-                        if (val[3] != "" && val[7] != "")
-                        {
-                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                            string[] domwlval = val[7].Split(new string[] { "|" }, StringSplitOptions.None);
-
-                            if (domvals.Length == domwlval.Length)
-                            {
-                                for (int i = 0; i < domvals.Length; i++)
+                                else if (domltval.Length == 1)
                                 {
-                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+
+                                    var ltypenam = domltval[0];
+                                    var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                                    ObjectId linetypeId;
+                                    bool chk = false;
+                                    linetypeId = mydoc.Database.ByLayerLinetype;
+                                    _Ent.LinetypeId = linetypeId;
+
+                                    _Ent.LinetypeId = ltypeobj;
+
+                                }
+
+                            }
+
+
+                            if (val[3] != "" && val[7] != "")
+                            {
+                                string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                                string[] domwlval = val[7].Split(new string[] { "|" }, StringSplitOptions.None);
+
+                                if (domvals.Length == domwlval.Length)
+                                {
+                                    for (int i = 0; i < domvals.Length; i++)
                                     {
-                                        ChEnt.LineWeight = LineWeight.ByLayer;
+                                        if (selectval.ToUpper() == domvals[i].ToUpper())
+                                        {
+                                            ChEnt.LineWeight = LineWeight.ByLayer;
 
 
-                                        commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[i]));
+                                            commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[i]));
 
+                                        }
                                     }
                                 }
-                            }
-                            else if (domwlval.Length == 1)
-                            {
-                                ChEnt.LineWeight = LineWeight.ByLayer;
-                                commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[0]));
-                            }
+                                else if (domwlval.Length == 1)
+                                {
+                                    ChEnt.LineWeight = LineWeight.ByLayer;
+                                    commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[0]));
+                                }
 
+                            }
                         }
+
+
+
+
+
+                        tr.Commit();
                     }
-
-
-
-
-
-                    tr.Commit();
                 }
 
             }
