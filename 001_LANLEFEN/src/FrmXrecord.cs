@@ -202,64 +202,66 @@ namespace LANLEFEN
             if (extdictId != ObjectId.Null)
             {
 
-                Transaction t = mydoc.TransactionManager.StartTransaction();
-
-                using (DBDictionary dict =
-                    t.GetObject(extdictId, OpenMode.ForRead) as DBDictionary)
+                using (Transaction t = mydoc.TransactionManager.StartTransaction())
                 {
-                    DbDictionaryEnumerator enumerator = dict.GetEnumerator();
-                    while (enumerator.MoveNext())
+
+                    using (DBDictionary dict =
+                        t.GetObject(extdictId, OpenMode.ForRead) as DBDictionary)
                     {
-                        DBDictionaryEntry DBentry = enumerator.Current;
-
-
-                        // The ESRI_Attributes entry is skipped. Every other entry is cast to
-                        // Xrecord, and the cast throws for any other object type.
-                        if (DBentry.Key == "ESRI_Attributes")
-                            continue;
-                        Xrecord newXR = (Xrecord)t.GetObject(DBentry.Value, OpenMode.ForRead);
-
-                        ResultBuffer rb = newXR.Data;
-
-                        int ij = 0;
-
-                        if (rb == null)
+                        DbDictionaryEnumerator enumerator = dict.GetEnumerator();
+                        while (enumerator.MoveNext())
                         {
-                           LoadAttributes(TableName, XrecList, DicDominsInfo);
-                        }
-                        else
-                        {
+                            DBDictionaryEntry DBentry = enumerator.Current;
 
 
+                            // The ESRI_Attributes entry is skipped. Every other entry is cast to
+                            // Xrecord, and the cast throws for any other object type.
+                            if (DBentry.Key == "ESRI_Attributes")
+                                continue;
+                            Xrecord newXR = (Xrecord)t.GetObject(DBentry.Value, OpenMode.ForRead);
 
+                            ResultBuffer rb = newXR.Data;
 
-                            // Each typed value becomes one "FieldName|FieldValue" string under the
-                            // entry key, in stored order.
-                            foreach (TypedValue tv in rb)
+                            int ij = 0;
+
+                            if (rb == null)
+                            {
+                               LoadAttributes(TableName, XrecList, DicDominsInfo);
+                            }
+                            else
                             {
 
 
 
-                                if (!XrecList.ContainsKey(DBentry.Key))
+
+                                // Each typed value becomes one "FieldName|FieldValue" string under the
+                                // entry key, in stored order.
+                                foreach (TypedValue tv in rb)
                                 {
-                                    XrecList.Add(DBentry.Key, new List<string> { Convert.ToString(tv.Value) });
-                                }
-                                else
-                                {
-                                    XrecList[DBentry.Key].Add(Convert.ToString(tv.Value));
+
+
+
+                                    if (!XrecList.ContainsKey(DBentry.Key))
+                                    {
+                                        XrecList.Add(DBentry.Key, new List<string> { Convert.ToString(tv.Value) });
+                                    }
+                                    else
+                                    {
+                                        XrecList[DBentry.Key].Add(Convert.ToString(tv.Value));
+
+                                    }
+
+
+
 
                                 }
-
-
-
 
                             }
 
+
                         }
-
-
+                        t.Commit();
                     }
-                    t.Commit();
                 }
             }
 
