@@ -1847,6 +1847,7 @@ namespace LANLEFEN
                         try
                         {
                             DGVEditAttributes.Controls.Remove(_dtp);
+                            _dtp.Dispose();
                             _dtp = null;
                         }
                         catch
