@@ -1984,7 +1984,7 @@ namespace LANLEFEN
                                 {
                                     List<string> datVals = DicFields[Convert.ToString(Gdview.Rows[i].Cells[j].Value)];
                                     ChkDataType = datVals[0];
-                                    DomStrChk = datVals[3];
+                                    DomStrChk = datVals[2];
 
                                 }
                             }
