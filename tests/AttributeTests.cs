@@ -59,7 +59,7 @@ namespace Tests
             typed["INSTALLDATE"] = "03/05/2024";
             AssertTyped(typed, p);
             var pl = Draw.Get<Polyline>(p);
-            Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));
+            Assert.Equal((5, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));   // Main's colour, not the palette's Service
             Assert.Empty(Ui.Boxes);
 
             // A stored code that the domain does not list is shown and submitted as it is.

@@ -1659,8 +1659,9 @@ namespace LANLEFEN
 
         /// <summary>
         /// Applies the layer's configured colour, linetype and lineweight. Entries of val are
-        /// '|'-separated lists matched by position: [3] values compared with
-        /// User_SyroRios.NodeInfo, [4] colour indices, [6] linetype names, [7] lineweights.
+        /// '|'-separated lists matched by position: [3] values compared with the subtype
+        /// (User_SyroRios.NodeInfo, or in edit mode the key field's text), [4] colour indices, [6]
+        /// linetype names, [7] lineweights.
         /// </summary>
         private void ChangeEntColor(Entity ChEnt, string laye)
         {
@@ -1679,6 +1680,11 @@ namespace LANLEFEN
 
                         var val = DicLayInfo[laye];
                         string selectval = User_SyroRios.NodeInfo;
+                        // In edit mode the feature's own subtype is compared: the text of its key
+                        // field row ([2], or SUBTYPECD when none is named), not the palette's node.
+                        if (_editMode)
+                            selectval = DGVEditAttributes.Rows.Cast<DataGridViewRow>().Where(r => Convert.ToString(r.Cells[0].Value).ToUpper() == (val[2] != "" ? val[2] : "SUBTYPECD").ToUpper())
+                                .Select(r => Convert.ToString(r.Cells[1].Value)).FirstOrDefault() ?? "";
                         //color
                         if (val[3] != "" && val[4] != "")
                         {
