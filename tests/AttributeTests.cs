@@ -59,12 +59,40 @@ namespace Tests
             typed["INSTALLDATE"] = "03/05/2024";
             AssertTyped(typed, p);
             var pl = Draw.Get<Polyline>(p);
-            Assert.Equal((3, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));
+            Assert.Equal((5, "CONTINUOUS", LineWeight.LineWeight050), (pl.ColorIndex, Draw.Linetype(pl), pl.LineWeight));   // Main's colour, not the palette's Service
+            Assert.Empty(Ui.Boxes);
+
+            // A stored code that the domain does not list is shown and submitted as it is.
+            Draw.Record(q, "WATER_PIPE", "SUBTYPECD|3", "SUBMISSIONTYPE|1", "DIAMETER_MM|150");
+            Ui.Answer(f => { form = f; AttributeForm.Submit(f); });
+            Host.Run("EditXrec\n" + q.Handle + "\n");
+            Assert.Equal("3", AttributeForm.Value(form, "SUBTYPECD"));
+            Assert.Equal(new[] { "SUBTYPECD|3", "SUBMISSIONTYPE|1", "DIAMETER_MM|150" }, Draw.Values(q, "WATER_PIPE"));
             Assert.Empty(Ui.Boxes);
 
             Host.Run("EditXrec\n" + t.Handle + "\n");
             Assert.Equal(new[] { "Selected entity layer is not standard VALVANIX GIS layer." }, Ui.Boxes);
             Assert.True(Draw.Get<DBText>(t).ExtensionDictionary.IsNull);
+        }
+
+        [Fact]
+        public void EditXrecOpensAFeatureOnALayerThatOnlyTheMappingSheetLists()
+        {
+            FrmXrecord.DicDataType["HYDRANT"] = FrmXrecord.DicDataType["WATER_PIPE"];   // as read from a workbook whose
+            FrmXrecord.DicDoms["HYDRANT"] = FrmXrecord.DicDoms["WATER_PIPE"];           // DWG_Layers sheet lacks HYDRANT
+            Draw.Layer("HYDRANT");
+            var h = Draw.Pline("HYDRANT", 0, 20, 10, 20);
+            Draw.Record(h, "HYDRANT", PipeRecord);
+            Form form = null;
+            try
+            {
+                Ui.Answer(f => { form = f; AttributeForm.Cancel(f); });
+                Host.Run("EditXrec\n" + h.Handle + "\n");
+            }
+            finally { FrmXrecord.DicDataType.Remove("HYDRANT"); FrmXrecord.DicDoms.Remove("HYDRANT"); }
+            Assert.Equal("Main", AttributeForm.Value(form, "SUBTYPECD"));
+            Assert.True(AttributeForm.Row(form, "SUBTYPECD").ReadOnly);   // no key field configured
+            Assert.Empty(Ui.Boxes);
         }
 
         // Fills the form of P, submits, notes each field's error, then cancels; nothing is written.
@@ -102,6 +130,24 @@ namespace Tests
             Assert.Equal("Enter Date value(MM/DD/YYYY)", errors["INSTALLDATE"]);
             Assert.Equal("Field Value Length is exceed", errors["MATERIAL"]);
             Assert.Equal("", errors["DEPTH_M"]);
+
+            Ui.Boxes.Clear();
+            Assert.Equal("Enter Date value(MM/DD/YYYY)", SubmitRejected("INSTALLDATE", "13/25/2024")["INSTALLDATE"]);   // no 13th month
+        }
+
+        [Fact]
+        public void FormRefusesToSubmitWhatItCannotCheck()
+        {
+            var material = FrmXrecord.DicDataType["WATER_PIPE"]["MATERIAL"];
+            material[1] = "";   // as read from a workbook whose MATERIAL length cell is blank
+            try
+            {
+                Ui.Answer(f => { AttributeForm.Set(f, "MATERIAL", "Steel"); AttributeForm.Submit(f); AttributeForm.Cancel(f); });
+                Host.Run("EditXrec\n" + p.Handle + "\n");
+            }
+            finally { material[1] = "20"; }
+            Assert.Equal("Fill mandatory attributes and then submit", Ui.Boxes.Last());
+            Assert.Equal(PipeRecord, Draw.Values(p, "WATER_PIPE"));
         }
 
         [Fact]

@@ -202,64 +202,66 @@ namespace LANLEFEN
             if (extdictId != ObjectId.Null)
             {
 
-                Transaction t = mydoc.TransactionManager.StartTransaction();
-
-                using (DBDictionary dict =
-                    t.GetObject(extdictId, OpenMode.ForRead) as DBDictionary)
+                using (Transaction t = mydoc.TransactionManager.StartTransaction())
                 {
-                    DbDictionaryEnumerator enumerator = dict.GetEnumerator();
-                    while (enumerator.MoveNext())
+
+                    using (DBDictionary dict =
+                        t.GetObject(extdictId, OpenMode.ForRead) as DBDictionary)
                     {
-                        DBDictionaryEntry DBentry = enumerator.Current;
-
-
-                        // The ESRI_Attributes entry is skipped. Every other entry is cast to
-                        // Xrecord, and the cast throws for any other object type.
-                        if (DBentry.Key == "ESRI_Attributes")
-                            continue;
-                        Xrecord newXR = (Xrecord)t.GetObject(DBentry.Value, OpenMode.ForRead);
-
-                        ResultBuffer rb = newXR.Data;
-
-                        int ij = 0;
-
-                        if (rb == null)
+                        DbDictionaryEnumerator enumerator = dict.GetEnumerator();
+                        while (enumerator.MoveNext())
                         {
-                           LoadAttributes(TableName, XrecList, DicDominsInfo);
-                        }
-                        else
-                        {
+                            DBDictionaryEntry DBentry = enumerator.Current;
 
 
+                            // The ESRI_Attributes entry is skipped. Every other entry is cast to
+                            // Xrecord, and the cast throws for any other object type.
+                            if (DBentry.Key == "ESRI_Attributes")
+                                continue;
+                            Xrecord newXR = (Xrecord)t.GetObject(DBentry.Value, OpenMode.ForRead);
 
+                            ResultBuffer rb = newXR.Data;
 
-                            // Each typed value becomes one "FieldName|FieldValue" string under the
-                            // entry key, in stored order.
-                            foreach (TypedValue tv in rb)
+                            int ij = 0;
+
+                            if (rb == null)
+                            {
+                               LoadAttributes(TableName, XrecList, DicDominsInfo);
+                            }
+                            else
                             {
 
 
 
-                                if (!XrecList.ContainsKey(DBentry.Key))
+
+                                // Each typed value becomes one "FieldName|FieldValue" string under the
+                                // entry key, in stored order.
+                                foreach (TypedValue tv in rb)
                                 {
-                                    XrecList.Add(DBentry.Key, new List<string> { Convert.ToString(tv.Value) });
-                                }
-                                else
-                                {
-                                    XrecList[DBentry.Key].Add(Convert.ToString(tv.Value));
+
+
+
+                                    if (!XrecList.ContainsKey(DBentry.Key))
+                                    {
+                                        XrecList.Add(DBentry.Key, new List<string> { Convert.ToString(tv.Value) });
+                                    }
+                                    else
+                                    {
+                                        XrecList[DBentry.Key].Add(Convert.ToString(tv.Value));
+
+                                    }
+
+
+
 
                                 }
-
-
-
 
                             }
 
+
                         }
-
-
+                        t.Commit();
                     }
-                    t.Commit();
                 }
             }
 
@@ -305,8 +307,7 @@ namespace LANLEFEN
 
                 // These layer settings come from User_SyroRios.ExcelPath, not from the
                 // workbook behind the static tables. Entry [2] names the layer's key field. lf
-                // stays empty when the layer is not listed, and lf[2] then throws; it is reached
-                // only for fields that have a domain.
+                // stays empty when the layer is not listed, which reads as no key field.
                 Dictionary<string, List<string>> DicLayConfigInfo = commandFunctions.DicLayerInfo(User_SyroRios.ExcelPath);
 
                 List<string> lf = new List<string>();
@@ -342,10 +343,9 @@ namespace LANLEFEN
 
 
                         DataGridViewComboBoxCell cell = new DataGridViewComboBoxCell();
-                        // Index 0 is the fallback. With "1@Main" and "2@Service", a stored "2"
-                        // shows "Service" and a stored "7" shows "Main". If two entries share a
-                        // code, the last one wins.
-                        int fiedlval = 0;
+                        // With "1@Main" and "2@Service", a stored "2" shows "Service". If two
+                        // entries share a code, the last one wins.
+                        int fiedlval = -1;
                         for (int i = 0; i < vals.Count; i++)
                         {
                             // A split count of 2 keeps any later '@' in the text, so "3@A@B" gives
@@ -365,10 +365,13 @@ namespace LANLEFEN
 
 
                         // Only a real stored code is turned into a text; blank and "-9999" show an
-                        // empty choice.
+                        // empty choice. A code missing from the domain, such as "7", is listed and
+                        // shown as stored, so a submit keeps it.
                         if (xrItem.Split('|')[1] != string.Empty && xrItem.Split('|')[1] != "-9999")
                         {
-                            DGVEditAttributes[1, n].Value = vals[fiedlval].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
+                            if (fiedlval < 0)
+                                cell.Items.Add(xrItem.Split('|')[1]);
+                            DGVEditAttributes[1, n].Value = fiedlval < 0 ? xrItem.Split('|')[1] : vals[fiedlval].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
                         }
                         else {
                             DGVEditAttributes[1, n].Value = "";
@@ -378,7 +381,7 @@ namespace LANLEFEN
 
                         // With no key field configured, SUBTYPECD is locked; otherwise the
                         // configured key field is locked.
-                        if (string.IsNullOrEmpty(lf[2]))
+                        if (string.IsNullOrEmpty(lf.ElementAtOrDefault(2)))
                         {
                             if (Fieldname.ToUpper() == "SUBTYPECD")
                             {
@@ -515,7 +518,7 @@ namespace LANLEFEN
 
                             DGVEditAttributes[1, n] = cell;
 
-                            if (string.IsNullOrEmpty(lf[2]))
+                            if (string.IsNullOrEmpty(lf.ElementAtOrDefault(2)))
                             {
                                 if (Fieldname.ToUpper() == "SUBTYPECD")
                                 {
@@ -1216,9 +1219,9 @@ namespace LANLEFEN
                                     {
                                         // Typed dates are checked by pattern alone;
                                         // DateTime.TryParse is used only for domain codes. The
-                                        // pattern is anchored only at the end and needs a final
-                                        // "/" followed by a year from 1900 to 2099.
-                                        string strRegex = @"(((0[1-9]|1[0-2])\/(0|1)[0-9]|2[0-9]|3[0-1])\/((19|20)\d\d))$";
+                                        // whole text must be MM/DD/YYYY with a year from 1900 to
+                                        // 2099.
+                                        string strRegex = @"^((0[1-9]|1[0-2])\/((0|1)[0-9]|2[0-9]|3[0-1])\/((19|20)\d\d))$";
 
                                         bool mtchval = Regex.IsMatch(fieldval, strRegex);
 
@@ -1336,6 +1339,7 @@ namespace LANLEFEN
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                boolReturnValue = false;
             }
 
             return boolReturnValue;
@@ -1655,8 +1659,9 @@ namespace LANLEFEN
 
         /// <summary>
         /// Applies the layer's configured colour, linetype and lineweight. Entries of val are
-        /// '|'-separated lists matched by position: [3] values compared with
-        /// User_SyroRios.NodeInfo, [4] colour indices, [6] linetype names, [7] lineweights.
+        /// '|'-separated lists matched by position: [3] values compared with the subtype
+        /// (User_SyroRios.NodeInfo, or in edit mode the key field's text), [4] colour indices, [6]
+        /// linetype names, [7] lineweights.
         /// </summary>
         private void ChangeEntColor(Entity ChEnt, string laye)
         {
@@ -1667,147 +1672,154 @@ namespace LANLEFEN
 
                 if (DicLayInfo.ContainsKey(laye))
                 {
-                    Transaction tr = mydoc.TransactionManager.StartTransaction();
-
-                    Entity _Ent = tr.GetObject(ChEnt.ObjectId, OpenMode.ForWrite) as Entity;
-
-
-                    var val = DicLayInfo[laye];
-                    string selectval = User_SyroRios.NodeInfo;
-                    //color
-                    if (val[3] != "" && val[4] != "")
+                    using (Transaction tr = mydoc.TransactionManager.StartTransaction())
                     {
-                        // With [3] "A|B" and [4] "1|5", a NodeInfo of "b" in any case gives colour
-                        // 5, and a single colour applies to every value. The entity colour becomes
-                        // ByLayer and the index is passed to ChangeEntityLayerColor.
-                        string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                        string[] colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None);
-                        if (domvals.Length == colvals.Length)
+
+                        Entity _Ent = tr.GetObject(ChEnt.ObjectId, OpenMode.ForWrite) as Entity;
+
+
+                        var val = DicLayInfo[laye];
+                        string selectval = User_SyroRios.NodeInfo;
+                        // In edit mode the feature's own subtype is compared: the text of its key
+                        // field row ([2], or SUBTYPECD when none is named), not the palette's node.
+                        if (_editMode)
+                            selectval = DGVEditAttributes.Rows.Cast<DataGridViewRow>().Where(r => Convert.ToString(r.Cells[0].Value).ToUpper() == (val[2] != "" ? val[2] : "SUBTYPECD").ToUpper())
+                                .Select(r => Convert.ToString(r.Cells[1].Value)).FirstOrDefault() ?? "";
+                        //color
+                        if (val[3] != "" && val[4] != "")
                         {
-                            for (int i = 0; i < domvals.Length; i++)
+                            // With [3] "A|B" and [4] "1|5", a NodeInfo of "b" in any case gives colour
+                            // 5, and a single colour applies to every value. The entity colour becomes
+                            // ByLayer and the index is passed to ChangeEntityLayerColor.
+                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                            string[] colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None);
+                            if (domvals.Length == colvals.Length)
                             {
-                                if (selectval.ToUpper() == domvals[i].ToUpper())
+                                for (int i = 0; i < domvals.Length; i++)
                                 {
-                                    ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                                    commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[i]));
+                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+                                    {
+                                        ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                        commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[i]));
+                                    }
                                 }
                             }
+                            else if (colvals.Length == 1)
+                            {
+                                ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                                commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[0]));
+                            }
+                            else if (domvals.Length != colvals.Length && colvals.Length != 1)
+                            {
+                                // Mismatched counts return here before Commit, so no linetype or
+                                // lineweight is applied.
+                                MessageBox.Show("Colors count not match please check in configuration", "VALVANIX Toolbar");
+                                return;
+                            }
                         }
-                        else if (colvals.Length == 1)
+                        else if (val[3] == "")
                         {
+                            // With no value list, the first colour, linetype and lineweight apply to
+                            // every entity on the layer.
                             ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                            commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals[0]));
+                            string colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals));
+
+
+                            string ltypenam = val[6].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                            ObjectId linetypeId;
+                            bool chk = false;
+                            linetypeId = mydoc.Database.ByLayerLinetype;
+                            _Ent.LinetypeId = linetypeId;
+
+                            _Ent.LinetypeId = ltypeobj; 
+
+                            var lwhitval = val[7].Split(new string[] { "|" }, StringSplitOptions.None)[0];
+                            ChEnt.LineWeight = LineWeight.ByLayer;
+
+                          commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(lwhitval));
                         }
-                        else if (domvals.Length != colvals.Length && colvals.Length != 1)
+
+
+                        // Per-value linetypes and lineweights are applied only to polylines.
+                        if (ChEnt is Polyline)
                         {
-                            // Mismatched counts return here before Commit, so no linetype or
-                            // lineweight is applied.
-                            MessageBox.Show("Colors count not match please check in configuration", "VALVANIX Toolbar");
-                            return;
-                        }
-                    }
-                    else if (val[3] == "")
-                    {
-                        // With no value list, the first colour, linetype and lineweight apply to
-                        // every entity on the layer.
-                        ChEnt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(ColorMethod.ByLayer, 256);
-                        string colvals = val[4].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        commandFunctions.ChangeEntityLayerColor(mydoc, ChEnt.ObjectId, laye, Convert.ToInt32(colvals));
-
-
-                        string ltypenam = val[6].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                        ObjectId linetypeId;
-                        bool chk = false;
-                        linetypeId = doc.Database.ByLayerLinetype;
-                        _Ent.LinetypeId = linetypeId;
-
-                        _Ent.LinetypeId = ltypeobj; 
-
-                        var lwhitval = val[7].Split(new string[] { "|" }, StringSplitOptions.None)[0];
-                        ChEnt.LineWeight = LineWeight.ByLayer;
-
-                      commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(lwhitval));
-                    }
-
-
-                    // Per-value linetypes and lineweights are applied only to polylines.
-                    if (ChEnt is Polyline)
-                    {
-                        if (val[3] != "" && val[6] != "")
-                        {
-                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                            string[] domltval = val[6].Split(new string[] { "|" }, StringSplitOptions.None);
-
-                            if (domvals.Length == domltval.Length)
+                            if (val[3] != "" && val[6] != "")
                             {
-                                for (int i = 0; i < domvals.Length; i++)
+                                string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                                string[] domltval = val[6].Split(new string[] { "|" }, StringSplitOptions.None);
+
+                                if (domvals.Length == domltval.Length)
                                 {
-                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+                                    for (int i = 0; i < domvals.Length; i++)
                                     {
-                                        var ltypenam = domltval[i];
-                                        var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                                        ObjectId linetypeId;
-                                        bool chk = false;
-                                        linetypeId = doc.Database.ByLayerLinetype;
-                                        _Ent.LinetypeId = linetypeId;
+                                        if (selectval.ToUpper() == domvals[i].ToUpper())
+                                        {
+                                            var ltypenam = domltval[i];
+                                            var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                                            ObjectId linetypeId;
+                                            bool chk = false;
+                                            linetypeId = mydoc.Database.ByLayerLinetype;
+                                            _Ent.LinetypeId = linetypeId;
 
-                                        _Ent.LinetypeId = ltypeobj;
+                                            _Ent.LinetypeId = ltypeobj;
 
 
+                                        }
                                     }
                                 }
-                            }
-                            else if (domltval.Length == 1)
-                            {
-
-                                var ltypenam = domltval[0];
-                                var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
-                                ObjectId linetypeId;
-                                bool chk = false;
-                                linetypeId = mydoc.Database.ByLayerLinetype;
-                                _Ent.LinetypeId = linetypeId;
-
-                                _Ent.LinetypeId = ltypeobj;
-
-                            }
-
-                        }
-
-
-                        if (val[3] != "" && val[7] != "")
-                        {
-                            string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
-                            string[] domwlval = val[7].Split(new string[] { "|" }, StringSplitOptions.None);
-
-                            if (domvals.Length == domwlval.Length)
-                            {
-                                for (int i = 0; i < domvals.Length; i++)
+                                else if (domltval.Length == 1)
                                 {
-                                    if (selectval.ToUpper() == domvals[i].ToUpper())
+
+                                    var ltypenam = domltval[0];
+                                    var ltypeobj = commandFunctions.LineTypeObjId(ltypenam, mydoc.Database);
+                                    ObjectId linetypeId;
+                                    bool chk = false;
+                                    linetypeId = mydoc.Database.ByLayerLinetype;
+                                    _Ent.LinetypeId = linetypeId;
+
+                                    _Ent.LinetypeId = ltypeobj;
+
+                                }
+
+                            }
+
+
+                            if (val[3] != "" && val[7] != "")
+                            {
+                                string[] domvals = val[3].Split(new string[] { "|" }, StringSplitOptions.None);
+                                string[] domwlval = val[7].Split(new string[] { "|" }, StringSplitOptions.None);
+
+                                if (domvals.Length == domwlval.Length)
+                                {
+                                    for (int i = 0; i < domvals.Length; i++)
                                     {
-                                        ChEnt.LineWeight = LineWeight.ByLayer;
+                                        if (selectval.ToUpper() == domvals[i].ToUpper())
+                                        {
+                                            ChEnt.LineWeight = LineWeight.ByLayer;
 
 
-                                        commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[i]));
+                                            commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[i]));
 
+                                        }
                                     }
                                 }
-                            }
-                            else if (domwlval.Length == 1)
-                            {
-                                ChEnt.LineWeight = LineWeight.ByLayer;
-                                commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[0]));
-                            }
+                                else if (domwlval.Length == 1)
+                                {
+                                    ChEnt.LineWeight = LineWeight.ByLayer;
+                                    commandFunctions.ChangeWidthColor(ChEnt.ObjectId, ChEnt.ColorIndex, User_SyroRios.GetAcadLineWeight(domwlval[0]));
+                                }
 
+                            }
                         }
+
+
+
+
+
+                        tr.Commit();
                     }
-
-
-
-
-
-                    tr.Commit();
                 }
 
             }
@@ -1841,6 +1853,7 @@ namespace LANLEFEN
                         try
                         {
                             DGVEditAttributes.Controls.Remove(_dtp);
+                            _dtp.Dispose();
                             _dtp = null;
                         }
                         catch
@@ -1977,7 +1990,7 @@ namespace LANLEFEN
                                 {
                                     List<string> datVals = DicFields[Convert.ToString(Gdview.Rows[i].Cells[j].Value)];
                                     ChkDataType = datVals[0];
-                                    DomStrChk = datVals[3];
+                                    DomStrChk = datVals[2];
 
                                 }
                             }
