@@ -317,7 +317,7 @@ namespace LANLEFEN
                         LayerTable LyrTbl = (LayerTable)ObjTR.GetObject(Doc.Database.LayerTableId, OpenMode.ForWrite);
                         foreach (var LyrIdate in LyrTbl)
                         {
-                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForWrite);
+                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForRead);
                             LyrTblRcd.UpgradeOpen();
                             if (LayerInfo.ContainsKey(LyrTblRcd.Name))
                             {
@@ -353,7 +353,7 @@ namespace LANLEFEN
                         LayerTable LyrTbl = (LayerTable)ObjTR.GetObject(Doc.Database.LayerTableId, OpenMode.ForWrite);
                         foreach (var LyrIdate in LyrTbl)
                         {
-                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForWrite);
+                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForRead);
                             LyrTblRcd.UpgradeOpen();
                             if (LayerInfo.ContainsKey(LyrTblRcd.Name))
                             {
@@ -879,7 +879,7 @@ namespace LANLEFEN
                         LayerTable LyrTbl = (LayerTable)ObjTR.GetObject(Doc.Database.LayerTableId, OpenMode.ForWrite);
                         foreach (var LyrIdate in LyrTbl)
                         {
-                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForWrite);
+                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForRead);
                             LyrTblRcd.UpgradeOpen();
                             if (!LayerInfo.ContainsKey(LyrTblRcd.Name))
                             {
@@ -921,7 +921,7 @@ namespace LANLEFEN
                         LayerTable LyrTbl = (LayerTable)ObjTR.GetObject(Doc.Database.LayerTableId, OpenMode.ForWrite);
                         foreach (var LyrIdate in LyrTbl)
                         {
-                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForWrite);
+                            LayerTableRecord LyrTblRcd = (LayerTableRecord)ObjTR.GetObject(LyrIdate, OpenMode.ForRead);
                             LyrTblRcd.UpgradeOpen();
                             if (!LayerInfo.ContainsKey(LyrTblRcd.Name))
                             {

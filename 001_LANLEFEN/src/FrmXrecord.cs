@@ -1913,11 +1913,6 @@ namespace LANLEFEN
 
                     }
 
-                    if (_dtp != null)
-                    {
-                        _dtp.CloseUp += new EventHandler(oDateTimePicker_CloseUp);
-                        _dtp.ValueChanged += new EventHandler(dateTimePickerOnTextChange);
-                    }
 
 
 

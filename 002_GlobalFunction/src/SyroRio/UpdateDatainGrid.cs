@@ -771,7 +771,7 @@ namespace SyroRio
                             acBlkTblRec.AppendEntity(txtProjNo);
                             trans.AddNewlyCreatedDBObject(txtProjNo, true);
 
-                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                             // ARIAL1 is applied only if the drawing already has that style; otherwise
                             // the text keeps the style from SetDatabaseDefaults. Setting
                             // Database.Textstyle also leaves ARIAL1 as the drawing's current style
@@ -822,7 +822,7 @@ namespace SyroRio
                             acBlkTblRec.AppendEntity(txtCarNo);
                             trans.AddNewlyCreatedDBObject(txtCarNo, true);
 
-                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                             if (TStyleTbl.Has("ARIAL1"))
                             {
                                 TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
@@ -870,7 +870,7 @@ namespace SyroRio
                             acBlkTblRec.AppendEntity(txtSheetNo);
                             trans.AddNewlyCreatedDBObject(txtSheetNo, true);
 
-                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                            TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                             if (TStyleTbl.Has("ARIAL1"))
                             {
                                 TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
@@ -1053,7 +1053,7 @@ namespace SyroRio
                                     acBlkTblRec.AppendEntity(acText);
                                     acTrans.AddNewlyCreatedDBObject(acText, true);
 
-                                    TextStyleTable TStyleTbl = acTrans.GetObject(acDoc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                                    TextStyleTable TStyleTbl = acTrans.GetObject(acDoc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                                     if (TStyleTbl.Has("ARIAL1"))
                                     {
                                         TextStyleTableRecord TStyle = acTrans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
@@ -2606,7 +2606,7 @@ namespace SyroRio
                         trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
 
                         //Fetching Text Style and setting to Existing txtStyle
-                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                        TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                         if (TStyleTbl.Has("ARIAL1"))
                         {
                             TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
@@ -2659,7 +2659,7 @@ namespace SyroRio
                 BlkRec.AppendEntity(txtDwgNAme);
                 trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
 
-                TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                 if (TStyleTbl.Has("ARIAL1"))
                 {
                     TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;
@@ -2730,7 +2730,7 @@ namespace SyroRio
                     trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
 
                     //Fetching Text Style and setting to Existing txtStyle
-                    TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForWrite) as TextStyleTable;
+                    TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                     if (TStyleTbl.Has("ARIAL1"))
                     {
                         TextStyleTableRecord TStyle = trans.GetObject(TStyleTbl["ARIAL1"], OpenMode.ForWrite) as TextStyleTableRecord;

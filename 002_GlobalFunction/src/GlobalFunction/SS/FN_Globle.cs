@@ -36,9 +36,9 @@ namespace GlobalFunction.SS
                         if (acPline.Closed)
                         {
                             // A closed polyline gets its first vertex added again so the ring ends
-                            // where it starts. This happens only when the end and start are more
-                            // than 0.01 apart.
-                            if (acPline.EndPoint.DistanceTo(acPline.StartPoint) > 0.01)
+                            // where it starts. This happens only when its last vertex and the start
+                            // are more than 0.01 apart.
+                            if (acPline.GetPoint3dAt(acPline.NumberOfVertices - 1).DistanceTo(acPline.StartPoint) > 0.01)
                             {
                                 matchingVertexList.Add(matchingVertexList[0]);
                             }
