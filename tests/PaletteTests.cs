@@ -133,6 +133,7 @@ namespace Tests
             Draw.New();
             var pipe = Draw.Pline("WATER_PIPE", 0, 0, 60, 80);
             Draw.Record(pipe, "WATER_PIPE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150");
+            Draw.Add(new Line(new Point3d(0, 80, 0), new Point3d(60, 0, 0)), "0");   // a plain line through the valve's point
             var p = Palette("Proposed");
             var seen = new List<string>();
             Ui.Answer(Submit(seen, new[] { "SUBTYPECD", "ANGLE" }));
@@ -155,6 +156,12 @@ namespace Tests
                 pieces.SelectMany(l => new[] { l.StartPoint, l.EndPoint }));
             Assert.Equal(Draw.Values(pipe, "WATER_PIPE"), Draw.Values(pieces[1].ObjectId, "WATER_PIPE"));
             Assert.Equal(150, Draw.Attributes(pieces[1].ObjectId)["DIAMETER_MM"]);
+
+            // A cancelled form takes the new valve away, and nothing more happens.
+            Ui.Answer(AttributeForm.Cancel);
+            Host.Run("100,0\n", Click(p, "VALVE", "Gate"));
+            Assert.Empty(Ui.Boxes);
+            Assert.Equal(valve.ObjectId, Draw.All<BlockReference>().Single().ObjectId);
         }
 
         [Fact]
@@ -203,6 +210,13 @@ namespace Tests
             var pipe = Draw.All<Polyline>().Single();
             Assert.Equal(new object[] { "WATER_PIPE", 3, new Point3d(0, 0, 0), new Point3d(20, 0, 0) }, new object[] { pipe.Layer, pipe.ColorIndex, pipe.StartPoint, pipe.EndPoint });
             Assert.Equal(new[] { "SUBTYPECD|2", "SUBMISSIONTYPE|1", "DIAMETER_MM|100" }, Draw.Values(pipe.ObjectId, "WATER_PIPE").Take(3));
+
+            // A cancelled replacement keeps the block it would have replaced.
+            Ui.Answer(AttributeForm.Cancel);
+            Host.Run("SELECT\n" + valve.Handle + "\n");
+            Host.Run("", Click(p, "VALVE", "Gate"));
+            Assert.Empty(Ui.Boxes);
+            Assert.Equal(valve.ObjectId, Draw.All<BlockReference>().Single().ObjectId);
 
             Host.Run("SELECT\n" + valve.Handle + " " + pipe.Handle + "\n");
             Host.Run("", Click(p, "WATER_PIPE", "Main"));

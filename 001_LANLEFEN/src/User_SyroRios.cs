@@ -1154,8 +1154,9 @@ namespace LANLEFEN
         }
         /// <summary>
         /// Prompts for a point and inserts the block on the current layer, then shows the attribute
-        /// form. Afterwards it keeps either the new block or the pre-selected entity, and finally
-        /// rotates and splits by the split rules. A cancelled prompt returns with nothing inserted.
+        /// form. Afterwards it keeps either the new block or the pre-selected entity, and a kept
+        /// block is then rotated and splits by the split rules. A cancelled prompt returns with
+        /// nothing inserted.
         /// </summary>
         public static void PlacePointFeature(Document docu, string Blockname, string BlksPath)
         {
@@ -1215,14 +1216,17 @@ namespace LANLEFEN
                                 // deleted instead.
                                 if (!iSplashx._CheckForReplaceBlk)
                                 {
-                                    Transaction trsc = docu.TransactionManager.StartTransaction();
-                                    commandFunctions.DelEnt(EntId, docu);
-                                    trsc.Commit();
+                                    using (Transaction trsc = docu.TransactionManager.StartTransaction())
+                                    {
+                                        commandFunctions.DelEnt(EntId, docu);
+                                        trsc.Commit();
+                                    }
                                 }
                                 else if (selectObj.IsValid)
                                     commandFunctions.DelEnt(selectObj, docu);
                                 /// Angel Calculation For Breaklinear features
-                                AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
+                                if (iSplashx._CheckForReplaceBlk)
+                                    AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
                                 
                             }
                         }
@@ -1236,6 +1240,7 @@ namespace LANLEFEN
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "VALVANIX Toolbar");
             }
         }
         /// <summary>
@@ -1291,7 +1296,8 @@ namespace LANLEFEN
                                 commandFunctions.DelEnt(selectObj, docu);
                             iSplashx.Close();
                             /// Angel Calculation For Breaklinear features
-                            AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
+                            if (iSplashx._CheckForReplaceBlk)
+                                AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
 
                         }
                        
@@ -1503,13 +1509,15 @@ namespace LANLEFEN
                         //Angle Logic
                         if (SubnamecomperSplit.ToUpper() == "YES" || SubnamecomperSplit.ToUpper() == "Y")
                         {
-                            // Split action: every crossing entity is used as a polyline. The block
+                            // Split action: every crossing polyline is used. The block
                             // takes the direction of the segment under it, and the pipe is split
                             // unless the point lies on one of its ends.
                             foreach (var intersobj1 in ObCrss)
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 // The segment index is the whole part of the parameter. At 1.4 on
                                 // a 4-vertex polyline the segment runs from vertex 1 to vertex 2.
                                 // At the last vertex (parameter 3) there is no segment 3, so the
@@ -1575,6 +1583,8 @@ namespace LANLEFEN
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 double BlkparamStrt1 = IntersPoly1.GetParameterAtPoint(Trnstsplitpoint);
                                 double BlkparamStrtt1 = Math.Truncate(BlkparamStrt1);
                                 double GetendParam1 = IntersPoly1.GetParameterAtPoint(IntersPoly1.EndPoint);
@@ -1598,6 +1608,8 @@ namespace LANLEFEN
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 double BlkparamStrt1 = IntersPoly1.GetParameterAtPoint(Trnstsplitpoint);
                                 double BlkparamStrtt1 = Math.Truncate(BlkparamStrt1);
                                 double BlkEnparamStrt = Math.Truncate(BlkparamStrt1) + 1;
@@ -2033,6 +2045,8 @@ namespace LANLEFEN
                     {
                         DBObject ent = commandFunctions.ObjectIdToDbObject(doc, obj);
                         Polyline pl = ent as Polyline;
+                        if (pl == null)
+                            continue;
                         double param = pl.GetParameterAtPoint(BlRef.Position);
                         double par = Math.Truncate(param);
                         double endparm = pl.GetParameterAtPoint(pl.EndPoint);
