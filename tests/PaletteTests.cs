@@ -186,6 +186,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ConvertToAnAreaClosesThePolylineOrRefusesAShortOne()
+        {
+            Draw.New();
+            var wide = Draw.Polyline(new double[] { 0, 20, 10, 20 });
+            wide.ConstantWidth = 1;
+            var shortOne = Draw.Add(wide, "0");
+            var p = Palette("Proposed");
+
+            // Refused: the polyline is left as it was.
+            Host.Run("SELECT\n" + shortOne.Handle + "\n");
+            Host.Run("", Click(p, "SERVICE_AREA", null));
+            Assert.Equal(new[] { "Pick at least 3 points to draw a polygon " }, Ui.Boxes);
+            Assert.Equal(1, Draw.Get<Polyline>(shortOne).ConstantWidth);
+        }
+
+        [Fact]
         public void ConvertReplacesTheOneSelectedEntity()
         {
             Draw.New();

@@ -611,117 +611,119 @@ namespace LANLEFEN
                     }
                     using (DocumentLock docLock = docu.LockDocument())
                     {
-                        Transaction trs = docu.TransactionManager.StartTransaction();
-                        if (DicLayInfo.ContainsKey(LayName))
+                        using (Transaction trs = docu.TransactionManager.StartTransaction())
                         {
-                            List<string> lstVals11 = DicLayInfo[LayName];
-                            if (lstVals11[0].ToUpper() == "POINT")
-                            {
-                                // A block is replaced by a new reference at the same position, and
-                                // any other entity is refused.
-                                Entity ent11 = (commandFunctions.ObjectIdToDbObject(docu, selectObj) as Entity);
-                                if (ent11 is BlockReference)
-                                {
-                                    // Marks the block path, which later skips the overwrite prompt
-                                    // and the second attribute form, because
-                                    // PlacePointFeatureForReplace has already shown one.
-                                    chekblkbolck = true;
-                                    string[] Blks = lstVals11[8].Split('|');
-                                    string finalblk = BlockNameForSubType(LayName, nodeTxt, DicLayInfo);
-                                    PlaceBlkName = finalblk;
-                                    PlaceBlkPath = BlkPat;
-                                    PlacePointFeatureForReplace(docu, finalblk, BlkPat, (ent11 as BlockReference).Position, LayName);
-                                    // The submitted form has erased the replaced block, so the steps
-                                    // below, made for the selected entity itself, do not apply.
-                                    trs.Commit();
-                                    return;
-                                }
-                                else
-                                {
-                                    MessageBox.Show("Block can only replace with Block", "VALVANIX Toolbar");
-                                    return;
-                                }
-                            }
-                        }
-                        Entity ent = trs.GetObject(selectObj, OpenMode.ForWrite) as Entity;
-                        if (ent is Polyline)
-                        {
-                            ChangeStartAndEndWidth(ent, docu, trs);
                             if (DicLayInfo.ContainsKey(LayName))
                             {
-                                List<string> lstVals = DicLayInfo[LayName];
-                                if (lstVals[0] == "Polygon")
+                                List<string> lstVals11 = DicLayInfo[LayName];
+                                if (lstVals11[0].ToUpper() == "POINT")
                                 {
-                                    Curve cul = ent as Curve;
-                                    // An open polyline with n vertices has EndParam n - 1, so a
-                                    // polygon needs EndParam of at least 2, which is 3 vertices.
-                                    if (cul.EndParam < 2)
+                                    // A block is replaced by a new reference at the same position, and
+                                    // any other entity is refused.
+                                    Entity ent11 = (commandFunctions.ObjectIdToDbObject(docu, selectObj) as Entity);
+                                    if (ent11 is BlockReference)
                                     {
-                                        MessageBox.Show("Pick at least 3 points to draw a polygon ", "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                        // Marks the block path, which later skips the overwrite prompt
+                                        // and the second attribute form, because
+                                        // PlacePointFeatureForReplace has already shown one.
+                                        chekblkbolck = true;
+                                        string[] Blks = lstVals11[8].Split('|');
+                                        string finalblk = BlockNameForSubType(LayName, nodeTxt, DicLayInfo);
+                                        PlaceBlkName = finalblk;
+                                        PlaceBlkPath = BlkPat;
+                                        PlacePointFeatureForReplace(docu, finalblk, BlkPat, (ent11 as BlockReference).Position, LayName);
+                                        // The submitted form has erased the replaced block, so the steps
+                                        // below, made for the selected entity itself, do not apply.
+                                        trs.Commit();
                                         return;
                                     }
                                     else
                                     {
-                                        Polyline objPl = cul as Polyline;
-                                        objPl.Closed = true;
+                                        MessageBox.Show("Block can only replace with Block", "VALVANIX Toolbar");
+                                        return;
                                     }
                                 }
-                                if (lstVals[0].ToUpper() == "POINT")
-                                {
-                                    MessageBox.Show("Polyline can’t be replaced with block", "VALVANIX Toolbar");
-                                    return;
-                                }
                             }
-                        }
-                        if (ent is BlockReference)
-                        {
-                            if (DicLayInfo.ContainsKey(LayName))
+                            Entity ent = trs.GetObject(selectObj, OpenMode.ForWrite) as Entity;
+                            if (ent is Polyline)
                             {
-                                List<string> lstVals = DicLayInfo[LayName];
-                                if (lstVals[0].ToUpper() != "POINT")
+                                ChangeStartAndEndWidth(ent, docu, trs);
+                                if (DicLayInfo.ContainsKey(LayName))
                                 {
-                                    MessageBox.Show("Block can’t be replaced with polyline");
-                                    return;
-                                }
-                            }
-
-                        }
-                        // Records are keyed by layer name. If one already exists for CurLay, the
-                        // user must confirm: Yes deletes every record on the entity, and No stops
-                        // before the commit.
-                        List<string> strLstXre = LstXrecords(docu, ent);
-                        if (strLstXre.Contains(CurLay))
-                        {
-                            if (!chekblkbolck)
-                            {
-                                DialogResult result = MessageBox.Show("Are You sure that you would like Change Entity", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                                if (result == DialogResult.Yes)
-                                {
-                                    foreach (var xReckey in strLstXre)
+                                    List<string> lstVals = DicLayInfo[LayName];
+                                    if (lstVals[0] == "Polygon")
                                     {
-                                        commandFunctions.DelXRecord(ent, xReckey);
+                                        Curve cul = ent as Curve;
+                                        // An open polyline with n vertices has EndParam n - 1, so a
+                                        // polygon needs EndParam of at least 2, which is 3 vertices.
+                                        if (cul.EndParam < 2)
+                                        {
+                                            MessageBox.Show("Pick at least 3 points to draw a polygon ", "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                            return;
+                                        }
+                                        else
+                                        {
+                                            Polyline objPl = cul as Polyline;
+                                            objPl.Closed = true;
+                                        }
+                                    }
+                                    if (lstVals[0].ToUpper() == "POINT")
+                                    {
+                                        MessageBox.Show("Polyline can’t be replaced with block", "VALVANIX Toolbar");
+                                        return;
                                     }
                                 }
-                                if (result == DialogResult.No)
-                                {
-                                    return;
-                                }
                             }
+                            if (ent is BlockReference)
+                            {
+                                if (DicLayInfo.ContainsKey(LayName))
+                                {
+                                    List<string> lstVals = DicLayInfo[LayName];
+                                    if (lstVals[0].ToUpper() != "POINT")
+                                    {
+                                        MessageBox.Show("Block can’t be replaced with polyline");
+                                        return;
+                                    }
+                                }
 
-                        }
-                        // Constructed only to read _CheckForReplaceBlk; this instance is never
-                        // shown.
-                        FrmXrecord iSplashx = new FrmXrecord(true);
-                        if (!iSplashx._CheckForReplaceBlk)
-                        {
-                            commandFunctions.ChangeEntityLayerColor(docu, ent.ObjectId, ent.Layer, SelectEnt.ColorIndex);
-                        }
-                        else 
-                        {
-                            ent.Layer = LayName;
+                            }
+                            // Records are keyed by layer name. If one already exists for CurLay, the
+                            // user must confirm: Yes deletes every record on the entity, and No stops
+                            // before the commit.
+                            List<string> strLstXre = LstXrecords(docu, ent);
+                            if (strLstXre.Contains(CurLay))
+                            {
+                                if (!chekblkbolck)
+                                {
+                                    DialogResult result = MessageBox.Show("Are You sure that you would like Change Entity", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                                    if (result == DialogResult.Yes)
+                                    {
+                                        foreach (var xReckey in strLstXre)
+                                        {
+                                            commandFunctions.DelXRecord(ent, xReckey);
+                                        }
+                                    }
+                                    if (result == DialogResult.No)
+                                    {
+                                        return;
+                                    }
+                                }
+
+                            }
+                            // Constructed only to read _CheckForReplaceBlk; this instance is never
+                            // shown.
+                            FrmXrecord iSplashx = new FrmXrecord(true);
+                            if (!iSplashx._CheckForReplaceBlk)
+                            {
+                                commandFunctions.ChangeEntityLayerColor(docu, ent.ObjectId, ent.Layer, SelectEnt.ColorIndex);
+                            }
+                            else 
+                            {
+                                ent.Layer = LayName;
                                 
+                            }
+                            trs.Commit();
                         }
-                        trs.Commit();
                     }
                     if (!chekblkbolck)
                     {
@@ -2008,17 +2010,19 @@ namespace LANLEFEN
                 ObjectId Extdictobj = theObject.ExtensionDictionary;
                 if (Extdictobj != ObjectId.Null)
                 {
-                    Transaction tr = doc.TransactionManager.StartTransaction();
-                    using (DBDictionary XRecordDictionary = (DBDictionary)tr.GetObject(Extdictobj, OpenMode.ForRead))
+                    using (Transaction tr = doc.TransactionManager.StartTransaction())
                     {
-                        DbDictionaryEnumerator enumerator = XRecordDictionary.GetEnumerator();
-                        while (enumerator.MoveNext())
+                        using (DBDictionary XRecordDictionary = (DBDictionary)tr.GetObject(Extdictobj, OpenMode.ForRead))
                         {
-                            DBDictionaryEntry XRecordDictionaryEntry = enumerator.Current;
-                            string Layerkey = XRecordDictionaryEntry.Key;
-                            StrLst.Add(Layerkey);
+                            DbDictionaryEnumerator enumerator = XRecordDictionary.GetEnumerator();
+                            while (enumerator.MoveNext())
+                            {
+                                DBDictionaryEntry XRecordDictionaryEntry = enumerator.Current;
+                                string Layerkey = XRecordDictionaryEntry.Key;
+                                StrLst.Add(Layerkey);
+                            }
+                            tr.Commit();
                         }
-                        tr.Commit();
                     }
                 }
             }
