@@ -192,13 +192,29 @@ namespace Tests
             var wide = Draw.Polyline(new double[] { 0, 20, 10, 20 });
             wide.ConstantWidth = 1;
             var shortOne = Draw.Add(wide, "0");
+            var open = Draw.Pline("0", 0, 0, 10, 0, 10, 10, 0, 10);
             var p = Palette("Proposed");
+            Ui.Answer(AttributeForm.Submitting("NAME", "North"));
 
             // Refused: the polyline is left as it was.
             Host.Run("SELECT\n" + shortOne.Handle + "\n");
             Host.Run("", Click(p, "SERVICE_AREA", null));
             Assert.Equal(new[] { "Pick at least 3 points to draw a polygon " }, Ui.Boxes);
             Assert.Equal(1, Draw.Get<Polyline>(shortOne).ConstantWidth);
+
+            // The layer's type as the table may also write it.
+            var layer = User_SyroRios.DicFeatInfo["SERVICE_AREA"];
+            layer[0] = "POLYGON";
+            try
+            {
+                Host.Run("SELECT\n" + open.Handle + "\n");
+                Host.Run("", Click(p, "SERVICE_AREA", null));
+            }
+            finally { layer[0] = "Polygon"; }
+            var area = Draw.Get<Polyline>(open);
+            Assert.True(area.Closed);
+            Assert.Equal("SERVICE_AREA", area.Layer);
+            Assert.Contains("NAME|North", Draw.Values(open, "SERVICE_AREA"));
         }
 
         [Fact]

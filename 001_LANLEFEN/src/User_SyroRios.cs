@@ -651,7 +651,7 @@ namespace LANLEFEN
                                 if (DicLayInfo.ContainsKey(LayName))
                                 {
                                     List<string> lstVals = DicLayInfo[LayName];
-                                    if (lstVals[0] == "Polygon")
+                                    if (lstVals[0].ToUpper() == "POLYGON")
                                     {
                                         Curve cul = ent as Curve;
                                         // An open polyline with n vertices has EndParam n - 1, so a
