@@ -824,7 +824,8 @@ namespace LANLEFEN
         }
         /// <summary>
         /// A PLINE ended with Esc raises CommandCancelled while the drawn segments stay, so cancel
-        /// and end finish in the same way. The finally detaches both handlers whenever it runs.
+        /// and end finish in the same way. The finally detaches both handlers once PLINE has
+        /// ended, so another command ending first leaves them waiting for it.
         /// </summary>
         private static void Mdi_ACT_CMD_Concelled1(object sender, CommandEventArgs e)
         {
@@ -843,8 +844,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled1;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled1;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                }
             }
         }
         /// <summary>
@@ -869,7 +873,8 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                if (e.GlobalCommandName == "PLINE")
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
             }
         }
         /// <summary>
@@ -916,8 +921,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                }
             }
         }
         private static void Mdi_ACT_CMD_Ended(object sender, CommandEventArgs e)
@@ -935,8 +943,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                }
             }
         }
         /// <summary>
