@@ -122,9 +122,19 @@ namespace Tests
             Assert.Contains("NAME|North", Draw.Values(area.ObjectId, "SERVICE_AREA"));
             Assert.Equal(new object[] { "SERVICE_AREA", 4, "DASHED", LineWeight.LineWeight030 }, new object[] { area.Layer, area.ColorIndex, Draw.Linetype(area), area.LineWeight });
 
+            // Esc before the first point of a line feature draws nothing and leaves the area alone.
+            Host.Run("*Cancel*\n", Click(p, "WATER_PIPE", "Main"));
+            Assert.Equal(area.ObjectId, Draw.All<Polyline>().Single().ObjectId);
+
             Host.Run("20,0\n30,0\n\n", Click(p, "SERVICE_AREA", null));
             Assert.Equal(new[] { "Pick at least 3 points to draw a polygon" }, Ui.Boxes);
             Assert.Equal(area.ObjectId, Draw.All<Polyline>().Single().ObjectId);
+
+            // Likewise for an area: a polyline drawn before stays.
+            var drawn = Draw.Pline("0", 0, 20, 10, 20);
+            Host.Run("*Cancel*\n", Click(p, "SERVICE_AREA", null));
+            Assert.Single(Ui.Boxes);
+            Assert.Equal(new[] { area.ObjectId, drawn }, Draw.All<Polyline>().Select(l => l.ObjectId));
         }
 
         [Fact]

@@ -29,8 +29,9 @@ namespace LANLEFEN
         /// </summary>
         public static double BlockAng = 0;
         /// <summary>
-        /// The last entity already given attributes. The finishers compare against it so a repeated
-        /// command event does not open the form twice for the same entity.
+        /// The last entity already given attributes, or the last one before PLINE started. The
+        /// finishers compare against it so a repeated command event, or a PLINE that drew nothing,
+        /// does not open the form for an entity that is not new.
         /// </summary>
         public static ObjectId lstObjId;
         /// <summary>
@@ -801,6 +802,8 @@ namespace LANLEFEN
             try
             {
                 string cmname = docu.CommandInProgress;
+                PromptSelectionResult lastEnt = docu.Editor.SelectLast();
+                lstObjId = lastEnt.Status == PromptStatus.OK ? lastEnt.Value.GetObjectIds()[0] : ObjectId.Null;
                 if (cmname != "")
                 {
                     docu.CommandEnded -= Mdi_ACT_CMD_Ended1;
@@ -886,6 +889,8 @@ namespace LANLEFEN
             try
             {
                 string cmname = docu.CommandInProgress;
+                PromptSelectionResult lastEnt = docu.Editor.SelectLast();
+                lstObjId = lastEnt.Status == PromptStatus.OK ? lastEnt.Value.GetObjectIds()[0] : ObjectId.Null;
                 if (cmname != "")
                 {
                     docu.CommandEnded -= Mdi_ACT_CMD_Ended;
