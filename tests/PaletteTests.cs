@@ -63,7 +63,11 @@ namespace Tests
             var p = Palette();
             var tabs = Ui.Find<TabControl>(p, "DewatabControl");
             var combo = Ui.Find<ComboBox>(p, "combLfCycle");
+            Func<IEnumerable<string>> trees = () => tabs.TabPages.Cast<TabPage>().Select(t => t.Text + ": " + string.Join(" ", t.Controls.OfType<TreeView>()
+                .SelectMany(v => v.Nodes.Cast<TreeNode>()).Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")")));
             Assert.False(tabs.Visible);
+            // Every layer of a tab has its subtypes, the first one too.
+            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Areas: SERVICE_AREA()", "Validations: " }, trees());
             Assert.Equal(new object[] { "Proposed", "As_Built" }, combo.Items.Cast<object>());
 
             combo.Text = "";
@@ -75,9 +79,7 @@ namespace Tests
             Assert.Equal("As_Built", User_SyroRios.SelectLfStatus);
             Ui.Invoke(p, "btnUpd_Click");
             Assert.True(tabs.Visible);
-            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Validations: " },
-                tabs.TabPages.Cast<TabPage>().Select(t => t.Text + ": " + string.Join(" ", t.Controls.OfType<TreeView>().SelectMany(v => v.Nodes.Cast<TreeNode>())
-                    .Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"))));
+            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Validations: " }, trees());
             Assert.Contains("ANGLE|90", Draw.Values(valve, "VALVE"));
             Assert.Equal(90.0, Draw.Attributes(valve)["ANGLE"]);
         }

@@ -285,9 +285,9 @@ namespace LANLEFEN
                             tr.BeginUpdate();
                             TreeNode trNode = tr.Nodes.Add(lays);
                             tr.EndUpdate();
-                            if (vals[2] != string.Empty && vals[2] != null)
+                            if (vals[3] != string.Empty && vals[3] != null)
                             {
-                                CreateSubType(vals[2], trNode);
+                                CreateSubType(vals[3], trNode);
                             }
                             checkSubTypeEnable.Add(vals[1]);
                         }
