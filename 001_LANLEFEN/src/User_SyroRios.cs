@@ -1889,51 +1889,53 @@ namespace LANLEFEN
             try
             {
                 FileInfo file = new FileInfo(InputPath);
-                ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password); //ExcelPackage requires a password
-                ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
-
-                int rows = data.Dimension.End.Row;
-                int cols = data.Dimension.End.Column;
-
-                for (int i = 2; i <= rows; i++)
+                using (ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password)) //ExcelPackage requires a password
                 {
-                    string SplitChk = string.Empty;
-                    string SplitLayerChk = string.Empty;
-                    string Slpitval = string.Empty;
+                    ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
 
-                    for (int j = 1; j <= cols; j++)
+                    int rows = data.Dimension.End.Row;
+                    int cols = data.Dimension.End.Column;
+
+                    for (int i = 2; i <= rows; i++)
                     {
-                        if (j == 1)
+                        string SplitChk = string.Empty;
+                        string SplitLayerChk = string.Empty;
+                        string Slpitval = string.Empty;
+
+                        for (int j = 1; j <= cols; j++)
                         {
-                            SplitChk = Convert.ToString(data.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                SplitChk = Convert.ToString(data.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                            }
                         }
-                        else if (j == 2)
+                        if (SplitLayerChk != string.Empty)
                         {
-                            SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+
+                            if (!Dic.ContainsKey(SplitLayerChk))
+                            {
+                                Dic.Add(SplitLayerChk, Slpitval);
+
+                            }
                         }
-                        else if (j == 3)
+                        else
                         {
-                            Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                            if (!Dic.ContainsKey(SplitChk))
+                            {
+                                Dic.Add(SplitChk, Slpitval);
+                            }
                         }
                     }
-                    if (SplitLayerChk != string.Empty)
-                    {
 
-                        if (!Dic.ContainsKey(SplitLayerChk))
-                        {
-                            Dic.Add(SplitLayerChk, Slpitval);
-
-                        }
-                    }
-                    else
-                    {
-                        if (!Dic.ContainsKey(SplitChk))
-                        {
-                            Dic.Add(SplitChk, Slpitval);
-                        }
-                    }
                 }
-
             }
             catch (Exception ex)
             {
@@ -1953,59 +1955,61 @@ namespace LANLEFEN
             try
             {
                 FileInfo file = new FileInfo(InputPath);
-                ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password); //ExcelPackage requires a password
-                ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
-
-                int rows = data.Dimension.End.Row;
-                int cols = data.Dimension.End.Column;
-
-                for (int i = 2; i <= rows; i++)
+                using (ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password)) //ExcelPackage requires a password
                 {
-                    string SplitLayerChk = string.Empty;
-                    string Slpitval = string.Empty;
-                    string SpilitDes = string.Empty;
-                    for (int j = 1; j <= cols; j++)
+                    ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
+
+                    int rows = data.Dimension.End.Row;
+                    int cols = data.Dimension.End.Column;
+
+                    for (int i = 2; i <= rows; i++)
                     {
-                        if (j == 1)
+                        string SplitLayerChk = string.Empty;
+                        string Slpitval = string.Empty;
+                        string SpilitDes = string.Empty;
+                        for (int j = 1; j <= cols; j++)
                         {
-                            SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+
+                            }
+                            else
+                            {
+                           
+                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                if (j == 2)
+                                {
+                                     Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                    if ((Slpitval == "") || (Slpitval == string.Empty))
+                                    {
+                                        Slpitval = Convert.ToString(data.Cells[i, 1].Value);
+                                    }
+                                }  
+                                if (j==4)
+                                {
+                                    Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                    if ((Slpitval == "") || (Slpitval == string.Empty))
+                                    {
+                                        Slpitval = Convert.ToString(data.Cells[i, 3].Value);
+                                    }
+                                }
+                                SpilitDes = SpilitDes + "|" + Slpitval;
+                            }
+                        }
+                        if (!Dic.ContainsKey(SplitLayerChk))
+                        {
+                            // The leading '|' comes from joining from column 2 and is trimmed here.
+                            Dic.Add(SplitLayerChk, new List<string>() { SpilitDes.TrimStart('|') });
 
                         }
                         else
                         {
-                           
-                            Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                            if (j == 2)
-                            {
-                                 Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                                if ((Slpitval == "") || (Slpitval == string.Empty))
-                                {
-                                    Slpitval = Convert.ToString(data.Cells[i, 1].Value);
-                                }
-                            }  
-                            if (j==4)
-                            {
-                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                                if ((Slpitval == "") || (Slpitval == string.Empty))
-                                {
-                                    Slpitval = Convert.ToString(data.Cells[i, 3].Value);
-                                }
-                            }
-                            SpilitDes = SpilitDes + "|" + Slpitval;
+                            Dic[SplitLayerChk].Add(SpilitDes.TrimStart('|'));
                         }
                     }
-                    if (!Dic.ContainsKey(SplitLayerChk))
-                    {
-                        // The leading '|' comes from joining from column 2 and is trimmed here.
-                        Dic.Add(SplitLayerChk, new List<string>() { SpilitDes.TrimStart('|') });
 
-                    }
-                    else
-                    {
-                        Dic[SplitLayerChk].Add(SpilitDes.TrimStart('|'));
-                    }
                 }
-
             }
             catch (Exception ex)
             {
