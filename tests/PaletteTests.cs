@@ -63,7 +63,11 @@ namespace Tests
             var p = Palette();
             var tabs = Ui.Find<TabControl>(p, "DewatabControl");
             var combo = Ui.Find<ComboBox>(p, "combLfCycle");
+            Func<IEnumerable<string>> trees = () => tabs.TabPages.Cast<TabPage>().Select(t => t.Text + ": " + string.Join(" ", t.Controls.OfType<TreeView>()
+                .SelectMany(v => v.Nodes.Cast<TreeNode>()).Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")")));
             Assert.False(tabs.Visible);
+            // Every layer of a tab has its subtypes, the first one too.
+            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Areas: SERVICE_AREA()", "Validations: " }, trees());
             Assert.Equal(new object[] { "Proposed", "As_Built" }, combo.Items.Cast<object>());
 
             combo.Text = "";
@@ -75,9 +79,7 @@ namespace Tests
             Assert.Equal("As_Built", User_SyroRios.SelectLfStatus);
             Ui.Invoke(p, "btnUpd_Click");
             Assert.True(tabs.Visible);
-            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Validations: " },
-                tabs.TabPages.Cast<TabPage>().Select(t => t.Text + ": " + string.Join(" ", t.Controls.OfType<TreeView>().SelectMany(v => v.Nodes.Cast<TreeNode>())
-                    .Select(n => n.Text + "(" + string.Join(",", n.Nodes.Cast<TreeNode>().Select(c => c.Text)) + ")"))));
+            Assert.Equal(new[] { "Water: WATER_PIPE(Main,Service) VALVE(Gate,Butterfly)", "Validations: " }, trees());
             Assert.Contains("ANGLE|90", Draw.Values(valve, "VALVE"));
             Assert.Equal(90.0, Draw.Attributes(valve)["ANGLE"]);
         }
@@ -122,9 +124,19 @@ namespace Tests
             Assert.Contains("NAME|North", Draw.Values(area.ObjectId, "SERVICE_AREA"));
             Assert.Equal(new object[] { "SERVICE_AREA", 4, "DASHED", LineWeight.LineWeight030 }, new object[] { area.Layer, area.ColorIndex, Draw.Linetype(area), area.LineWeight });
 
+            // Esc before the first point of a line feature draws nothing and leaves the area alone.
+            Host.Run("*Cancel*\n", Click(p, "WATER_PIPE", "Main"));
+            Assert.Equal(area.ObjectId, Draw.All<Polyline>().Single().ObjectId);
+
             Host.Run("20,0\n30,0\n\n", Click(p, "SERVICE_AREA", null));
             Assert.Equal(new[] { "Pick at least 3 points to draw a polygon" }, Ui.Boxes);
             Assert.Equal(area.ObjectId, Draw.All<Polyline>().Single().ObjectId);
+
+            // Likewise for an area: a polyline drawn before stays.
+            var drawn = Draw.Pline("0", 0, 20, 10, 20);
+            Host.Run("*Cancel*\n", Click(p, "SERVICE_AREA", null));
+            Assert.Single(Ui.Boxes);
+            Assert.Equal(new[] { area.ObjectId, drawn }, Draw.All<Polyline>().Select(l => l.ObjectId));
         }
 
         [Fact]
@@ -133,6 +145,7 @@ namespace Tests
             Draw.New();
             var pipe = Draw.Pline("WATER_PIPE", 0, 0, 60, 80);
             Draw.Record(pipe, "WATER_PIPE", "SUBTYPECD|1", "SUBMISSIONTYPE|1", "DIAMETER_MM|150");
+            Draw.Add(new Line(new Point3d(0, 80, 0), new Point3d(60, 0, 0)), "0");   // a plain line through the valve's point
             var p = Palette("Proposed");
             var seen = new List<string>();
             Ui.Answer(Submit(seen, new[] { "SUBTYPECD", "ANGLE" }));
@@ -155,6 +168,12 @@ namespace Tests
                 pieces.SelectMany(l => new[] { l.StartPoint, l.EndPoint }));
             Assert.Equal(Draw.Values(pipe, "WATER_PIPE"), Draw.Values(pieces[1].ObjectId, "WATER_PIPE"));
             Assert.Equal(150, Draw.Attributes(pieces[1].ObjectId)["DIAMETER_MM"]);
+
+            // A cancelled form takes the new valve away, and nothing more happens.
+            Ui.Answer(AttributeForm.Cancel);
+            Host.Run("100,0\n", Click(p, "VALVE", "Gate"));
+            Assert.Empty(Ui.Boxes);
+            Assert.Equal(valve.ObjectId, Draw.All<BlockReference>().Single().ObjectId);
         }
 
         [Fact]
@@ -176,6 +195,38 @@ namespace Tests
             Assert.Equal(new[] { "VALVE_BUTTERFLY", "VALVE_GATE" }, valves.Select(v => v.Name));
             Assert.Equal(Math.Atan2(80, 60), valves[0].Rotation, 9);
             Assert.Equal(0, valves[1].Rotation);
+        }
+
+        [Fact]
+        public void ConvertToAnAreaClosesThePolylineOrRefusesAShortOne()
+        {
+            Draw.New();
+            var wide = Draw.Polyline(new double[] { 0, 20, 10, 20 });
+            wide.ConstantWidth = 1;
+            var shortOne = Draw.Add(wide, "0");
+            var open = Draw.Pline("0", 0, 0, 10, 0, 10, 10, 0, 10);
+            var p = Palette("Proposed");
+            Ui.Answer(AttributeForm.Submitting("NAME", "North"));
+
+            // Refused: the polyline is left as it was.
+            Host.Run("SELECT\n" + shortOne.Handle + "\n");
+            Host.Run("", Click(p, "SERVICE_AREA", null));
+            Assert.Equal(new[] { "Pick at least 3 points to draw a polygon " }, Ui.Boxes);
+            Assert.Equal(1, Draw.Get<Polyline>(shortOne).ConstantWidth);
+
+            // The layer's type as the table may also write it.
+            var layer = User_SyroRios.DicFeatInfo["SERVICE_AREA"];
+            layer[0] = "POLYGON";
+            try
+            {
+                Host.Run("SELECT\n" + open.Handle + "\n");
+                Host.Run("", Click(p, "SERVICE_AREA", null));
+            }
+            finally { layer[0] = "Polygon"; }
+            var area = Draw.Get<Polyline>(open);
+            Assert.True(area.Closed);
+            Assert.Equal("SERVICE_AREA", area.Layer);
+            Assert.Contains("NAME|North", Draw.Values(open, "SERVICE_AREA"));
         }
 
         [Fact]
@@ -203,6 +254,13 @@ namespace Tests
             var pipe = Draw.All<Polyline>().Single();
             Assert.Equal(new object[] { "WATER_PIPE", 3, new Point3d(0, 0, 0), new Point3d(20, 0, 0) }, new object[] { pipe.Layer, pipe.ColorIndex, pipe.StartPoint, pipe.EndPoint });
             Assert.Equal(new[] { "SUBTYPECD|2", "SUBMISSIONTYPE|1", "DIAMETER_MM|100" }, Draw.Values(pipe.ObjectId, "WATER_PIPE").Take(3));
+
+            // A cancelled replacement keeps the block it would have replaced.
+            Ui.Answer(AttributeForm.Cancel);
+            Host.Run("SELECT\n" + valve.Handle + "\n");
+            Host.Run("", Click(p, "VALVE", "Gate"));
+            Assert.Empty(Ui.Boxes);
+            Assert.Equal(valve.ObjectId, Draw.All<BlockReference>().Single().ObjectId);
 
             Host.Run("SELECT\n" + valve.Handle + " " + pipe.Handle + "\n");
             Host.Run("", Click(p, "WATER_PIPE", "Main"));

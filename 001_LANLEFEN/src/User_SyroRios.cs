@@ -29,8 +29,9 @@ namespace LANLEFEN
         /// </summary>
         public static double BlockAng = 0;
         /// <summary>
-        /// The last entity already given attributes. The finishers compare against it so a repeated
-        /// command event does not open the form twice for the same entity.
+        /// The last entity already given attributes, or the last one before PLINE started. The
+        /// finishers compare against it so a repeated command event, or a PLINE that drew nothing,
+        /// does not open the form for an entity that is not new.
         /// </summary>
         public static ObjectId lstObjId;
         /// <summary>
@@ -284,9 +285,9 @@ namespace LANLEFEN
                             tr.BeginUpdate();
                             TreeNode trNode = tr.Nodes.Add(lays);
                             tr.EndUpdate();
-                            if (vals[2] != string.Empty && vals[2] != null)
+                            if (vals[3] != string.Empty && vals[3] != null)
                             {
-                                CreateSubType(vals[2], trNode);
+                                CreateSubType(vals[3], trNode);
                             }
                             checkSubTypeEnable.Add(vals[1]);
                         }
@@ -611,117 +612,119 @@ namespace LANLEFEN
                     }
                     using (DocumentLock docLock = docu.LockDocument())
                     {
-                        Transaction trs = docu.TransactionManager.StartTransaction();
-                        if (DicLayInfo.ContainsKey(LayName))
+                        using (Transaction trs = docu.TransactionManager.StartTransaction())
                         {
-                            List<string> lstVals11 = DicLayInfo[LayName];
-                            if (lstVals11[0].ToUpper() == "POINT")
-                            {
-                                // A block is replaced by a new reference at the same position, and
-                                // any other entity is refused.
-                                Entity ent11 = (commandFunctions.ObjectIdToDbObject(docu, selectObj) as Entity);
-                                if (ent11 is BlockReference)
-                                {
-                                    // Marks the block path, which later skips the overwrite prompt
-                                    // and the second attribute form, because
-                                    // PlacePointFeatureForReplace has already shown one.
-                                    chekblkbolck = true;
-                                    string[] Blks = lstVals11[8].Split('|');
-                                    string finalblk = BlockNameForSubType(LayName, nodeTxt, DicLayInfo);
-                                    PlaceBlkName = finalblk;
-                                    PlaceBlkPath = BlkPat;
-                                    PlacePointFeatureForReplace(docu, finalblk, BlkPat, (ent11 as BlockReference).Position, LayName);
-                                    // The submitted form has erased the replaced block, so the steps
-                                    // below, made for the selected entity itself, do not apply.
-                                    trs.Commit();
-                                    return;
-                                }
-                                else
-                                {
-                                    MessageBox.Show("Block can only replace with Block", "VALVANIX Toolbar");
-                                    return;
-                                }
-                            }
-                        }
-                        Entity ent = trs.GetObject(selectObj, OpenMode.ForWrite) as Entity;
-                        if (ent is Polyline)
-                        {
-                            ChangeStartAndEndWidth(ent, docu, trs);
                             if (DicLayInfo.ContainsKey(LayName))
                             {
-                                List<string> lstVals = DicLayInfo[LayName];
-                                if (lstVals[0] == "Polygon")
+                                List<string> lstVals11 = DicLayInfo[LayName];
+                                if (lstVals11[0].ToUpper() == "POINT")
                                 {
-                                    Curve cul = ent as Curve;
-                                    // An open polyline with n vertices has EndParam n - 1, so a
-                                    // polygon needs EndParam of at least 2, which is 3 vertices.
-                                    if (cul.EndParam < 2)
+                                    // A block is replaced by a new reference at the same position, and
+                                    // any other entity is refused.
+                                    Entity ent11 = (commandFunctions.ObjectIdToDbObject(docu, selectObj) as Entity);
+                                    if (ent11 is BlockReference)
                                     {
-                                        MessageBox.Show("Pick at least 3 points to draw a polygon ", "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                        // Marks the block path, which later skips the overwrite prompt
+                                        // and the second attribute form, because
+                                        // PlacePointFeatureForReplace has already shown one.
+                                        chekblkbolck = true;
+                                        string[] Blks = lstVals11[8].Split('|');
+                                        string finalblk = BlockNameForSubType(LayName, nodeTxt, DicLayInfo);
+                                        PlaceBlkName = finalblk;
+                                        PlaceBlkPath = BlkPat;
+                                        PlacePointFeatureForReplace(docu, finalblk, BlkPat, (ent11 as BlockReference).Position, LayName);
+                                        // The submitted form has erased the replaced block, so the steps
+                                        // below, made for the selected entity itself, do not apply.
+                                        trs.Commit();
                                         return;
                                     }
                                     else
                                     {
-                                        Polyline objPl = cul as Polyline;
-                                        objPl.Closed = true;
+                                        MessageBox.Show("Block can only replace with Block", "VALVANIX Toolbar");
+                                        return;
                                     }
                                 }
-                                if (lstVals[0].ToUpper() == "POINT")
-                                {
-                                    MessageBox.Show("Polyline can’t be replaced with block", "VALVANIX Toolbar");
-                                    return;
-                                }
                             }
-                        }
-                        if (ent is BlockReference)
-                        {
-                            if (DicLayInfo.ContainsKey(LayName))
+                            Entity ent = trs.GetObject(selectObj, OpenMode.ForWrite) as Entity;
+                            if (ent is Polyline)
                             {
-                                List<string> lstVals = DicLayInfo[LayName];
-                                if (lstVals[0].ToUpper() != "POINT")
+                                ChangeStartAndEndWidth(ent, docu, trs);
+                                if (DicLayInfo.ContainsKey(LayName))
                                 {
-                                    MessageBox.Show("Block can’t be replaced with polyline");
-                                    return;
-                                }
-                            }
-
-                        }
-                        // Records are keyed by layer name. If one already exists for CurLay, the
-                        // user must confirm: Yes deletes every record on the entity, and No stops
-                        // before the commit.
-                        List<string> strLstXre = LstXrecords(docu, ent);
-                        if (strLstXre.Contains(CurLay))
-                        {
-                            if (!chekblkbolck)
-                            {
-                                DialogResult result = MessageBox.Show("Are You sure that you would like Change Entity", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
-                                if (result == DialogResult.Yes)
-                                {
-                                    foreach (var xReckey in strLstXre)
+                                    List<string> lstVals = DicLayInfo[LayName];
+                                    if (lstVals[0].ToUpper() == "POLYGON")
                                     {
-                                        commandFunctions.DelXRecord(ent, xReckey);
+                                        Curve cul = ent as Curve;
+                                        // An open polyline with n vertices has EndParam n - 1, so a
+                                        // polygon needs EndParam of at least 2, which is 3 vertices.
+                                        if (cul.EndParam < 2)
+                                        {
+                                            MessageBox.Show("Pick at least 3 points to draw a polygon ", "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                                            return;
+                                        }
+                                        else
+                                        {
+                                            Polyline objPl = cul as Polyline;
+                                            objPl.Closed = true;
+                                        }
+                                    }
+                                    if (lstVals[0].ToUpper() == "POINT")
+                                    {
+                                        MessageBox.Show("Polyline can’t be replaced with block", "VALVANIX Toolbar");
+                                        return;
                                     }
                                 }
-                                if (result == DialogResult.No)
-                                {
-                                    return;
-                                }
                             }
+                            if (ent is BlockReference)
+                            {
+                                if (DicLayInfo.ContainsKey(LayName))
+                                {
+                                    List<string> lstVals = DicLayInfo[LayName];
+                                    if (lstVals[0].ToUpper() != "POINT")
+                                    {
+                                        MessageBox.Show("Block can’t be replaced with polyline");
+                                        return;
+                                    }
+                                }
 
-                        }
-                        // Constructed only to read _CheckForReplaceBlk; this instance is never
-                        // shown.
-                        FrmXrecord iSplashx = new FrmXrecord(true);
-                        if (!iSplashx._CheckForReplaceBlk)
-                        {
-                            commandFunctions.ChangeEntityLayerColor(docu, ent.ObjectId, ent.Layer, SelectEnt.ColorIndex);
-                        }
-                        else 
-                        {
-                            ent.Layer = LayName;
+                            }
+                            // Records are keyed by layer name. If one already exists for CurLay, the
+                            // user must confirm: Yes deletes every record on the entity, and No stops
+                            // before the commit.
+                            List<string> strLstXre = LstXrecords(docu, ent);
+                            if (strLstXre.Contains(CurLay))
+                            {
+                                if (!chekblkbolck)
+                                {
+                                    DialogResult result = MessageBox.Show("Are You sure that you would like Change Entity", "VALVANIX Toolbar", MessageBoxButtons.YesNo, MessageBoxIcon.Question);
+                                    if (result == DialogResult.Yes)
+                                    {
+                                        foreach (var xReckey in strLstXre)
+                                        {
+                                            commandFunctions.DelXRecord(ent, xReckey);
+                                        }
+                                    }
+                                    if (result == DialogResult.No)
+                                    {
+                                        return;
+                                    }
+                                }
+
+                            }
+                            // Constructed only to read _CheckForReplaceBlk; this instance is never
+                            // shown.
+                            FrmXrecord iSplashx = new FrmXrecord(true);
+                            if (!iSplashx._CheckForReplaceBlk)
+                            {
+                                commandFunctions.ChangeEntityLayerColor(docu, ent.ObjectId, ent.Layer, SelectEnt.ColorIndex);
+                            }
+                            else 
+                            {
+                                ent.Layer = LayName;
                                 
+                            }
+                            trs.Commit();
                         }
-                        trs.Commit();
                     }
                     if (!chekblkbolck)
                     {
@@ -799,6 +802,8 @@ namespace LANLEFEN
             try
             {
                 string cmname = docu.CommandInProgress;
+                PromptSelectionResult lastEnt = docu.Editor.SelectLast();
+                lstObjId = lastEnt.Status == PromptStatus.OK ? lastEnt.Value.GetObjectIds()[0] : ObjectId.Null;
                 if (cmname != "")
                 {
                     docu.CommandEnded -= Mdi_ACT_CMD_Ended1;
@@ -822,7 +827,8 @@ namespace LANLEFEN
         }
         /// <summary>
         /// A PLINE ended with Esc raises CommandCancelled while the drawn segments stay, so cancel
-        /// and end finish in the same way. The finally detaches both handlers whenever it runs.
+        /// and end finish in the same way. The finally detaches both handlers once PLINE has
+        /// ended, so another command ending first leaves them waiting for it.
         /// </summary>
         private static void Mdi_ACT_CMD_Concelled1(object sender, CommandEventArgs e)
         {
@@ -841,8 +847,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled1;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled1;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                }
             }
         }
         /// <summary>
@@ -867,7 +876,8 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
+                if (e.GlobalCommandName == "PLINE")
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended1;
             }
         }
         /// <summary>
@@ -879,6 +889,8 @@ namespace LANLEFEN
             try
             {
                 string cmname = docu.CommandInProgress;
+                PromptSelectionResult lastEnt = docu.Editor.SelectLast();
+                lstObjId = lastEnt.Status == PromptStatus.OK ? lastEnt.Value.GetObjectIds()[0] : ObjectId.Null;
                 if (cmname != "")
                 {
                     docu.CommandEnded -= Mdi_ACT_CMD_Ended;
@@ -914,8 +926,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                }
             }
         }
         private static void Mdi_ACT_CMD_Ended(object sender, CommandEventArgs e)
@@ -933,8 +948,11 @@ namespace LANLEFEN
             }
             finally
             {
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
-                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                if (e.GlobalCommandName == "PLINE")
+                {
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandCancelled -= Mdi_ACT_CMD_Concelled;
+                    Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.CommandEnded -= Mdi_ACT_CMD_Ended;
+                }
             }
         }
         /// <summary>
@@ -1154,8 +1172,9 @@ namespace LANLEFEN
         }
         /// <summary>
         /// Prompts for a point and inserts the block on the current layer, then shows the attribute
-        /// form. Afterwards it keeps either the new block or the pre-selected entity, and finally
-        /// rotates and splits by the split rules. A cancelled prompt returns with nothing inserted.
+        /// form. Afterwards it keeps either the new block or the pre-selected entity, and a kept
+        /// block is then rotated and splits by the split rules. A cancelled prompt returns with
+        /// nothing inserted.
         /// </summary>
         public static void PlacePointFeature(Document docu, string Blockname, string BlksPath)
         {
@@ -1215,14 +1234,17 @@ namespace LANLEFEN
                                 // deleted instead.
                                 if (!iSplashx._CheckForReplaceBlk)
                                 {
-                                    Transaction trsc = docu.TransactionManager.StartTransaction();
-                                    commandFunctions.DelEnt(EntId, docu);
-                                    trsc.Commit();
+                                    using (Transaction trsc = docu.TransactionManager.StartTransaction())
+                                    {
+                                        commandFunctions.DelEnt(EntId, docu);
+                                        trsc.Commit();
+                                    }
                                 }
                                 else if (selectObj.IsValid)
                                     commandFunctions.DelEnt(selectObj, docu);
                                 /// Angel Calculation For Breaklinear features
-                                AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
+                                if (iSplashx._CheckForReplaceBlk)
+                                    AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
                                 
                             }
                         }
@@ -1236,6 +1258,7 @@ namespace LANLEFEN
             }
             catch (Exception ex)
             {
+                MessageBox.Show(ex.Message, "VALVANIX Toolbar");
             }
         }
         /// <summary>
@@ -1291,7 +1314,8 @@ namespace LANLEFEN
                                 commandFunctions.DelEnt(selectObj, docu);
                             iSplashx.Close();
                             /// Angel Calculation For Breaklinear features
-                            AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
+                            if (iSplashx._CheckForReplaceBlk)
+                                AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
 
                         }
                        
@@ -1503,13 +1527,15 @@ namespace LANLEFEN
                         //Angle Logic
                         if (SubnamecomperSplit.ToUpper() == "YES" || SubnamecomperSplit.ToUpper() == "Y")
                         {
-                            // Split action: every crossing entity is used as a polyline. The block
+                            // Split action: every crossing polyline is used. The block
                             // takes the direction of the segment under it, and the pipe is split
                             // unless the point lies on one of its ends.
                             foreach (var intersobj1 in ObCrss)
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 // The segment index is the whole part of the parameter. At 1.4 on
                                 // a 4-vertex polyline the segment runs from vertex 1 to vertex 2.
                                 // At the last vertex (parameter 3) there is no segment 3, so the
@@ -1575,6 +1601,8 @@ namespace LANLEFEN
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 double BlkparamStrt1 = IntersPoly1.GetParameterAtPoint(Trnstsplitpoint);
                                 double BlkparamStrtt1 = Math.Truncate(BlkparamStrt1);
                                 double GetendParam1 = IntersPoly1.GetParameterAtPoint(IntersPoly1.EndPoint);
@@ -1598,6 +1626,8 @@ namespace LANLEFEN
                             {
                                 DBObject IntersEnt1 = commandFunctions.ObjectIdToDbObject(Docum, intersobj1);
                                 Polyline IntersPoly1 = IntersEnt1 as Polyline;
+                                if (IntersPoly1 == null)
+                                    continue;
                                 double BlkparamStrt1 = IntersPoly1.GetParameterAtPoint(Trnstsplitpoint);
                                 double BlkparamStrtt1 = Math.Truncate(BlkparamStrt1);
                                 double BlkEnparamStrt = Math.Truncate(BlkparamStrt1) + 1;
@@ -1859,51 +1889,53 @@ namespace LANLEFEN
             try
             {
                 FileInfo file = new FileInfo(InputPath);
-                ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password); //ExcelPackage requires a password
-                ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
-
-                int rows = data.Dimension.End.Row;
-                int cols = data.Dimension.End.Column;
-
-                for (int i = 2; i <= rows; i++)
+                using (ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password)) //ExcelPackage requires a password
                 {
-                    string SplitChk = string.Empty;
-                    string SplitLayerChk = string.Empty;
-                    string Slpitval = string.Empty;
+                    ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
 
-                    for (int j = 1; j <= cols; j++)
+                    int rows = data.Dimension.End.Row;
+                    int cols = data.Dimension.End.Column;
+
+                    for (int i = 2; i <= rows; i++)
                     {
-                        if (j == 1)
+                        string SplitChk = string.Empty;
+                        string SplitLayerChk = string.Empty;
+                        string Slpitval = string.Empty;
+
+                        for (int j = 1; j <= cols; j++)
                         {
-                            SplitChk = Convert.ToString(data.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                SplitChk = Convert.ToString(data.Cells[i, j].Value);
+                            }
+                            else if (j == 2)
+                            {
+                                SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+                            }
+                            else if (j == 3)
+                            {
+                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                            }
                         }
-                        else if (j == 2)
+                        if (SplitLayerChk != string.Empty)
                         {
-                            SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+
+                            if (!Dic.ContainsKey(SplitLayerChk))
+                            {
+                                Dic.Add(SplitLayerChk, Slpitval);
+
+                            }
                         }
-                        else if (j == 3)
+                        else
                         {
-                            Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                            if (!Dic.ContainsKey(SplitChk))
+                            {
+                                Dic.Add(SplitChk, Slpitval);
+                            }
                         }
                     }
-                    if (SplitLayerChk != string.Empty)
-                    {
 
-                        if (!Dic.ContainsKey(SplitLayerChk))
-                        {
-                            Dic.Add(SplitLayerChk, Slpitval);
-
-                        }
-                    }
-                    else
-                    {
-                        if (!Dic.ContainsKey(SplitChk))
-                        {
-                            Dic.Add(SplitChk, Slpitval);
-                        }
-                    }
                 }
-
             }
             catch (Exception ex)
             {
@@ -1923,59 +1955,61 @@ namespace LANLEFEN
             try
             {
                 FileInfo file = new FileInfo(InputPath);
-                ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password); //ExcelPackage requires a password
-                ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
-
-                int rows = data.Dimension.End.Row;
-                int cols = data.Dimension.End.Column;
-
-                for (int i = 2; i <= rows; i++)
+                using (ExcelPackage package = new ExcelPackage(file, Configuration.Instance().Password)) //ExcelPackage requires a password
                 {
-                    string SplitLayerChk = string.Empty;
-                    string Slpitval = string.Empty;
-                    string SpilitDes = string.Empty;
-                    for (int j = 1; j <= cols; j++)
+                    ExcelWorksheet data = package.Workbook.Worksheets["SplitRule"];
+
+                    int rows = data.Dimension.End.Row;
+                    int cols = data.Dimension.End.Column;
+
+                    for (int i = 2; i <= rows; i++)
                     {
-                        if (j == 1)
+                        string SplitLayerChk = string.Empty;
+                        string Slpitval = string.Empty;
+                        string SpilitDes = string.Empty;
+                        for (int j = 1; j <= cols; j++)
                         {
-                            SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+                            if (j == 1)
+                            {
+                                SplitLayerChk = Convert.ToString(data.Cells[i, j].Value);
+
+                            }
+                            else
+                            {
+                           
+                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                if (j == 2)
+                                {
+                                     Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                    if ((Slpitval == "") || (Slpitval == string.Empty))
+                                    {
+                                        Slpitval = Convert.ToString(data.Cells[i, 1].Value);
+                                    }
+                                }  
+                                if (j==4)
+                                {
+                                    Slpitval = Convert.ToString(data.Cells[i, j].Value);
+                                    if ((Slpitval == "") || (Slpitval == string.Empty))
+                                    {
+                                        Slpitval = Convert.ToString(data.Cells[i, 3].Value);
+                                    }
+                                }
+                                SpilitDes = SpilitDes + "|" + Slpitval;
+                            }
+                        }
+                        if (!Dic.ContainsKey(SplitLayerChk))
+                        {
+                            // The leading '|' comes from joining from column 2 and is trimmed here.
+                            Dic.Add(SplitLayerChk, new List<string>() { SpilitDes.TrimStart('|') });
 
                         }
                         else
                         {
-                           
-                            Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                            if (j == 2)
-                            {
-                                 Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                                if ((Slpitval == "") || (Slpitval == string.Empty))
-                                {
-                                    Slpitval = Convert.ToString(data.Cells[i, 1].Value);
-                                }
-                            }  
-                            if (j==4)
-                            {
-                                Slpitval = Convert.ToString(data.Cells[i, j].Value);
-                                if ((Slpitval == "") || (Slpitval == string.Empty))
-                                {
-                                    Slpitval = Convert.ToString(data.Cells[i, 3].Value);
-                                }
-                            }
-                            SpilitDes = SpilitDes + "|" + Slpitval;
+                            Dic[SplitLayerChk].Add(SpilitDes.TrimStart('|'));
                         }
                     }
-                    if (!Dic.ContainsKey(SplitLayerChk))
-                    {
-                        // The leading '|' comes from joining from column 2 and is trimmed here.
-                        Dic.Add(SplitLayerChk, new List<string>() { SpilitDes.TrimStart('|') });
 
-                    }
-                    else
-                    {
-                        Dic[SplitLayerChk].Add(SpilitDes.TrimStart('|'));
-                    }
                 }
-
             }
             catch (Exception ex)
             {
@@ -1996,17 +2030,19 @@ namespace LANLEFEN
                 ObjectId Extdictobj = theObject.ExtensionDictionary;
                 if (Extdictobj != ObjectId.Null)
                 {
-                    Transaction tr = doc.TransactionManager.StartTransaction();
-                    using (DBDictionary XRecordDictionary = (DBDictionary)tr.GetObject(Extdictobj, OpenMode.ForRead))
+                    using (Transaction tr = doc.TransactionManager.StartTransaction())
                     {
-                        DbDictionaryEnumerator enumerator = XRecordDictionary.GetEnumerator();
-                        while (enumerator.MoveNext())
+                        using (DBDictionary XRecordDictionary = (DBDictionary)tr.GetObject(Extdictobj, OpenMode.ForRead))
                         {
-                            DBDictionaryEntry XRecordDictionaryEntry = enumerator.Current;
-                            string Layerkey = XRecordDictionaryEntry.Key;
-                            StrLst.Add(Layerkey);
+                            DbDictionaryEnumerator enumerator = XRecordDictionary.GetEnumerator();
+                            while (enumerator.MoveNext())
+                            {
+                                DBDictionaryEntry XRecordDictionaryEntry = enumerator.Current;
+                                string Layerkey = XRecordDictionaryEntry.Key;
+                                StrLst.Add(Layerkey);
+                            }
+                            tr.Commit();
                         }
-                        tr.Commit();
                     }
                 }
             }
@@ -2033,6 +2069,8 @@ namespace LANLEFEN
                     {
                         DBObject ent = commandFunctions.ObjectIdToDbObject(doc, obj);
                         Polyline pl = ent as Polyline;
+                        if (pl == null)
+                            continue;
                         double param = pl.GetParameterAtPoint(BlRef.Position);
                         double par = Math.Truncate(param);
                         double endparm = pl.GetParameterAtPoint(pl.EndPoint);
