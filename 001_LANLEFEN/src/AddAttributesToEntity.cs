@@ -57,7 +57,7 @@ namespace LANLEFEN
                     ObjectId edId = ent.ExtensionDictionary;
 
                     DBDictionary ed =
-                        (DBDictionary)myT.GetObject(edId, OpenMode.ForWrite) as DBDictionary;
+                        (DBDictionary)myT.GetObject(edId, OpenMode.ForWrite);
                     // GetAt throws when the key is absent, so the catch block runs only on the
                     // first call. If ESRI_Attributes already exists, its fields are left
                     // unchanged.

@@ -467,8 +467,7 @@ namespace LANLEFEN
                                                 {
                                                     // Every entry, ANGLE included, is kept whole as "FIELD|value",
                                                     // the form SetOldXrecord reads.
-                                                    string strcommit = strrec;
-                                                    equal_Annotation_Values.Add(strcommit);
+                                                    equal_Annotation_Values.Add(strrec);
                                                 }
                                             }
                                             if (obj != null)

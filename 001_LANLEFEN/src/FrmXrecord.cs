@@ -1149,7 +1149,7 @@ namespace LANLEFEN
 
                                     if (domval != string.Empty || domval != "")
                                     {
-                                        var inval = int.TryParse(domval, out int a);
+                                        var inval = int.TryParse(domval, out _);
                                         if (!inval)
                                         {
                                             DGVEditAttributes.Rows[i].Cells[1].ErrorText = "    Enter integer value";
@@ -1158,7 +1158,7 @@ namespace LANLEFEN
                                     }
                                     else
                                     {
-                                        var inval = int.TryParse(fieldval, out int a);
+                                        var inval = int.TryParse(fieldval, out _);
                                         if (!inval)
                                         {
                                             DGVEditAttributes.Rows[i].Cells[1].ErrorText = "    Enter integer value";
@@ -1177,7 +1177,7 @@ namespace LANLEFEN
                                     var domval = CodedVal(fildname, DicDomains, fieldval);
                                     if (domval != string.Empty || domval != "")
                                     {
-                                        var inval = double.TryParse(domval, out double a);
+                                        var inval = double.TryParse(domval, out _);
                                         if (!inval)
                                         {
                                             DGVEditAttributes.Rows[i].Cells[1].ErrorText = "    Enter Decimal value";
@@ -1187,7 +1187,7 @@ namespace LANLEFEN
                                     }
                                     else
                                     {
-                                        var inval = double.TryParse(fieldval, out double a);
+                                        var inval = double.TryParse(fieldval, out _);
                                         if (!inval)
                                         {
                                             DGVEditAttributes.Rows[i].Cells[1].ErrorText = "    Enter Decimal value";

@@ -76,7 +76,7 @@ namespace LANLEFEN
                                                     // shown.
                                                     var iter = xRecord.Data.GetEnumerator();
                                                     iter.MoveNext();
-                                                    TypedValue tVal = (TypedValue)iter.Current;
+                                                    TypedValue tVal = iter.Current;
 
                                                     bool once = true;
 

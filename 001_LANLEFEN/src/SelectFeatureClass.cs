@@ -114,7 +114,7 @@ namespace LANLEFEN
                         string featureType = "";
                         Xrecord oXRFeatureType = (Xrecord)tr.GetObject(fc.GetAt("FeatureType"), OpenMode.ForRead, false);
                         // If FeatureType holds several values, the last one wins.
-                        foreach (TypedValue tv in oXRFeatureType.Data.AsArray()) featureType = ((object)tv.Value).ToString();
+                        foreach (TypedValue tv in oXRFeatureType.Data.AsArray()) featureType = tv.Value.ToString();
 
                         // Retrieve the FeatureQuery
                         Xrecord oXRFeatureQuery = (Xrecord)tr.GetObject(fc.GetAt("FeatureQuery"), OpenMode.ForRead, false);

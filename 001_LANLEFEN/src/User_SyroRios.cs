@@ -2026,8 +2026,7 @@ namespace LANLEFEN
             List<string> StrLst = new List<string>();
             try
             {
-                DBObject theObject = ent as DBObject;
-                ObjectId Extdictobj = theObject.ExtensionDictionary;
+                ObjectId Extdictobj = ent.ExtensionDictionary;
                 if (Extdictobj != ObjectId.Null)
                 {
                     using (Transaction tr = doc.TransactionManager.StartTransaction())

@@ -861,7 +861,7 @@ namespace LANLEFEN
                                     foreach (ObjectId id in Objid)
                                     {
                                         Polyline Polyline = commandFunctions.ObjectIdToDbObject(Ddco, id) as Polyline;
-                                        Curve pline = (Curve)Polyline;
+                                        Curve pline = Polyline;
                                         Point3dCollection dCollection = commandFunctions.GetPoints(Polyline);
                                         if (dCollection.Count > 2)
                                         {
@@ -1607,7 +1607,7 @@ namespace LANLEFEN
                         vertices.Add(((Vertex2d)tr.GetObject(vID, OpenMode.ForRead)).Position);
                 }
                 double len = GetCurveLength(pCurve);
-                Entity ent = (Entity)pCurve;
+                Entity ent = pCurve;
                 if (pCurve is Polyline)
                 {
                     ent = (Polyline)pCurve;

@@ -178,7 +178,7 @@ namespace LANLEFEN
                 Autodesk.AutoCAD.Interop.AcadMenuGroups doctMenuGroup = Autodesk.AutoCAD.ApplicationServices.Application.MenuGroups as Autodesk.AutoCAD.Interop.AcadMenuGroups;
                 Autodesk.AutoCAD.Interop.AcadApplication thisDrawing = (Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
                 // The toolbar is always placed in the first menu group of the running application.
-                Autodesk.AutoCAD.Interop.AcadMenuGroup thisGroup = (Autodesk.AutoCAD.Interop.AcadMenuGroup)thisDrawing.MenuGroups.Item(0);
+                Autodesk.AutoCAD.Interop.AcadMenuGroup thisGroup = thisDrawing.MenuGroups.Item(0);
 
                 try
                 {
@@ -194,7 +194,7 @@ namespace LANLEFEN
                 {
                     // This runs in finally, so the toolbar is added whether or not the delete
                     // above succeeded.
-                    Autodesk.AutoCAD.Interop.AcadToolbar toolbar = (Autodesk.AutoCAD.Interop.AcadToolbar)thisGroup.Toolbars.Add("SyroRioBars");//toolbarname
+                    Autodesk.AutoCAD.Interop.AcadToolbar toolbar = thisGroup.Toolbars.Add("SyroRioBars");//toolbarname
 
                     Autodesk.AutoCAD.Interop.AcadToolbarItem tbi2, tbi3, tbi4, tbi5, tbi6, tbi7, tbi8, tbi9;
 
