@@ -391,8 +391,8 @@ namespace LANLEFEN
                     String fpath1 = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                     string ExcelPath = fpath1 + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx";
                     Dictionary<string, List<string>> LayerInfo = commandFunctions.DicLayerInfo(ExcelPath);
-                    Dictionary<string, Dictionary<string, List<string>>> LayerInfo7 = commandFunctions.DataTypeVal(ExcelPath);
-                    CreateFeature.CreateFeatureClass(LayerInfo, LayerInfo7);
+                    Dictionary<string, Dictionary<string, List<string>>> dicDatatype = commandFunctions.DataTypeVal(ExcelPath);
+                    CreateFeature.CreateFeatureClass(LayerInfo, dicDatatype);
                     clsToolBar.SyroRiobars();
                 }
                 finally
@@ -421,7 +421,7 @@ namespace LANLEFEN
                 // the next lines come from the configuration workbook under path_dll.
                 Dictionary<string, List<string>> LayerInfo = commandFunctions.DicLayerInfo(User_SyroRios.ExcelPath);
                 Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
-                Dictionary<string, Dictionary<string, List<string>>> LayerInfo7 = commandFunctions.DataTypeVal(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
+                Dictionary<string, Dictionary<string, List<string>>> dicDatatype = commandFunctions.DataTypeVal(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
                 List<ObjectId> EntityCount = new List<ObjectId>();
 
                 // Each configured layer that has entities gets its own transaction. That
@@ -480,7 +480,7 @@ namespace LANLEFEN
                                                 {
                                                     commandFunctions.AddXRecord(chgentity, currentlayer, equal_Annotation_Values, true, DxfCode.Text);
                                                 }
-                                                commandFunctions.SetOldXrecord(chgentity, doc, currentlayer, LayerInfo7);
+                                                commandFunctions.SetOldXrecord(chgentity, doc, currentlayer, dicDatatype);
                                             }
                                         }
                                     }
@@ -1018,7 +1018,7 @@ namespace LANLEFEN
             {
                 using (Doc.LockDocument())
                 {
-                    Dictionary<string, Dictionary<string, List<string>>> LayerInfo_7 = commandFunctions.DataTypeVal(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
+                    Dictionary<string, Dictionary<string, List<string>>> dicDatatype = commandFunctions.DataTypeVal(User_SyroRios.path_dll + "\\Configuration\\VALVANIX_CADTemplate_Configuration.xlsx");
                     ObjectIdCollection SingleId = commandFunctions.GetSelection("Select Base Entity:", "*", true);
 
                     // Exactly one source entity is required; otherwise the command stops.
@@ -1096,7 +1096,7 @@ namespace LANLEFEN
                             loopval++;
                             commandFunctions.ChangeEntityLayerColor(Doc, objid1, (BDObj as Entity).Layer, basecolor);
                             User_SyroRios.TransferXRecord_Valvanix(BDObj, DBobj1, true);
-                            commandFunctions.SetOldXrecord(Entity1, Doc, Entity1.Layer, LayerInfo_7);
+                            commandFunctions.SetOldXrecord(Entity1, Doc, Entity1.Layer, dicDatatype);
                             if (Entity1 is Polyline)
                             {
                                 using (Transaction Tr = Doc.TransactionManager.StartTransaction())

@@ -18,33 +18,33 @@ namespace LANLEFEN
         private static byte[] GetHashKey(string hashKey)
         {
             UTF8Encoding encoder = new UTF8Encoding();
-            string sha = "I am a nice little salt";
-            byte[] sh = encoder.GetBytes(sha);
-            Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(hashKey, sh);
+            string salt = "I am a nice little salt";
+            byte[] saltBytes = encoder.GetBytes(salt);
+            Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(hashKey, saltBytes);
             return rfc.GetBytes(16);
         }
 
         private static string Decrypt(byte[] key, string encryptedString)
         {
-            AesManaged tdes = new AesManaged();
+            AesManaged decryptor = new AesManaged();
             // Text that is not valid Base64 throws FormatException here. Configuration.Password
             // catches it and returns "".
-            var decrypted = Convert.FromBase64String(encryptedString);
+            var encryptedData = Convert.FromBase64String(encryptedString);
 
-            tdes.Key = key;
+            decryptor.Key = key;
             // The same 16 bytes serve as the IV, so the ciphertext must have been produced with
             // that IV.
-            tdes.IV = key;
-            using (var cipherStream = new MemoryStream())
+            decryptor.IV = key;
+            using (var ms = new MemoryStream())
             {
-                using (var tdesStream = new CryptoStream(cipherStream, tdes.CreateDecryptor(), CryptoStreamMode.Write))
+                using (var cs = new CryptoStream(ms, decryptor.CreateDecryptor(), CryptoStreamMode.Write))
                 {
-                    tdesStream.Write(decrypted, 0, decrypted.Length);
-                    tdesStream.Flush();
+                    cs.Write(encryptedData, 0, encryptedData.Length);
+                    cs.Flush();
                     // Close writes the final padded block. The stream must only be read after
                     // this, or the last block is missing.
-                    tdesStream.Close();
-                    var result = cipherStream.ToArray();
+                    cs.Close();
+                    var result = ms.ToArray();
                     return Encoding.UTF8.GetString(result, 0, result.Length);
                 }
             }
@@ -52,8 +52,8 @@ namespace LANLEFEN
 
         internal static string Decrypt(string encryptedString)
         {
-            byte[] k = Encryptor.GetHashKey("<ENCRYPTION_KEY>");
-            return Decrypt(k, encryptedString);
+            byte[] key = Encryptor.GetHashKey("<ENCRYPTION_KEY>");
+            return Decrypt(key, encryptedString);
         }
     }
 }

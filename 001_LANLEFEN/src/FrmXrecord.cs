@@ -345,7 +345,7 @@ namespace LANLEFEN
                         DataGridViewComboBoxCell cell = new DataGridViewComboBoxCell();
                         // With "1@Main" and "2@Service", a stored "2" shows "Service". If two
                         // entries share a code, the last one wins.
-                        int fiedlval = -1;
+                        int matchIndex = -1;
                         for (int i = 0; i < vals.Count; i++)
                         {
                             // A split count of 2 keeps any later '@' in the text, so "3@A@B" gives
@@ -355,7 +355,7 @@ namespace LANLEFEN
 
                             if (vals[i].Split(new string[] { "@" }, 2, StringSplitOptions.None)[0] == xrItem.Split('|')[1])
                             {
-                                fiedlval = i;
+                                matchIndex = i;
                             }
                         }
 
@@ -369,9 +369,9 @@ namespace LANLEFEN
                         // shown as stored, so a submit keeps it.
                         if (xrItem.Split('|')[1] != string.Empty && xrItem.Split('|')[1] != "-9999")
                         {
-                            if (fiedlval < 0)
+                            if (matchIndex < 0)
                                 cell.Items.Add(xrItem.Split('|')[1]);
-                            DGVEditAttributes[1, n].Value = fiedlval < 0 ? xrItem.Split('|')[1] : vals[fiedlval].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
+                            DGVEditAttributes[1, n].Value = matchIndex < 0 ? xrItem.Split('|')[1] : vals[matchIndex].Split(new string[] { "@" }, 2, StringSplitOptions.None)[1];
                         }
                         else {
                             DGVEditAttributes[1, n].Value = "";

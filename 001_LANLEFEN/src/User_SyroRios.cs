@@ -713,8 +713,8 @@ namespace LANLEFEN
                             }
                             // Constructed only to read _CheckForReplaceBlk; this instance is never
                             // shown.
-                            FrmXrecord iSplashx = new FrmXrecord(true);
-                            if (!iSplashx._CheckForReplaceBlk)
+                            FrmXrecord xrecordForm = new FrmXrecord(true);
+                            if (!xrecordForm._CheckForReplaceBlk)
                             {
                                 commandFunctions.ChangeEntityLayerColor(docu, ent.ObjectId, ent.Layer, SelectEnt.ColorIndex);
                             }
@@ -992,8 +992,8 @@ namespace LANLEFEN
 
                 if (EntIn != null)
                 {
-                    DicFieldInfo donothing1 = new DicFieldInfo();
-                    donothing1.entobjectid = EntIn.ObjectId;
+                    DicFieldInfo fieldInfo = new DicFieldInfo();
+                    fieldInfo.entobjectid = EntIn.ObjectId;
                     FrmXrecord frmx1 = new FrmXrecord(false);
                     frmx1.Dock = DockStyle.Right;
                     frmx1.Text = CurLay;
@@ -1032,8 +1032,8 @@ namespace LANLEFEN
                             MessageBox.Show("Pick at least 3 points to draw a polygon", "VALVANIX Toolbar", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
                             Document docu = Application.DocumentManager.MdiActiveDocument;
-                            DicFieldInfo donothing = new DicFieldInfo();
-                            ObjectId objonly = donothing.entobjectid;
+                            DicFieldInfo fieldInfo = new DicFieldInfo();
+                            ObjectId objonly = fieldInfo.entobjectid;
                             if (objonly != selectObj && selectObj.IsValid)
                             {
                                  Entity objtest= commandFunctions.ObjectIdToDbObject(docu, objonly) as Entity;
@@ -1063,8 +1063,8 @@ namespace LANLEFEN
                 }
                 if (EntIn != null)
                 {
-                    DicFieldInfo donothing1 = new DicFieldInfo();
-                    donothing1.entobjectid = EntIn.ObjectId;
+                    DicFieldInfo fieldInfo = new DicFieldInfo();
+                    fieldInfo.entobjectid = EntIn.ObjectId;
                     FrmXrecord frmx1 = new FrmXrecord(false);
                     frmx1.Dock = DockStyle.Right;
                     frmx1.Text = CurLay;
@@ -1197,14 +1197,14 @@ namespace LANLEFEN
                             Point3d rPoint = ppr.Value;
                             // The block name must equal the DWG file name in Blocks, because the
                             // definition is looked up by the file name without extension.
-                            string lst1 = BlksPath + Blockname + ".dwg";
+                            string dwgPath = BlksPath + Blockname + ".dwg";
                             BlockTable bltbl1 = trs.GetObject(docu.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
                             // Add the drawing with full path name in to the block table
-                            addDrawingToBlockTable(lst1, trs, bltbl1, docu);
+                            addDrawingToBlockTable(dwgPath, trs, bltbl1, docu);
                            
-                            if (bltbl1.Has(Path.GetFileNameWithoutExtension(lst1)))
+                            if (bltbl1.Has(Path.GetFileNameWithoutExtension(dwgPath)))
                             {
-                                ObjectId btrId = bltbl1[Path.GetFileNameWithoutExtension(lst1)];
+                                ObjectId btrId = bltbl1[Path.GetFileNameWithoutExtension(dwgPath)];
                                 bref = new BlockReference(rPoint, btrId);
                                 //   Add the blockreference to ModelSpace
                                 BlockTableRecord modelSp = trs.GetObject(bltbl1[BlockTableRecord.ModelSpace],
@@ -1221,18 +1221,18 @@ namespace LANLEFEN
                             }
                             if (EntId.Database != null)
                             {
-                                DicFieldInfo donothing = new DicFieldInfo();
-                                donothing.entobjectid = EntId;
-                                FrmXrecord iSplashx = new FrmXrecord(false);
-                                iSplashx.Text = dDlay;
-                                iSplashx.Dock = DockStyle.Right;
-                                iSplashx.ShowDialog();
-                                iSplashx.Close();
+                                DicFieldInfo fieldInfo = new DicFieldInfo();
+                                fieldInfo.entobjectid = EntId;
+                                FrmXrecord xrecordForm = new FrmXrecord(false);
+                                xrecordForm.Text = dDlay;
+                                xrecordForm.Dock = DockStyle.Right;
+                                xrecordForm.ShowDialog();
+                                xrecordForm.Close();
                                
                                 // When _CheckForReplaceBlk is false the new block is deleted. When
                                 // it is true the block stays and the pre-selected entity, if any, is
                                 // deleted instead.
-                                if (!iSplashx._CheckForReplaceBlk)
+                                if (!xrecordForm._CheckForReplaceBlk)
                                 {
                                     using (Transaction trsc = docu.TransactionManager.StartTransaction())
                                     {
@@ -1243,7 +1243,7 @@ namespace LANLEFEN
                                 else if (selectObj.IsValid)
                                     commandFunctions.DelEnt(selectObj, docu);
                                 /// Angel Calculation For Breaklinear features
-                                if (iSplashx._CheckForReplaceBlk)
+                                if (xrecordForm._CheckForReplaceBlk)
                                     AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
                                 
                             }
@@ -1278,13 +1278,13 @@ namespace LANLEFEN
                     {
                         dDlay = lanam;
                         BlockReference bref = null;
-                        string lst1 = BlksPath + Blockname + ".dwg";
+                        string dwgPath = BlksPath + Blockname + ".dwg";
                         BlockTable bltbl1 = trs.GetObject(docu.Database.BlockTableId, OpenMode.ForRead) as BlockTable;
                         //Add the drawing with full path name in to the block table
-                        addDrawingToBlockTable(lst1, trs, bltbl1, docu);
-                        if (bltbl1.Has(Path.GetFileNameWithoutExtension(lst1)))
+                        addDrawingToBlockTable(dwgPath, trs, bltbl1, docu);
+                        if (bltbl1.Has(Path.GetFileNameWithoutExtension(dwgPath)))
                         {
-                            ObjectId btrId = bltbl1[Path.GetFileNameWithoutExtension(lst1)];
+                            ObjectId btrId = bltbl1[Path.GetFileNameWithoutExtension(dwgPath)];
                             bref = new BlockReference(cPoint, btrId);
                             //   Add the blockreference to ModelSpace
                             BlockTableRecord modelSp = trs.GetObject(bltbl1[BlockTableRecord.ModelSpace],
@@ -1296,25 +1296,25 @@ namespace LANLEFEN
                         }
                         if (EntId.Database != null)
                         {
-                            DicFieldInfo donothing = new DicFieldInfo();
-                            donothing.entobjectid = EntId;
+                            DicFieldInfo fieldInfo = new DicFieldInfo();
+                            fieldInfo.entobjectid = EntId;
                             // Set only while the form is shown, so its Submit writes to the new
                             // block and a later conversion writes to its own selectObj again.
                             _IsreplaceBlkcheck = true;                            
-                            FrmXrecord iSplashx = new FrmXrecord(false);
-                            iSplashx.Text = dDlay;
-                            iSplashx.Dock = DockStyle.Right;
-                            iSplashx.ShowDialog();
+                            FrmXrecord xrecordForm = new FrmXrecord(false);
+                            xrecordForm.Text = dDlay;
+                            xrecordForm.Dock = DockStyle.Right;
+                            xrecordForm.ShowDialog();
                             _IsreplaceBlkcheck = false;
-                            if (!iSplashx._CheckForReplaceBlk)
+                            if (!xrecordForm._CheckForReplaceBlk)
                             {
                                 commandFunctions.DelEnt(EntId, docu);
                             }
                             else
                                 commandFunctions.DelEnt(selectObj, docu);
-                            iSplashx.Close();
+                            xrecordForm.Close();
                             /// Angel Calculation For Breaklinear features
-                            if (iSplashx._CheckForReplaceBlk)
+                            if (xrecordForm._CheckForReplaceBlk)
                                 AngBreakLeaners(LstSpiltVals, bref, Blockname, docu);
 
                         }

@@ -175,10 +175,10 @@ namespace LANLEFEN
         {
             try
             {
-                Autodesk.AutoCAD.Interop.AcadMenuGroups doctMenuGroup = Autodesk.AutoCAD.ApplicationServices.Application.MenuGroups as Autodesk.AutoCAD.Interop.AcadMenuGroups;
-                Autodesk.AutoCAD.Interop.AcadApplication thisDrawing = (Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
+                Autodesk.AutoCAD.Interop.AcadMenuGroups oMenuGroups = Autodesk.AutoCAD.ApplicationServices.Application.MenuGroups as Autodesk.AutoCAD.Interop.AcadMenuGroups;
+                Autodesk.AutoCAD.Interop.AcadApplication oAcadApp = (Autodesk.AutoCAD.Interop.AcadApplication)Autodesk.AutoCAD.ApplicationServices.Application.AcadApplication;
                 // The toolbar is always placed in the first menu group of the running application.
-                Autodesk.AutoCAD.Interop.AcadMenuGroup thisGroup = thisDrawing.MenuGroups.Item(0);
+                Autodesk.AutoCAD.Interop.AcadMenuGroup thisGroup = oAcadApp.MenuGroups.Item(0);
 
                 try
                 {

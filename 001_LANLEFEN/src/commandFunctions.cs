@@ -1482,8 +1482,8 @@ namespace LANLEFEN
                         {
                             foreach (string item in Values)
                             {
-                                TypedValue val2otck = new TypedValue((int)cDoce, item);
-                                datalist.Add(val2otck);
+                                TypedValue typedValue = new TypedValue((int)cDoce, item);
+                                datalist.Add(typedValue);
                             }
                         }
                         else if (KeyName != null && KeyName == "ADCS_Childs")
@@ -1498,8 +1498,8 @@ namespace LANLEFEN
                                 else
                                     strline = strline + "," + item;
                             }
-                            TypedValue val2otck = new TypedValue((int)cDoce, strline);
-                            datalist.Add(val2otck);
+                            TypedValue typedValue = new TypedValue((int)cDoce, strline);
+                            datalist.Add(typedValue);
                         }
                         Xrecord xrecord = new Xrecord();
                         // If the key already exists and OverWrite is false, the stored record is left
@@ -2336,8 +2336,8 @@ namespace LANLEFEN
                         if (IsLayerExists(LayerName)) ent.Layer = LayerName;
                         // The default index 256 sets the colour to ByLayer.
                         ent.ColorIndex = colIndx;
-                        var isDyn = ent.ObjectId.ObjectClass.Name.ToString();
-                        if (isDyn == "AcDbBlockReference" || isDyn == "AcDbPoint")
+                        var className = ent.ObjectId.ObjectClass.Name.ToString();
+                        if (className == "AcDbBlockReference" || className == "AcDbPoint")
                         {
                             try
                             {
