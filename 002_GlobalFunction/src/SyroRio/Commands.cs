@@ -98,7 +98,7 @@ namespace SyroRio
                         Autodesk.AutoCAD.ApplicationServices.Core.Application.SetSystemVariable("TILEMODE", 0);
                         doc.Editor.SwitchToPaperSpace();
                         DBDictionary dict = tr.GetObject(doc.Database.LayoutDictionaryId, OpenMode.ForRead) as DBDictionary;
-                        string xRecordDict = "";
+                        string keyLayoutName = "";
                         foreach (DBDictionaryEntry item in dict)
                         {
                             string layoutName = item.Key;
@@ -107,10 +107,10 @@ namespace SyroRio
                             // matters.
                             if (layoutName.Contains("Key"))
                             {
-                                xRecordDict = item.Key;
+                                keyLayoutName = item.Key;
                             }
                         }
-                        if (xRecordDict != "")
+                        if (keyLayoutName != "")
                         {
                             result = true;
                         }

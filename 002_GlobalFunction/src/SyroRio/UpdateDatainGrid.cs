@@ -345,7 +345,7 @@ namespace SyroRio
                 double txtX2 = 245.7265;
                 double txtX3 = 252.131;
                 double txtX4 = 275.4057;
-                double txtY1 = 291; //291
+                double txtX5 = 291; //291
                 double txtY = 87.4522;
                 double txtY2 = 89.9522;//Attribute text first line and population will start from this point
 
@@ -355,8 +355,8 @@ namespace SyroRio
                 {
                     // Getting layout name to place Data
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     Autodesk.AutoCAD.DatabaseServices.LayerTable acLyrTbl2 = trans.GetObject(doc.Database.LayerTableId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTable;
 
@@ -394,7 +394,7 @@ namespace SyroRio
                 }
 
 
-                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 0.8, 2.5, "KeyPlanA4");
+                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtX5, ref txtY, ref txtY2, LyrName, 0.8, 2.5, "KeyPlanA4");
             }
             catch (System.Exception ex)
             {
@@ -420,7 +420,7 @@ namespace SyroRio
                 double txtX2 = 493.7702;
                 double txtX3 = 506.2197;
                 double txtX4 = 556.322;
-                double txtY1 = 574; //291
+                double txtX5 = 574; //291
                 double txtY = 174.6865;
                 double txtY2 = 179.1865;//Attribute text first line and population will start from this point
 
@@ -430,8 +430,8 @@ namespace SyroRio
                 {
                     // Getting layout name to place Data
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     Autodesk.AutoCAD.DatabaseServices.LayerTable acLyrTbl2 = trans.GetObject(doc.Database.LayerTableId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTable;
 
@@ -469,7 +469,7 @@ namespace SyroRio
                 }
 
 
-                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 1.73, 4.5, "KeyPlanA2");
+                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtX5, ref txtY, ref txtY2, LyrName, 1.73, 4.5, "KeyPlanA2");
             }
             catch (System.Exception ex)
             {
@@ -503,7 +503,7 @@ namespace SyroRio
                 double txtX2 = 705;
                 double txtX3 = 723;
                 double txtX4 = 795.4403;
-                double txtY1 = 821; //291
+                double txtX5 = 821; //291
                 double txtY = 246;
                 double txtY2 = 252.5;//Attribute text first line and population will start from this point
 
@@ -513,8 +513,8 @@ namespace SyroRio
                 {
                     // Getting layout name to place Data
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     Autodesk.AutoCAD.DatabaseServices.LayerTable acLyrTbl2 = trans.GetObject(doc.Database.LayerTableId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTable;
 
@@ -551,7 +551,7 @@ namespace SyroRio
                     }
                 }
 
-                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 2.5, 6.5, "KeyPlanA1");
+                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtX5, ref txtY, ref txtY2, LyrName, 2.5, 6.5, "KeyPlanA1");
             }
             catch (System.Exception ex)
             {
@@ -590,7 +590,7 @@ namespace SyroRio
                 double txtX2 = 1004.0237;
                 double txtX3 = 1029.9338;
                 double txtX4 = 1134.2081;
-                double txtY1 = 1171; //291
+                double txtX5 = 1171; //291
                 double txtY = 343.3158;
                 double txtY2 = 352.3158;//Attribute text first line and population will start from this point
 
@@ -601,8 +601,8 @@ namespace SyroRio
                 {
                     // Getting layout name to place Data
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     Autodesk.AutoCAD.DatabaseServices.LayerTable acLyrTbl2 = trans.GetObject(doc.Database.LayerTableId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTable;
 
@@ -646,7 +646,7 @@ namespace SyroRio
                 // Revision text height is 1.5 and the row step is 8. The step must stay equal to
                 // the 8 that loadA0Info uses to read rows back, or the read windows drift off the
                 // written rows.
-                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 1.5, 8, layoutName);
+                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtX5, ref txtY, ref txtY2, LyrName, 1.5, 8, layoutName);
 
                 // Project, car and sheet positions are optional. A missing Excel entry gives NaN
                 // and setData skips that field only.
@@ -718,7 +718,7 @@ namespace SyroRio
             }
         }
 
-        private void setData(Document doc, Dictionary<string, string> revDic, BlockTableRecord acBlkTblRec, Point3d projNOpt, Point3d carNo, Point3d sheetNo, double v)
+        private void setData(Document doc, Dictionary<string, string> revDic, BlockTableRecord acBlkTblRec, Point3d projNOpt, Point3d carNo, Point3d sheetNo, double txtHt)
         {
             // For each non-empty box, if exactly one text on DrgRevisionHistory crosses the buffer
             // around its point, that text is rewritten. With none or several, a new text is
@@ -734,7 +734,7 @@ namespace SyroRio
                     //
                     if (!string.IsNullOrEmpty(ProjectNoTxt.Text) && !double.IsNaN(projNOpt.X))
                     {
-                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, v);
+                        Point3dCollection crossPts = FN_Globle.GetCirBuffer(projNOpt, txtHt);
                         // Only DrgRevisionHistory text counts, so text on other layers near the point
                         // is never taken over.
                         List<ObjectId> objId = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
@@ -760,9 +760,9 @@ namespace SyroRio
                             DBText txtProjNo = new DBText();
                             txtProjNo.SetDatabaseDefaults();
                             txtProjNo.Position = projNOpt;
-                            // Height equals the search radius v, which is 6.5 from
+                            // Height equals the search radius txtHt, which is 6.5 from
                             // UpdateProjectandCar.
-                            txtProjNo.Height = v;
+                            txtProjNo.Height = txtHt;
                             txtProjNo.Layer = "DrgRevisionHistory";
                             txtProjNo.TextString = ProjectNoTxt.Text;
                             txtProjNo.LineWeight = LineWeight.ByLayer;
@@ -791,7 +791,7 @@ namespace SyroRio
                     //
                     if (!string.IsNullOrEmpty(CartextBox.Text) && !double.IsNaN(carNo.X))
                     {
-                        Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, v);
+                        Point3dCollection crossCarPts = FN_Globle.GetCirBuffer(carNo, txtHt);
                         List<ObjectId> objIdCar = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossCarPts);
                         string CarNoVal = string.Empty;
 
@@ -813,7 +813,7 @@ namespace SyroRio
                             DBText txtCarNo = new DBText();
                             txtCarNo.SetDatabaseDefaults();
                             txtCarNo.Position = carNo;
-                            txtCarNo.Height = v;
+                            txtCarNo.Height = txtHt;
                             txtCarNo.Layer = "DrgRevisionHistory";
                             txtCarNo.TextString = CartextBox.Text;
                             txtCarNo.LineWeight = LineWeight.ByLayer;
@@ -838,7 +838,7 @@ namespace SyroRio
                     //
                     if (!string.IsNullOrEmpty(SheetNotextBox.Text) && !double.IsNaN(sheetNo.X))
                     {
-                        // The sheet number always uses 2.5 for both search and height, whatever v is,
+                        // The sheet number always uses 2.5 for both search and height, whatever txtHt is,
                         // matching the 2.5 that FillA0OtherAttributes reads with.
                         Point3dCollection crossPts = FN_Globle.GetCirBuffer(sheetNo, 2.5);
                         List<ObjectId> objIdsheet = ClsSelection.GetDrawingSel_CP("DrgRevisionHistory", "Text", crossPts);
@@ -909,7 +909,7 @@ namespace SyroRio
                 double txtX2 = 354.9139;
                 double txtX3 = 364.0824;
                 double txtX4 = 400.9809;
-                double txtY1 = 414; //291
+                double txtX5 = 414; //291
                 double txtY = 116.824;
                 double txtY2 = 119.824;//Attribute text first line and population will start from this point
 
@@ -920,8 +920,8 @@ namespace SyroRio
                 {
                     // Getting layout name to place Data
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     Autodesk.AutoCAD.DatabaseServices.LayerTable acLyrTbl2 = trans.GetObject(doc.Database.LayerTableId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.LayerTable;
 
@@ -958,7 +958,7 @@ namespace SyroRio
                     }
                 }
 
-                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtY1, ref txtY, ref txtY2, LyrName, 1.5, 3, "KeyPlanA3");
+                PlaceTextAsperDataGrid(doc, recX1, recX2, recX3, recX4, ref recY, txtX1, txtX2, txtX3, txtX4, txtX5, ref txtY, ref txtY2, LyrName, 1.5, 3, "KeyPlanA3");
             }
             catch (System.Exception ex)
             {
@@ -995,9 +995,9 @@ namespace SyroRio
                         // blank row in the middle leaves an empty line on the sheet.
                         for (int i = 0; i < dataGridView1.Rows.Count; i++)
                         {
-                            string _Position = string.Empty;
-                            string _Val = string.Empty;
-                            string _Num1 = string.Empty;
+                            string revNo = string.Empty;
+                            string revDate = string.Empty;
+                            string lastVal = string.Empty;
 
                             for (int j = 0; j < 3; j++)
                             {
@@ -1008,7 +1008,7 @@ namespace SyroRio
                                 {
                                     Val = dataGridView1.Rows[i].Cells[j].Value.ToString();
 
-                                    _Num1 = Val;
+                                    lastVal = Val;
 
                                     DBText acText = new DBText();
                                     acText.SetDatabaseDefaults();
@@ -1016,7 +1016,7 @@ namespace SyroRio
                                     if (j == 0)
                                     {
                                         acText.Position = new Point3d(txtX1, txtY, 0);
-                                        _Position = Val;
+                                        revNo = Val;
                                     }
 
                                     if (j == 1)
@@ -1036,7 +1036,7 @@ namespace SyroRio
                                         }
 
                                         acText.Position = new Point3d(txtX2, txtY, 0);
-                                        _Val = Val;
+                                        revDate = Val;
                                     }
 
                                     if (j == 2)
@@ -1068,7 +1068,7 @@ namespace SyroRio
                                     // A null cell is flagged only when an earlier cell in the same
                                     // row had a value. Null cells at the start of a row are not
                                     // flagged.
-                                    if (_Num1 != "" && j < 3)
+                                    if (lastVal != "" && j < 3)
                                     {
                                         dataGridView1.Rows[i].Cells[j].ErrorText = "   Field Should not blank";
                                         isChk = false;
@@ -1076,13 +1076,13 @@ namespace SyroRio
                                 }
                             }
 
-                            if (!string.IsNullOrEmpty(_Position))
+                            if (!string.IsNullOrEmpty(revNo))
                             {
                                 // The duplicate check covers the key as typed, upper-cased and
                                 // lower-cased, so "a" after "A" is rejected. Only rows with a
                                 // revision number enter revDic, so a key is never empty.
-                                if (!revDic.ContainsKey(_Position) && !revDic.ContainsKey(_Position.ToUpper()) && !revDic.ContainsKey(_Position.ToLower()))
-                                    revDic.Add(_Position, _Val);
+                                if (!revDic.ContainsKey(revNo) && !revDic.ContainsKey(revNo.ToUpper()) && !revDic.ContainsKey(revNo.ToLower()))
+                                    revDic.Add(revNo, revDate);
                                 else
                                 {
                                     // After an earlier error the duplicate message is not shown;
@@ -1112,14 +1112,14 @@ namespace SyroRio
                         attributesPosition.TryGetValue("REVGRID", out list);
                         Point3d revPt = new Point3d(list[0], list[1], 0); //illust
 
-                        Point3d prnvNamePt = new Point3d(1115.9417, 23.205, 0);//Project Name Position, Which is Fixed
+                        Point3d projNamePt = new Point3d(1115.9417, 23.205, 0);//Project Name Position, Which is Fixed
 
                         Point3d curDatePt = new Point3d(777.34, 54.48, 0); //Current Date Point
 
                         // setRevAndDate opens transactions nested in acTrans, and their changes
                         // last only once acTrans commits. The commit below therefore has to stay
                         // after this call.
-                        setRevAndDate(acDoc, revDic, acBlkTblRec, dwgNamept, curDatePt, revPt, prnvNamePt, 1.5);
+                        setRevAndDate(acDoc, revDic, acBlkTblRec, dwgNamept, curDatePt, revPt, projNamePt, 1.5);
                         acTrans.Commit();
                     }
                     acDoc.Editor.Regen();
@@ -1302,8 +1302,8 @@ namespace SyroRio
             if (newDict.Contains(layoutName))
             {
                 var layoutId = newDict.GetAt(layoutName);
-                Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
-                BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
+                Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
+                BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
 
                 // Old Format  
                 //A3 size values
@@ -1316,7 +1316,7 @@ namespace SyroRio
                 double txtX2 = 354.9139;
                 double txtX3 = 364.0824;
                 double txtX4 = 400.9809;
-                double txtY1 = 414; //291
+                double txtX5 = 414; //291
                 double txtY = 116.824;
                 double txtY2 = 116.824;//Attribute text first line and population will start from this point
 
@@ -1467,9 +1467,9 @@ namespace SyroRio
                                 Point3dCollection colPoints4 = new Point3dCollection();
 
                                 Point3d Q41 = new Point3d(recX4, recY, 0);
-                                // txtY1 serves as the right-hand X edge of the fourth window.
-                                Point3d Q42 = new Point3d(txtY1, recY, 0);
-                                Point3d Q43 = new Point3d(txtY1, txtY, 0);
+                                // txtX5 serves as the right-hand X edge of the fourth window.
+                                Point3d Q42 = new Point3d(txtX5, recY, 0);
+                                Point3d Q43 = new Point3d(txtX5, txtY, 0);
                                 Point3d Q44 = new Point3d(recX4, txtY, 0);
 
 
@@ -1523,8 +1523,8 @@ namespace SyroRio
                 if (newDict.Contains(layoutName))
                 {
                     var layoutId = newDict.GetAt(layoutName);
-                    Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
-                    BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
+                    Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
+                    BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
 
                     //Excel Attribut asignment
                     Dictionary<string, List<double>> attributesPosition = GetAttributesPosition(layoutName);
@@ -1552,7 +1552,7 @@ namespace SyroRio
                     double txtX2 = 705;
                     double txtX3 = 723;
                     double txtX4 = 795.4403;
-                    double txtY1 = 821; //291
+                    double txtX5 = 821; //291
                     // txtY is the top of the current band; the first band is 9 high and later ones
                     // 8.
                     double txtY = list[1] + 6;
@@ -1734,8 +1734,8 @@ namespace SyroRio
                 if (newDict.Contains(layoutName))
                 {
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     //setting all values in A1 size.
                     double recX1 = 691; //illust
@@ -1747,7 +1747,7 @@ namespace SyroRio
                     double txtX2 = 705;
                     double txtX3 = 723;
                     double txtX4 = 795.4403;
-                    double txtY1 = 821; //291
+                    double txtX5 = 821; //291
                     double txtY = 246;
                     double txtY2 = 252.5;//Attribute text first line and population will start from this point
 
@@ -1908,8 +1908,8 @@ namespace SyroRio
                                 Point3dCollection colPoints4 = new Point3dCollection();
 
                                 Point3d Q41 = new Point3d(recX4, recY, 0);
-                                Point3d Q42 = new Point3d(txtY1, recY, 0);
-                                Point3d Q43 = new Point3d(txtY1, txtY, 0);
+                                Point3d Q42 = new Point3d(txtX5, recY, 0);
+                                Point3d Q43 = new Point3d(txtX5, txtY, 0);
                                 Point3d Q44 = new Point3d(recX4, txtY, 0);
 
 
@@ -1965,8 +1965,8 @@ namespace SyroRio
                 if (newDict.Contains(layoutName))
                 {
                     var layoutId = newDict.GetAt(layoutName);
-                    Autodesk.AutoCAD.DatabaseServices.Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
-                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
+                    Autodesk.AutoCAD.DatabaseServices.Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Layout;
+                    Autodesk.AutoCAD.DatabaseServices.BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.BlockTableRecord;
 
                     // Zoom the drawing before get attribute
                     Point3d p1 = new Point3d(0, 0, 0);
@@ -1984,7 +1984,7 @@ namespace SyroRio
                     double txtX2 = 493.7702;
                     double txtX3 = 506.2197;
                     double txtX4 = 556.322;
-                    double txtY1 = 574; //291
+                    double txtX5 = 574; //291
                     double txtY = 174.6865;
                     double txtY2 = 174.6865;//Attribute text first line and population will start from this point
 
@@ -2143,8 +2143,8 @@ namespace SyroRio
                                 Point3dCollection colPoints4 = new Point3dCollection();
 
                                 Point3d Q41 = new Point3d(recX4, recY, 0);
-                                Point3d Q42 = new Point3d(txtY1, recY, 0);
-                                Point3d Q43 = new Point3d(txtY1, txtY, 0);
+                                Point3d Q42 = new Point3d(txtX5, recY, 0);
+                                Point3d Q43 = new Point3d(txtX5, txtY, 0);
                                 Point3d Q44 = new Point3d(recX4, txtY, 0);
 
 
@@ -2199,8 +2199,8 @@ namespace SyroRio
                 {
                     //Retreiving Title Block name by name or by if any title Block Found
                     var layoutId = newDict.GetAt(layoutName);
-                    Layout acLyrTbl = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
-                    BlockTableRecord acBlkTbl = trans.GetObject(acLyrTbl.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
+                    Layout acLayout = trans.GetObject(layoutId, OpenMode.ForRead) as Layout;
+                    BlockTableRecord acBlkTblRec = trans.GetObject(acLayout.BlockTableRecordId, OpenMode.ForWrite) as BlockTableRecord;
 
                     // Old Format  
                     //A4 size values
@@ -2213,7 +2213,7 @@ namespace SyroRio
                     double txtX2 = 245.7265;
                     double txtX3 = 252.131;
                     double txtX4 = 275.4057;
-                    double txtY1 = 291; //291
+                    double txtX5 = 291; //291
                     double txtY = 87.4522;
                     double txtY2 = 87.4522;//Attribute text first line and population will start from this point
 
@@ -2366,8 +2366,8 @@ namespace SyroRio
                                 Point3dCollection colPoints4 = new Point3dCollection();
 
                                 Point3d Q41 = new Point3d(recX4, recY, 0);
-                                Point3d Q42 = new Point3d(txtY1, recY, 0);
-                                Point3d Q43 = new Point3d(txtY1, txtY, 0);
+                                Point3d Q42 = new Point3d(txtX5, recY, 0);
+                                Point3d Q43 = new Point3d(txtX5, txtY, 0);
                                 Point3d Q44 = new Point3d(recX4, txtY, 0);
 
 
@@ -2502,7 +2502,7 @@ namespace SyroRio
 
         //Method to set Revision and date details in the block
         private void setRevAndDate(Document doc, Dictionary<string, string> DicRevInfo, BlockTableRecord BlkTRec,
-            Point3d DwgNamept, Point3d ProjNopt, Point3d RevPt, Point3d DatePt, double txtht)
+            Point3d DwgNamept, Point3d DatePt, Point3d RevPt, Point3d ProjNamePt, double txtht)
         {
             // Adds a point at the REVGRID position whose Xrecord holds the last revision number
             // and the drawing number, then writes the drawing number. With no revision rows no
@@ -2647,17 +2647,17 @@ namespace SyroRio
                     }
                 }
 
-                DBText txtDwgNAme = new DBText();
-                txtDwgNAme.SetDatabaseDefaults();
-                txtDwgNAme.Position = PlPnt;
-                txtDwgNAme.Height = txtHt;
-                txtDwgNAme.Layer = "DrgRevisionHistory";
-                txtDwgNAme.TextString = Val;
-                txtDwgNAme.LineWeight = LineWeight.ByLayer;
-                txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                DBText txtDate = new DBText();
+                txtDate.SetDatabaseDefaults();
+                txtDate.Position = PlPnt;
+                txtDate.Height = txtHt;
+                txtDate.Layer = "DrgRevisionHistory";
+                txtDate.TextString = Val;
+                txtDate.LineWeight = LineWeight.ByLayer;
+                txtDate.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
 
-                BlkRec.AppendEntity(txtDwgNAme);
-                trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
+                BlkRec.AppendEntity(txtDate);
+                trans.AddNewlyCreatedDBObject(txtDate, true);
 
                 TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
                 if (TStyleTbl.Has("ARIAL1"))
@@ -2666,7 +2666,7 @@ namespace SyroRio
                     TStyleTbl.UpgradeOpen();
                     TStyle.Name = "ARIAL1";
                     doc.Database.Textstyle = TStyle.ObjectId;
-                    txtDwgNAme.TextStyleId = TStyle.ObjectId;
+                    txtDate.TextStyleId = TStyle.ObjectId;
                 }
 
                 trans.Commit();
@@ -2717,17 +2717,17 @@ namespace SyroRio
 
                 if (Mval == string.Empty)
                 {
-                    DBText txtDwgNAme = new DBText();
-                    txtDwgNAme.SetDatabaseDefaults();
-                    txtDwgNAme.Position = pnt;
-                    txtDwgNAme.Height = txtHt;
-                    txtDwgNAme.Layer = "DrgRevisionHistory";
-                    txtDwgNAme.TextString = ProjectNoTxt.Text;
-                    txtDwgNAme.LineWeight = LineWeight.ByLayer;
-                    txtDwgNAme.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
+                    DBText txtProjNo = new DBText();
+                    txtProjNo.SetDatabaseDefaults();
+                    txtProjNo.Position = pnt;
+                    txtProjNo.Height = txtHt;
+                    txtProjNo.Layer = "DrgRevisionHistory";
+                    txtProjNo.TextString = ProjectNoTxt.Text;
+                    txtProjNo.LineWeight = LineWeight.ByLayer;
+                    txtProjNo.Color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
 
-                    BlkRec.AppendEntity(txtDwgNAme);
-                    trans.AddNewlyCreatedDBObject(txtDwgNAme, true);
+                    BlkRec.AppendEntity(txtProjNo);
+                    trans.AddNewlyCreatedDBObject(txtProjNo, true);
 
                     //Fetching Text Style and setting to Existing txtStyle
                     TextStyleTable TStyleTbl = trans.GetObject(doc.Database.TextStyleTableId, OpenMode.ForRead) as TextStyleTable;
@@ -2737,7 +2737,7 @@ namespace SyroRio
                         TStyleTbl.UpgradeOpen();
                         TStyle.Name = "ARIAL1";
                         doc.Database.Textstyle = TStyle.ObjectId;
-                        txtDwgNAme.TextStyleId = TStyle.ObjectId;
+                        txtProjNo.TextStyleId = TStyle.ObjectId;
                     }
                 }
                 trans.Commit();

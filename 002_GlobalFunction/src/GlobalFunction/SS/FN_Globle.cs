@@ -202,7 +202,7 @@ namespace GlobalFunction.SS
             }
             catch (System.Exception Ex)
             {
-                string abc = Ex.Message;
+                string msg = Ex.Message;
                 return null;
 
             }
@@ -275,7 +275,7 @@ namespace GlobalFunction.SS
             }
             catch (System.Exception Ex)
             {
-                string abc = Ex.Message;
+                string msg = Ex.Message;
                 return null;
 
             }
@@ -316,7 +316,7 @@ namespace GlobalFunction.SS
             }
             catch (System.Exception Ex)
             {
-                string abc = Ex.Message;
+                string msg = Ex.Message;
                 return MainPnt;
             }
         }
@@ -535,7 +535,7 @@ namespace GlobalFunction.SS
             }
             catch (System.Exception Ex)
             {
-                string abc = Ex.Message;
+                string msg = Ex.Message;
                 return null;
             }
         }
